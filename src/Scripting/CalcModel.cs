@@ -1,0 +1,214 @@
+using FMUtilities;
+using FMKit;
+
+///////////////////////////////////////////////////////////////////////////////////////////
+namespace WindowsUI.Scripting
+{
+    /// <summary>
+    /// Only the first member is pinned to 0 and the rest count up from it, so kText is 2, kJSON 10
+    /// and kExternal 21. Inserting a category renumbers every member after it.
+    /// </summary>
+    public enum FunctionFilter
+    {
+        kAllFunctionsByName = 0,    // strictly alphabetical, no category displayed
+        kAllFunctionsByType,        // categories and functions are both alphabetical
+        kText,
+        kTextFormatting,
+        kNumber,
+        kDate,
+        kTime,
+        kTimestamp,
+        kContainer,
+        kJapanese,
+        kJSON,                      // FMS18, new for MiraLor 17.0
+        kAggregate,
+        kRepeating,
+        kFinancial,
+        kTrigonometric,
+        kLogical,
+        kMisc,
+        kGet,
+        kDesign,
+        kMobile,
+        kCustom,
+        kExternal
+    };
+
+    /// <summary>
+    /// kDTNumberOfDataTypes shares the value 9 with kDTUnknown, and 9 is the count of kDTInvalid
+    /// through kDTJsonValue. A loop from 0 while below the sentinel visits those nine and skips
+    /// kDTUnknown. Adding a type before kDTUnknown moves both.
+    /// </summary>
+    public enum DBDataType
+    {
+        kDTInvalid = 0,
+        kDTText,
+        kDTNumber,
+        kDTDate,
+        kDTTime,
+        kDTTimeStamp,
+        kDTBinary,
+        kDTBoolean,
+        kDTJsonValue,           // FMS18, new for MiraLor 17.0
+        kDTUnknown,				// in this case, a "Run-time" data type - The result type is not known at this time, effectively indicates "See return value type" for Get() function
+        kDTNumberOfDataTypes = kDTUnknown           // Sentinel
+    };
+
+    public enum FieldType
+    {
+        kFTInvalid = 0,
+        kFTNormal,
+        kFTCalculated,
+        kFTSummary
+    };
+
+    /// <summary>
+    /// Numbering starts at 1, so 0, which is default(FieldOrderingType), names no member.
+    /// </summary>
+    public enum FieldOrderingType
+    {
+        kKeyOrdering = 1,
+        kNameOrdering,
+        kTypeOrdering,
+        kCustomOrdering,
+        kPropertyOrdering
+    };
+
+    public enum CalcDialogType
+    {
+        kScripting = 0,
+        kSchema,
+        kValidation,
+        kAutoEnter,
+        kStorage,
+        kPortalFilter,
+        kRecordPrivilege,
+        kDataViewer,
+        kODBC,
+        kLayoutCalculation,
+        kValidationMessageCalc
+    };
+
+    /// <summary>
+    /// Implicit values run from kOpDoubleQuotes at 0 to kOpPower at 18. Inserting an operator
+    /// shifts every later value.
+    /// </summary>
+    public enum CalcOperators
+    {
+        kOpDoubleQuotes = 0,
+        kOpParentheses,
+        kOpConcatenate,
+        kOpPilcrow,
+        kOpEqual,
+        kOpNotEqual,
+        kOpGreaterThan,
+        kOpLessThan,
+        kOpGreaterOrEqual,
+        kOpLessOrEqual,
+        kOpPlus,
+        kOpMinus,
+        kOpDivide,
+        kOpMultiply,
+        kOpNot,
+        kOpAnd,
+        kOpOr,
+        kOpXor,
+        kOpPower
+    };
+
+    public enum CalcCompletionType
+    {
+        kGenericField = 0,
+        kTypedField,
+        kTable,
+        kFunction,
+        kGetParameter,
+        kFolder
+    };
+
+    /// <summary>
+    /// This is an enum used as a constant, so comparing it with a text length needs a cast to int.
+    /// </summary>
+    public enum MaxCalcText
+    {
+        kMaxCalcTextEditBoxLimit = 30000
+    };
+
+    public interface ICalcModel
+    {
+        void GetCalcState(out string calcText, out int selStart, out int selLength);
+        void SetCalcState(string calcText, int selStart, int selLength);
+        ISearchResult[] GetCompletionResults(string fullText, int selStart, out int defaultIndex, out string replacementCandidate, out bool hasIcon);
+        void CommitCalcCompletion(int completionIndex, out string newCalcText, out int newSelStart, out int newSelLength, out bool askForChainCompletion);
+        bool InsertOperator(CalcOperators op);
+        ISearchResult[] GetFunctionsList(string queryText, FunctionFilter filter);      // if query is null or string[0] == 0, get the entire list, else find all items containing the query
+        bool InsertFunction(ISearchResult function);
+        FunctionFilter GetDefaultFunctionFilter();
+        void SetDefaultFunctionFilter(FunctionFilter theFilter);
+        void SetSelectedEvaluateFromTable(int selectedIndex);
+        int GetSelectedEvaluateFromTable();
+        bool InsertField(ISearchResult field);
+        void UpdateSelectedTable(int selectedIndex); // updates the current table so that table name/occurrence can be determined
+        int GetSelectedTableIndex(); // gets the index of the current table
+
+        // the following all return lists that are exactly as long as the tables list or field list, or returns false if they are unavailable (for instance, tables aren't
+        //	available whent the GetCalcModel is generated by a property control panel rather than the script workspace, where they are not needed).
+        // these lists are snapshots of the state at the last time UpdateSelectedTable was called
+        bool GetListOfTables(out string[] tablesList, out bool[] enabledList);      // true if tables list AND enable list are valid, false if not
+
+        ISearchResult[] GetListOfFields(string queryText, FieldOrderingType order);
+        void GetEvaluateFromTablesList(out string[] tablesList);
+        void GetCalcResultTypeList(out string[] resultTypeList);
+
+        string GetDialogTitle();
+        string GetCalcFormula();
+        IError SetValue(string calcFormulaText, out int errorStart, out int errorLength);
+        DBDataType GetDataType();
+        void SetDataType(DBDataType type);
+
+        CalcDialogType GetDialogType();
+
+        FieldOrderingType GetCurrentFieldOrdering();
+
+        void LaunchStorageOptions();
+
+        bool GetValidate();
+        void SetValidate(bool value);
+        bool GetDoNotEvaluate();
+        void SetDoNotEvaluate(bool value);
+        int GetRepetition();
+        void SetRepetition(int repetition);
+
+        string GetStringForDataType(DBDataType type);
+
+        void Log(string logString);
+
+        void SaveChanges();
+        void RevertChanges();
+
+        void SetPanelWidths(int[] widths);
+        int[] GetPanelWidths();
+
+        // script specific
+        bool HasDefineItem();
+
+        // custom function specific
+        bool IsLayoutItemSelected();
+
+        // parameters specific
+        bool ShowErrorDialogOnOpen();
+        void SetShowErrorDialogOnOpen(bool toThis);
+        
+        void OpenCalcFunctionHelp(ISearchResult function);
+
+
+        /// <summary>
+        /// The default for handleError is compiled into each call site. Changing it here reaches
+        /// only callers that are rebuilt afterwards.
+        /// </summary>
+        IError Evaluate(string calcFormulaText, out string calcResult, out int errorStart, out int errorLength, bool handleError = true);
+
+        // shared between Scripting (iPhone path) and ScriptingFabric
+        void HandleTextLengthError();
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+
+namespace WindowsUI.Scripting
+{
+    public class Images
+    {
+        private static Image mEmpty;
+
+        /// <summary>
+        /// The name is ignored; every call returns the same cached 16 by 16 triangle image.
+        /// </summary>
+        public static System.Windows.Controls.Image GetImage(string name)
+        {
+            // The image is built lazily on the first call and shared afterwards, and a WPF element
+            // can have only one visual parent at a time.
+            if (mEmpty == null)
+            {
+                mEmpty = new Image();
+                mEmpty.Width = 16;
+                mEmpty.Height = 16;
+                mEmpty.Source = new BitmapImage(
+                    new Uri("./Icons/TriangleRightWin.png", UriKind.Relative));
+            }
+            return mEmpty;
+        }
+    }
+}

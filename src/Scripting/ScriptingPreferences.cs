@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms.Integration;
+using System.Windows.Threading;
+using WindowsUI;
+using WindowsUI.Common;
+
+namespace WindowsUI.Scripting
+{
+    /// <summary>
+    /// Placeholder with no members yet.
+    /// </summary>
+    class ScriptingPreferences
+    {
+        public ScriptingPreferences()
+        {
+        }
+    }
+}
