@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using ServerPickerControl;
-using ServerPickerInterfaces;
 
 namespace WindowsUI
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
 
-using WindowsUI.ObjectsManager;
 using WindowsUI.Common;
 
 //Display Name:		Edit Base Directory

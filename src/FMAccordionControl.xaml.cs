@@ -269,7 +269,7 @@ namespace WindowsUI
             StackPanel panel = new StackPanel();
             panel.Margin = new Thickness(0d);
             panel.Height = headerHeight;
-            panel.Orientation = Orientation.Horizontal;
+            panel.Orientation = System.Windows.Controls.Orientation.Horizontal;
             panel.Children.Add(icon);
             panel.Children.Add(label);
 

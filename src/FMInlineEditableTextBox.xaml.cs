@@ -16,7 +16,6 @@ namespace WindowsUI
         /// </summary>
         private DateTime lastClickTime = DateTime.MaxValue;
         private bool isEditing;
-        internal FMInlineEditableTextBox editingTextBox;
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public event EventHandler EditExecuted;

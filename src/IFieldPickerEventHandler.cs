@@ -1,6 +1,4 @@
 using System.Windows;
-using WindowsUI.Windows;
-using DataGridItems;
 using System.Windows.Controls;
 
 namespace WindowsUI

@@ -1,4 +1,3 @@
-using FMWrapper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -8,7 +8,6 @@ using System.Windows.Markup;
 using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 
-using WindowsUI.ObjectsManager;
 using WindowsUI.Common;
 
 //Display Name:	Perform Script

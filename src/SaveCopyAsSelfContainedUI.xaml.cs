@@ -1,9 +1,4 @@
-using CustomDrawingLib;
-using HdmsCommon.Lookup;
-using HdmsDesktop.RemoteContainers.ViewModels;
-using HdmsDesktop.RemoteContainers.Views;
 using Microsoft.Win32;
-using PicklistBoilerPlateLib.Utils;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -16,10 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WindowsUI.LocalFileCommands;
-using WindowsUI.OutputPackaging;
-using WindowsUI.Utils;
-using static HdmsDesktop.Localization.LocalizationMngr;
 
 namespace WindowsUI
 {

@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using ServerPickerControl;
-using ServerPickerInterfaces;
 
 namespace WindowsUI
 {

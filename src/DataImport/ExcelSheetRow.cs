@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using MigrationDesignApp;
 using System.Security.Cryptography;
 
 

@@ -1,4 +1,3 @@
-using MigrationDesignApp;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -8,7 +7,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Windows.Shell;
 using System.Windows.Media.Animation;
-using WindowsUI.Import;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace WindowsUI.DataImport

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;
 using System.Globalization;
-using FMConfigurations;
 
 namespace WindowsUI.DataImport
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
-using MigrationDesignApp;
 
 namespace WindowsUI.DataImport
 {

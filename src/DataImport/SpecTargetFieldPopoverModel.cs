@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using MigrationDesignApp;
 
 namespace WindowsUI.DataImport
 {

@@ -1,7 +1,5 @@
 using System.Windows;
-using FMUtilities;
 using Microsoft.Toolkit.Uwp.Notifications;
-using FMKit;
 
 namespace WindowsUI.ManageLayouts
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using FMKit;
 
 namespace WindowsUI.Scripting
 {

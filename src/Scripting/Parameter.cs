@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows;
 using System.Windows.Media;
-using SMU_Interop;
 using WindowsUI.Common;
 
 namespace WindowsUI.Scripting

@@ -4,7 +4,6 @@ namespace WindowsUI.Scripting
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using System.Windows.Media;
-    using SMU_Interop;
     using Microsoft.Win32;
     using WindowsUI.Utilities;
     using WindowsUI.Common;

@@ -1,4 +1,3 @@
-using FMKit;
 
 namespace WindowsUI.Scripting
 {

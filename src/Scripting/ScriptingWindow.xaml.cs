@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Documents;
 using WindowsUI.Scripting;
 using WindowsUI.Utilities;
-using SMU_Interop;
 using WindowsUI.Common;
 using WindowsUI.Toolkit;
 using System.Windows.Interop;
