@@ -278,7 +278,7 @@ namespace WindowsUI
             // Determine that we're proceeding to another control (i.e., tab stop).
             if (Keyboard.FocusedElement != null && Keyboard.FocusedElement != IDCANCEL)
             {
-                WindowsUI.Common.FMUtils.CheckAndValidateCalcTextBoxes(this, mModel, false);
+                FMUtils.CheckAndValidateCalcTextBoxes(this, mModel, false);
             }
         }
 
@@ -287,7 +287,7 @@ namespace WindowsUI
             // Determine that we are proceeding to another control (i.e., tab stop).
             if (e.Key == System.Windows.Input.Key.Tab && Keyboard.FocusedElement != null)
             {
-                WindowsUI.Common.FMUtils.CheckAndValidateCalcTextBoxes(this, mModel, false);
+                FMUtils.CheckAndValidateCalcTextBoxes(this, mModel, false);
             }
         }
 
