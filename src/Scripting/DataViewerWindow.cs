@@ -16,5 +16,11 @@ namespace WindowsUI.Scripting
             dataViewerControl.ShowAuthenticate(true);
         }
 
+        public DataViewerWindow(IScriptDebuggerManagedModel model)
+            : this()
+        {
+            dataViewerControl.SetModel(model);
+        }
+
     }
 }

@@ -54,6 +54,7 @@ namespace WindowsUI.Scripting
             RecolorForHighContrast();
             SystemParameters.StaticPropertyChanged += new PropertyChangedEventHandler(SystemParameters_StaticPropertyChanged);
 
+            dataViewerControl.SetModel(model);
             dataViewerControl.ShowAuthenticate(false);
             fabricControl.SelectionChanged += new System.EventHandler(this.fabricControl_SelectionChanged);
             mRebuildAllDisplayTimer.Tick += new System.EventHandler(this.timer_RebuildAllDisplayTick);
