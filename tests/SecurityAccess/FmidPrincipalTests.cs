@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using WindowsUI.SecurityAccess;
 using Xunit;
 
@@ -10,10 +11,75 @@ namespace WindowsUI.Tests.SecurityAccess
             ("GetFmidDescriptionForGroup", a => "desc of " + a[0]));
 
         [Fact]
-        public void GroupDescriptionComesFromTheModel()
+        public void PrincipalRejectsMissingModelFirstThenBlankIdentifierThenEmptyName()
+        {
+            var noModel = Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal(" ", "", false, null));
+            Assert.Equal("securityAccessModel", noModel.ParamName);
+            Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("  ", "Ann", false, this.model));
+            var noName = Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("u1", "", false, this.model));
+            Assert.Equal("name", noName.ParamName);
+            Assert.Equal(" ", new FmidSecurityPrincipal("u1", " ", false, this.model).Name);
+        }
+
+        [Fact]
+        public void PrincipalsAreEqualByIdentifierAlone()
+        {
+            var user = new FmidSecurityPrincipal("id", "Ann", false, this.model);
+            var group = new FmidGroup("id", "Sales", true, this.model);
+            Assert.True(user.Equals(group));
+            Assert.Equal(user.GetHashCode(), group.GetHashCode());
+            Assert.False(user.Equals(new FmidSecurityPrincipal("other", "Ann", false, this.model)));
+            Assert.False(user.Equals("id"));
+        }
+
+        [Fact]
+        public void GroupDescriptionComesFromTheModelAndOnlyInternalGroupsExpand()
         {
             var group = new FmidGroup("g1", "Sales", false, this.model);
             Assert.Equal("desc of g1", group.GroupDescription);
+            Assert.True(group.CanExpand);
+            Assert.False(new FmidGroup("g2", "Ext", true, this.model).CanExpand);
+        }
+
+        [Fact]
+        public void GroupNotifiesExpansionOnlyOnChange()
+        {
+            var group = new FmidGroup("g1", "Sales", false, this.model);
+            var raised = new List<string>();
+            group.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            group.IsExpanded = true;
+            group.IsExpanded = true;
+            group.IsExpanded = false;
+            Assert.Equal(new[] { "IsExpanded", "IsExpanded" }, raised);
+        }
+
+        [Fact]
+        public void CategoryAsksTheModelForGroupsOrUsersOnceUntilTheFilterChanges()
+        {
+            var model = Fake.Of<ISecurityAccessManagedModel>();
+            var fake = Fake.Of(model);
+            fake.Answer("GetFmidGroupsAndGuids", a => new[] { new FmidGroup("g", "G", (bool)a[0], model) });
+            fake.Answer("GetFmidUsersAndGuids", a => new FmidSecurityPrincipal[0]);
+
+            var groups = new FmidSelectorCategory(true, true, "Groups", model);
+            Assert.True(groups.HasMembers);
+            Assert.Single(groups.Members);
+            Assert.Equal(1, fake.CountOf("GetFmidGroupsAndGuids"));
+            Assert.Equal(new object[] { true, "" }, fake.Calls[0].Args);
+
+            var raised = new List<string>();
+            groups.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            groups.SearchFilterQuery = "sa";
+            groups.SearchFilterQuery = "sa";
+            Assert.Equal(new[] { "SearchFilterQuery", "IsExpanded", "Members", "HasMembers" }, raised);
+            Assert.Single(groups.Members);
+            Assert.Equal(2, fake.CountOf("GetFmidGroupsAndGuids"));
+            Assert.Equal("sa", fake.Calls[1].Args[1]);
+
+            var users = new FmidSelectorCategory(false, false, "Users", model);
+            Assert.False(users.HasMembers);
+            Assert.Equal(1, fake.CountOf("GetFmidUsersAndGuids"));
+            Assert.Throws<ArgumentNullException>(() => new FmidSelectorCategory(false, false, "x", null));
         }
     }
 }
