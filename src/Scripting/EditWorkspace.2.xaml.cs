@@ -1,6 +1,3 @@
-using Microsoft.FileMaker.Scripting;
-using Microsoft.FileMaker.Scripting.Fabric;
-using Microsoft.FileMaker.Scripting.TextEditor;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -77,7 +74,7 @@ namespace WindowsUI.Scripting
             LinearGradientBrush fullyActiveBackground = new LinearGradientBrush();
             fullyActiveBackground.StartPoint = new System.Windows.Point(0.5, 0);
             fullyActiveBackground.EndPoint = new System.Windows.Point(0.5, 1);
-            fullyActiveBackground.GradientStops.Add(new GradientStop(System.Windows.Colors.White, 0));
+            fullyActiveBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 0));
             fullyActiveBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)241, (byte)241, (byte)241), 1));
             SolidColorBrush inactiveLibraryTextBrush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)241, (byte)241, (byte)241));
             // The old panel's header is reset first, so only the new panel's header shows as
@@ -95,7 +92,7 @@ namespace WindowsUI.Scripting
             LinearGradientBrush activeHeaderBackground = new LinearGradientBrush();
             activeHeaderBackground.StartPoint = new System.Windows.Point(0.5, 0);
             activeHeaderBackground.EndPoint = new System.Windows.Point(0.5, 1);
-            activeHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Colors.White, 0));
+            activeHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 0));
             activeHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)224, (byte)224, (byte)224), 1));
 
             // Get the text focused and highlighted immediately
@@ -135,7 +132,7 @@ namespace WindowsUI.Scripting
                 this.mShuttingDown = true;
                 // Only the main window closes the whole workspace; a secondary window closes only
                 // its own script. mShuttingDown keeps this from running twice.
-                if (this.mWorkspaceType == WorkspaceType.kMainWindow)
+                if (this.mWorkspaceType == WorkspaceType.kMain)
                     this.mScriptingModel.CloseWorkspace();
                 else if (this.mWorkspaceType == WorkspaceType.kSecondaryWindow)
                     this.CloseScript();
@@ -153,7 +150,7 @@ namespace WindowsUI.Scripting
             Strings.Log("REBUILDING LEFT PANEL");
             this.mIsFirstLeftPanelDisplay = false;
 
-            if (this.mWorkspaceType == WorkspaceType.kMainWindow)
+            if (this.mWorkspaceType == WorkspaceType.kMain)
             {
                 // The handler is detached while rows are cleared and re-added so the rebuild
                 // doesn't fire selection logic for every row. It is reattached at the end, so an
@@ -234,7 +231,7 @@ namespace WindowsUI.Scripting
 
         private void RefreshRowWithScriptView(IScriptView rowWithThisView)
         {
-            if (this.mWorkspaceType == WorkspaceType.kMainWindow)
+            if (this.mWorkspaceType == WorkspaceType.kMain)
             {
                 // The selection handler is detached while a row redraws so the redraw doesn't
                 // count as a user selection change.
@@ -551,7 +548,7 @@ namespace WindowsUI.Scripting
                 // The category is remembered, and written to the registry only for the main
                 // window, so other workspace types don't change the saved state.
                 this.mExpandedNodes.Add(stepItem.GetCategory());
-                if (this.mWorkspaceType == WorkspaceType.kMainWindow)
+                if (this.mWorkspaceType == WorkspaceType.kMain)
                     StoreExpandedNodes();
                 // Add children
                 if (stepItem.IsFavorites())
@@ -567,7 +564,7 @@ namespace WindowsUI.Scripting
             {
                 stepItem.Expanded = false;
                 this.mExpandedNodes.Remove(stepItem.GetCategory());
-                if (this.mWorkspaceType == WorkspaceType.kMainWindow)
+                if (this.mWorkspaceType == WorkspaceType.kMain)
                     StoreExpandedNodes();
                 this.RemoveChildren(stepItem);
             }
@@ -900,7 +897,7 @@ namespace WindowsUI.Scripting
         private void ShowExternalHelp()
         {
             ScriptStepItem stepItem = this.libraryTree.SelectedItem as ScriptStepItem;
-            if (stepItem != null && stepItem.Type == ScriptStepItemType.Step)
+            if (stepItem != null && stepItem.Type == ScriptStepItemType.ScriptStep)
                 this.mWorkspaceModel.GetScriptingModel().OpenHelpForScriptStep((int)stepItem.GetID(), stepItem.PlugInID, stepItem.ExternalID);
         }
 
@@ -930,7 +927,7 @@ namespace WindowsUI.Scripting
                 return;
 
             ScriptStepItem scriptItem = this.libraryTree.SelectedItem as ScriptStepItem;
-            if (scriptItem != null && scriptItem.Type == ScriptStepItemType.Step)
+            if (scriptItem != null && scriptItem.Type == ScriptStepItemType.ScriptStep)
             {
                 if (scriptItem.IsFavorites())
                     this.mScriptingModel.RemoveFavorite(scriptItem.GetID());

@@ -24,7 +24,7 @@ namespace WindowsUI.Scripting
             Thickness topMargin = libraryTree.Margin;
             bool descriptionInTree = false;
 
-            if (libraryTree.SelectedItem is ScriptStepItem scriptStepItem && scriptStepItem.Type == ScriptStepItemType.Step)
+            if (libraryTree.SelectedItem is ScriptStepItem scriptStepItem && scriptStepItem.Type == ScriptStepItemType.ScriptStep)
             {
                 // Favorites cannot be edited while the library is sorted alphabetically or for
                 // plug-in steps (PlugInID not 0). The context menu copies this button's enabled
@@ -106,7 +106,7 @@ namespace WindowsUI.Scripting
         {
             // Only the scripts workspace has a script list to sync; other workspace types return
             // at once.
-            if (mWorkspaceType != WorkspaceType.kScripts)
+            if (mWorkspaceType != WorkspaceType.kMain)
             {
                 return;
             }
@@ -217,7 +217,7 @@ namespace WindowsUI.Scripting
 
             foreach (ScriptStepItem item in libraryTree.Items)
             {
-                if (item.Type == ScriptStepItemType.Step)
+                if (item.Type == ScriptStepItemType.ScriptStep)
                 {
                     item.Recolor(compatibility);
                 }
@@ -401,7 +401,7 @@ namespace WindowsUI.Scripting
                                 this.ExpandNode(item);
                             }
                         }
-                        else if (item.Type == ScriptStepItemType.Step && e.Key == System.Windows.Input.Key.Left)
+                        else if (item.Type == ScriptStepItemType.ScriptStep && e.Key == System.Windows.Input.Key.Left)
                         {
                             // Walks upward to the nearest earlier row with a smaller indent, which
                             // is the enclosing folder row. If none exists before index 0, the
@@ -439,7 +439,7 @@ namespace WindowsUI.Scripting
             // Only steps are inserted, and only when the fabric holds a script; folders and null
             // are ignored. The open popover is committed before the insert, and the middle panel
             // is made active first.
-            if (stepItem.Type == ScriptStepItemType.Step && fabricControl.HasScript())
+            if (stepItem.Type == ScriptStepItemType.ScriptStep && fabricControl.HasScript())
             {
                 this.CommitPopover();
                 SetActivePanel(Panel.Middle);
@@ -743,7 +743,7 @@ namespace WindowsUI.Scripting
 
             if (si != null)
             {
-                if (si.Type == ScriptStepItemType.Step)
+                if (si.Type == ScriptStepItemType.ScriptStep)
                 {
                     cm = (ContextMenu)this.Resources["ScriptStepContextMenu"];
                     cm.StaysOpen = false;
@@ -931,7 +931,7 @@ namespace WindowsUI.Scripting
         {
             // New Script is disabled outside the scripts workspace, on top of the shutdown and
             // drag checks.
-            if (mShuttingDown || this.IsTabDragging()  ||  mWorkspaceType != WorkspaceType.kScripts)
+            if (mShuttingDown || this.IsTabDragging()  ||  mWorkspaceType != WorkspaceType.kMain)
                 return;
 
             e.CanExecute = mWorkspaceModel.CanExecuteCommand(ScriptNodeCommand.kNewScript);

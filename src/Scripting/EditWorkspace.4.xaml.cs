@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows.Markup;
-using ZENLELIX.Automation.Script;
 
 namespace WindowsUI.Scripting
 {
@@ -170,7 +169,7 @@ namespace WindowsUI.Scripting
                 tabBarControl.DeleteAllTabs();
                 ShowEditScriptGrid(Visibility.Hidden);
                 SetActivePanel(Panel.Left);
-                LoadScript();
+                LoadScript(null);
             }
         }
 
@@ -735,12 +734,12 @@ namespace WindowsUI.Scripting
         /// </summary>
         void addViewsToCloseList(List<IScriptView> scriptViews, List<string> scriptViewKeys, IScriptNode parent)
         {
-            if (parent.GetType() == ScriptNodeType.kFolder)
+            if (parent.GetType() == (int)ScriptItemType.Folder)
             {
                 IScriptNode[] scriptNodes = parent.GetAllChildren();
                 foreach (IScriptNode node in scriptNodes)
                 {
-                    if (node != null && node.GetType() == ScriptNodeType.kFolder)
+                    if (node != null && node.GetType() == (int)ScriptItemType.Folder)
                     {
                         addViewsToCloseList(scriptViews, scriptViewKeys, node);
                     }

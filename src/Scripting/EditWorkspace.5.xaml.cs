@@ -12,19 +12,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.TextFormatting;
-using MigrationAssistantSDK;
-using WindowsUI.Plugin;
-using static WindowsUI.Constant;
-using static WindowsUI.Menu;
-using static WindowsUI.MenuTreeHelper;
-using static WindowsUI.Native;
-using static WindowsUI.Parameter;
-using static WindowsUI.Strings;
-using static WindowsUI.Utility;
-using static WindowsUI.Utility.MigrationAssistant;
-using static WindowsUI.Utility.Resource;
-using static WindowsUI.Utility.Window;
-using static WindowsUI.Win32Common;
 
 namespace WindowsUI.Scripting
 {
@@ -347,7 +334,7 @@ namespace WindowsUI.Scripting
                     OnContextualMenuDisplay();
 
                     ListBoxItem tree = libraryTree.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-                    if (item.Type == ScriptStepItemType.Step)
+                    if (item.Type == ScriptStepItemType.ScriptStep)
                     {
                         menu = (ContextMenu)Resources["ScriptStepContextMenu"];
                         menu.StaysOpen = false;

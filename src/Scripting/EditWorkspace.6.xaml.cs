@@ -1,6 +1,3 @@
-using Fidelity.Automation;
-using Fidelity.Automation.Internal.ScriptingObjects;
-using Fidelity.Scripting.Input;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -111,7 +108,7 @@ namespace WindowsUI.Scripting
                     ScriptStepItem item = libraryTree.Items[i] as ScriptStepItem;
                     // Assumes every library item is a ScriptStepItem; any other item type makes
                     // this cast yield null.
-                    if(item.Type == BlockType.Step)
+                    if(item.Type == ScriptStepItemType.ScriptStep)
                     {
                         libraryTree.SelectedIndex = i;
                         return;

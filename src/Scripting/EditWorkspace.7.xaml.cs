@@ -1,17 +1,13 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Runtime;
-using System.Runtime.Remoting.Metadata;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.Versioning;
 using System.Windows.Threading;
 using System.Windows.Interop;
 
-using MiraLor;
 using WindowsUI.Common;
-using WindowsUI.Preferences;
-using WindowsUI.Services;
 
 
 namespace WindowsUI.Scripting

@@ -17,8 +17,6 @@ using System.Windows.Automation.Peers;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using System.Windows.Shell;
-using WindowsUI.Panels;
-using WindowsUI.Utility;
 
 namespace WindowsUI.Scripting
 {
@@ -306,7 +304,7 @@ namespace WindowsUI.Scripting
                 if (scriptsTree.SelectedItems.Count == 1)       // right-click only works on script steps issue_0001569
                 {
                     ScriptItem scriptItem = selectedListBoxItem.Content as ScriptItem;
-                    if (scriptItem != null && scriptItem.ScriptNode.HasEditAccess() && scriptItem.Type == ScriptItemType.File)
+                    if (scriptItem != null && scriptItem.ScriptNode.HasEditAccess() && scriptItem.Type == ScriptItemType.Script)
                     {
                         bool bDetectProblems = false;
                         IScriptView existingView = mWorkspaceModel.GetScriptView(scriptItem.ScriptNode);
@@ -436,7 +434,7 @@ namespace WindowsUI.Scripting
                 if (scriptsTree.SelectedItem != null)
                 {
                     ScriptItem scriptItem = scriptsTree.SelectedItem as ScriptItem;
-                    if (scriptItem != null && scriptItem.Type == ScriptItemType.File)
+                    if (scriptItem != null && scriptItem.Type == ScriptItemType.Script)
                     {
                         IScriptView scriptView = mWorkspaceModel.GetScriptView(scriptItem.ScriptNode);
                         if (scriptView != null)
@@ -572,7 +570,7 @@ namespace WindowsUI.Scripting
 
         private void ShowPreviewTab(bool highlightProblems = false)
         {
-            if (scriptsTree.SelectedItems.Count == 1 && ((ScriptItem)scriptsTree.SelectedItem).Type == ScriptItemType.File)
+            if (scriptsTree.SelectedItems.Count == 1 && ((ScriptItem)scriptsTree.SelectedItem).Type == ScriptItemType.Script)
             {
                 tabBarControl.IsSpecialTabMode = true;
                 OpenSelectedScriptsInNewTabs(false, highlightProblems);
@@ -893,7 +891,7 @@ namespace WindowsUI.Scripting
                 // bottom quarter below, and the middle half drops into the folder as a new child.
                 // Example: for a 20 px row, Y < 5 is above, Y > 15 is below, and 5 to 15 is into.
                 // Other rows split at the half.
-                if (scriptItem.ScriptNode.GetType() == ScriptNodeType.kFolder)   //issue_0001607
+                if (scriptItem.ScriptNode.GetType() == (int)ScriptItemType.Folder)   //issue_0001607
                 {
                     if (dragItemPoint.Y < height / 4)
                     {
@@ -1084,7 +1082,7 @@ namespace WindowsUI.Scripting
                 {
                     // The target folder is expanded so the moved items stay visible, and the list
                     // is rebuilt with its scroll position kept.
-                    if (mDropParentNode != null && mDropParentNode.GetType() == ScriptNodeType.kFolder)
+                    if (mDropParentNode != null && mDropParentNode.GetType() == (int)ScriptItemType.Folder)
                     {
                         mDropParentNode.Expand();
                     }

@@ -9,13 +9,10 @@ using System.Linq;
 using System.Windows.Documents;
 using Microsoft.Win32;
 using WindowsUI.Common;
-using WindowsUI.FMWorkspace;
 using System.Windows.Input.StylusPlugIns;
-using MiraLor.Scripting.XMLModel;
 using System.Windows.Media.Animation;
 using System.Security;
 using System.Security.Principal;
-using MiraLor.Unicode;
 using Microsoft.Toolkit.Uwp.Notifications;
 
 namespace WindowsUI.Scripting
@@ -641,7 +638,7 @@ namespace WindowsUI.Scripting
                 {
                     //starting point for loading single selection in the script viwer.
                     ScriptItem item = scriptsTree.SelectedItem as ScriptItem;
-                    if (item != null && item.Type == ScriptItemType.kScript && item.ScriptNode.HasEditAccess())
+                    if (item != null && item.Type == ScriptItemType.Script && item.ScriptNode.HasEditAccess())
                     {
                         IScriptView view = mWorkspaceModel.CreateScriptView(item.ScriptNode, true, false);
                         // A view already shown in a window is skipped. A view that already has a

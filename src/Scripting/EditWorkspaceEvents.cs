@@ -9,8 +9,6 @@ using Microsoft.Win32;
 using System.Windows.Documents;
 using System.Windows.Automation;
 using System.Windows.Controls.Primitives;
-using FMEngineWrapper;
-using FMENGINELib;
 using WindowsUI.Common;
 
 namespace WindowsUI.Scripting
@@ -430,7 +428,7 @@ namespace WindowsUI.Scripting
 				++depth;
 				if (node != null)
 				{
-					if (node.GetType() == (int)WMNodeType.kScriptFolderType)
+					if (node.GetType() == (int)ScriptItemType.Folder)
 					{
 						// A match inside a subfolder stops the search at once, so later siblings
 						// are never visited.
@@ -440,7 +438,7 @@ namespace WindowsUI.Scripting
 							return true;
 						}
 					}
-					else if (node.GetType() == (int)WMNodeType.kScriptType)
+					else if (node.GetType() == (int)ScriptItemType.Script)
 					{
 						if (node.IsSelected())
 						{
@@ -972,7 +970,7 @@ namespace WindowsUI.Scripting
 		{
 			foreach (IScriptNode subNode in node.GetAllChildren())
 			{
-				if((subNode != null) && (subNode.GetType() == (int)WMNodeType.kScriptFolderType))
+				if((subNode != null) && (subNode.GetType() == (int)ScriptItemType.Folder))
 				{
 					AddItemsFromFolder(subNode, items);
 				}

@@ -5,7 +5,6 @@ namespace WindowsUI.Scripting
     using System.Windows.Controls.Primitives;
     using System.Windows.Media;
     using Microsoft.Win32;
-    using WindowsUI.Utilities;
     using WindowsUI.Common;
 
     public partial class Preferences : Window

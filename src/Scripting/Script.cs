@@ -1,4 +1,4 @@
-using MiraLor;
+using ScriptingHost = WindowsUI.Scripting;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Documents;
 using WindowsUI.Scripting;
-using WindowsUI.Utilities;
 using WindowsUI.Common;
-using WindowsUI.Toolkit;
 using System.Windows.Interop;
 
 namespace WindowsUI.Scripting

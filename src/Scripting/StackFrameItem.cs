@@ -60,7 +60,7 @@ namespace WindowsUI.Scripting
                 i.Height = 16;
                 switch (mType)
                 {
-                    case StackFrameType.kStackFrameTypeScript:
+                    case StackFrameType.kScript:
                         i.Source = new BitmapImage(new System.Uri("./Icons/scriptWin.png", System.UriKind.Relative));
                         break;
                 }
