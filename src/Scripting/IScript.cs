@@ -1,18 +1,6 @@
 
 namespace WindowsUI.Scripting
 {
-    public interface ISelection
-    {
-        short[] GetItems();
-        short GetCount();
-    }
-
-    public interface ISelectedNodes
-    {
-        IScriptNode[] GetItems();
-        short GetCount();
-    }
-
     /// <summary>
     /// Step positions are short throughout, so only indexes up to 32767 can be addressed.
     /// ISelection.GetCount is short as well, while the length of its GetItems array is an int.

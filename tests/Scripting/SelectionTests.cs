@@ -1,0 +1,54 @@
+using WindowsUI.Scripting;
+using Xunit;
+
+namespace WindowsUI.Tests.Scripting
+{
+    public class SelectionTests
+    {
+        [Fact]
+        public void StepsComeBackTopToBottomWithoutRepeats()
+        {
+            var selection = new Selection();
+            selection.Add(5);
+            selection.Add(2);
+            selection.Add(5);
+            selection.Add(3);
+
+            Assert.Equal(new short[] { 2, 3, 5 }, selection.GetItems());
+            Assert.Equal(3, selection.GetCount());
+        }
+
+        [Fact]
+        public void LastIndexIsTheBottomStepOrMinusOneWhenEmpty()
+        {
+            var selection = new Selection();
+            Assert.Equal(-1, selection.GetLastIndex());
+
+            selection.Add(7);
+            selection.Add(1);
+            Assert.Equal(7, selection.GetLastIndex());
+
+            selection.Clear();
+            Assert.Equal(0, selection.GetCount());
+            Assert.Equal(-1, selection.GetLastIndex());
+        }
+
+        [Fact]
+        public void SelectedNodesHandOutASnapshotThatLaterChangesLeaveAlone()
+        {
+            var nodes = new SelectedNodes();
+            IScriptNode first = Fake.Of<IScriptNode>(("GetName", a => "first"));
+            nodes.Add(first);
+            IScriptNode[] taken = nodes.GetItems();
+
+            nodes.Add(Fake.Of<IScriptNode>());
+            Assert.Single(taken);
+            Assert.Same(first, taken[0]);
+            Assert.Equal(2, nodes.GetCount());
+
+            nodes.Clear();
+            Assert.Equal(0, nodes.GetCount());
+            Assert.Single(taken);
+        }
+    }
+}
