@@ -40,7 +40,8 @@ namespace WindowsUI.Scripting
         private static extern bool BringWindowToTop(IntPtr hWnd);
 
         public DebugWorkspace(IScriptDebuggerManagedModel model)
-            : base(IDD_SCRIPT_DEBUG, showErrorDlg: true, showCloseButton: true, showMinMaxButtons: false, model)
+            // A resizable window with its close button and without minimize and maximize buttons.
+            : base(IDD_SCRIPT_DEBUG, resize: true, minimizeBox: false, maximizeBox: false, model)
         {
             mModel = model;
 
