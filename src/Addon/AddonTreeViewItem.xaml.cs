@@ -171,6 +171,7 @@ namespace WindowsUI.Addon
         public AddonTreeViewItem(IAddonSourceModel model, AddonInfo addon, bool isGroup)
         {
             InitializeComponent();
+            headerTextBox.IsEditable = CanRename;
             mModel = model;
             mAddon = addon;
             IsGroup = isGroup;

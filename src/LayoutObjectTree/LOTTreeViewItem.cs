@@ -30,6 +30,7 @@ namespace WindowsUI.LayoutObjectTree
 		public LOTTreeViewItem(ILayoutObjectTreeModel model, ulong layoutObjectKey)
 		{
 			InitializeComponent();
+			headerTextBox.IsEditable = CanRename;
 
 			mModel = model;
 			LayoutObjectKey = layoutObjectKey;

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Documents;
+using WindowsUI.CustomFunctions;
 
 namespace WindowsUI.ManageLayouts
 {
