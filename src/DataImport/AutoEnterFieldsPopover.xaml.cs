@@ -33,11 +33,11 @@ namespace WindowsUI.DataImport
             fields = new ObservableCollection<AutoEnterFieldsPopover.AutoEnterField>();
             for (int k = 0; k < fieldMappings.Count(); k++)
             {
-                // The check state comes from the kTFOpt_AutoEnter bit of targetFieldOptions.
+                // The check state comes from the kPerformAutoEnter bit of targetFieldOptions.
                 AutoEnterFieldsPopover.AutoEnterField data = new AutoEnterFieldsPopover.AutoEnterField
                 {
                     fieldName = fieldMappings[k].targetField,
-                    doAutoEnter = (fieldMappings[k].targetFieldOptions & (uint)ITargetFieldOptFlags.kTFOpt_AutoEnter) != 0
+                    doAutoEnter = (fieldMappings[k].targetFieldOptions & (uint)TargetFieldFlags.kPerformAutoEnter) != 0
                 };
                 fields.Add(data);
             }

@@ -78,14 +78,14 @@ namespace WindowsUI.DataImport
 
         /// <summary>
         /// A new BitmapImage is built on every read, and the icon is not re-notified when
-        /// mappingState changes. Any state other than NO_STATE, NO_IMPORT or MATCH shows the
+        /// mappingState changes. Any state other than IMPORT, NO_IMPORT or MATCH shows the
         /// invalid icon.
         /// </summary>
         public ImageSource mappingStateIcon
         {
             get
             {
-                string imgName = mappingState == MappingOption.NO_STATE ? "StateImport.png" 
+                string imgName = mappingState == MappingOption.IMPORT ? "StateImport.png" 
                     : mappingState == MappingOption.NO_IMPORT ? "StateNoImport.png" 
                     : mappingState == MappingOption.MATCH ? "StateMatch.png" 
                     : "StateInvalid.png";

@@ -33,11 +33,11 @@ namespace WindowsUI.DataImport
             fields = new ObservableCollection<TextFieldsPopover.TextField>();
             for (int k = 0; k < fieldMappings.Count(); k++)
             {
-                // The check state comes from the kTFOpt_ClearData bit of targetFieldOptions.
+                // The check state comes from the kKeepOriginalData bit of targetFieldOptions.
                 TextFieldsPopover.TextField data = new TextFieldsPopover.TextField
                 {
                     fieldName = fieldMappings[k].targetField,
-                    keepOriginalData = (fieldMappings[k].targetFieldOptions & (uint)ITargetFieldOptFlags.kTFOpt_ClearData) != 0
+                    keepOriginalData = (fieldMappings[k].targetFieldOptions & (uint)TargetFieldFlags.kKeepOriginalData) != 0
                 };
                 fields.Add(data);
             }

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+
+namespace WindowsUI.DataImport
+{
+    /// <summary>
+    /// Lists the target fields for the row of its SpecTargetFieldPopoverModel; the chosen field
+    /// goes to the model and closes the popover. The text box filters the list by name.
+    /// </summary>
+    public partial class SpecTargetFieldPopover : UserControl
+    {
+        SpecTargetFieldPopoverModel mModel;
+
+        public SpecTargetFieldPopover(IPopoverManagedModel model)
+        {
+            mModel = model as SpecTargetFieldPopoverModel;
+            mModel.SetOwner(this);
+            InitializeComponent();
+            LoadTargetFields();
+            buttonManageDatabase.Visibility = mModel.AllowToManageDatabase() ? Visibility.Visible : Visibility.Collapsed;
+            Loaded += (sender, e) => textBoxFilter.Focus();
+        }
+
+        /// <summary>
+        /// Escape first clears a filter; only with an empty filter does it close the popover.
+        /// </summary>
+        public bool AllowToCloseByEscape()
+        {
+            if (textBoxFilter.Text.Length == 0)
+                return true;
+            textBoxFilter.Text = "";
+            return false;
+        }
+
+        private void LoadTargetFields()
+        {
+            TImportAction action;
+            int row;
+            MappingOption state;
+            mModel.GetContextInfo(out action, out row, out state);
+
+            ObservableCollection<object> fields;
+            mModel.GetTargetFields(row, out fields);
+            listBoxTargetFields.ItemsSource = fields;
+            ICollectionView view = CollectionViewSource.GetDefaultView(fields);
+            if (view != null)
+                view.Filter = item => item.ToString().IndexOf(textBoxFilter.Text, StringComparison.CurrentCultureIgnoreCase) >= 0;
+        }
+
+        private void SelectField()
+        {
+            FieldRepresentation field = listBoxTargetFields.SelectedItem as FieldRepresentation;
+            if (field == null)
+                return;
+            mModel.TargetFieldSelected(field);
+            mModel.DismissPopover(this);
+        }
+
+        private void textBoxFilter_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (listBoxTargetFields != null && listBoxTargetFields.ItemsSource != null)
+                CollectionViewSource.GetDefaultView(listBoxTargetFields.ItemsSource).Refresh();
+        }
+
+        private void listBoxTargetFields_MouseUp(object sender, MouseButtonEventArgs e)
+        {
+            SelectField();
+        }
+
+        private void UserControl_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Return)
+            {
+                if (listBoxTargetFields.SelectedItem == null && listBoxTargetFields.Items.Count > 0)
+                    listBoxTargetFields.SelectedIndex = 0;
+                SelectField();
+                e.Handled = true;
+            }
+        }
+
+        private void buttonManageDatabase_Click(object sender, RoutedEventArgs e)
+        {
+            if (mModel.ManageDatabase())
+                LoadTargetFields();
+        }
+    }
+}
