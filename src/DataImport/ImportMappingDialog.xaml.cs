@@ -41,12 +41,8 @@ namespace WindowsUI.DataImport
             mModel = model;
             LoadMappings();
             InitializeComponent();
+            listviewMappings.ItemsSource = mMappings;
             UpdateControls();
-        }
-
-        public ObservableCollection<FieldMapping> Mappings
-        {
-            get { return mMappings; }
         }
 
         /// <summary>
