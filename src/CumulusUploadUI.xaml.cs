@@ -112,13 +112,15 @@ namespace WindowsUI
         	string[] uploadStatus;
         	bool[] uploadProgressIndeterminate;
         	bool[] uploadFileOpenable;
+        	bool[] canOpenEncryptedFiles;
 
         	mModel.GetListOfFilesAndStates(out filenames, out paths,
         								out filesIncluded, out fileSizes,
             							out openAfterHostedUpload, 
             							out uploadingState, out errorState,
             							out uploadEncrypted, out uploadStatus, 
-            							out uploadProgressIndeterminate, out uploadFileOpenable);
+            							out uploadProgressIndeterminate, out uploadFileOpenable,
+            							out canOpenEncryptedFiles);
 
         	bool anyStillUploading = false;
         	bool allFinished = true;
@@ -141,7 +143,8 @@ namespace WindowsUI
             	UploadingFileItem newFile = new UploadingFileItem(i, mModel, filenames[i], paths[i],
             								filesIncluded[i], fileSizes[i], openAfterHostedUpload[i],
             								uploadingState[i], errorState[i], uploadEncrypted[i], 
-            								uploadStatus[i], uploadProgressIndeterminate[i], uploadFileOpenable[i]);
+            								uploadStatus[i], uploadProgressIndeterminate[i], uploadFileOpenable[i],
+            								canOpenEncryptedFiles[i]);
             	
 	            if (existsAlready)
 	            {

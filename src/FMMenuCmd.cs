@@ -15,6 +15,12 @@ namespace WindowsUI
       ID_FAVORITE_FILE = 38912,
       ID_FAVORITE_HOST = 40192,
       ID_GO_TO_WINDOW = 42752,
+      /// <summary>
+      /// Range ends, compared with less-than: favourite hosts run from ID_FAVORITE_HOST up to the
+      /// next range, and the window list takes 255 commands from ID_GO_TO_WINDOW.
+      /// </summary>
+      ID_FM_FILE_HOSTS_LAST = ID_GO_TO_WINDOW - 1,
+      ID_FM_WINDOW_LAST = ID_GO_TO_WINDOW + 255,
       ID_FM_APPLICATION_PREFS = 49153,
       ID_FM_NETWORK_OPEN = 49222,
       ID_FM_RECOVER = 49223,

@@ -100,18 +100,18 @@ namespace WindowsUI
         {
             get
             {
-                return this.mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_STANDALONE_SCRIPTEDITOR);
+                return this.mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_DESIGN_DEBUG_SCRIPTS);
             }
-            set { mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_STANDALONE_SCRIPTEDITOR, 0); }
+            set { mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_DESIGN_DEBUG_SCRIPTS, 0); }
         }
 
         public bool IsDataViewerOpened
         {
             get
             {
-                return this.mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_STANDALONE_DATA_VIEWER);
+                return this.mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_FM_DATA_VIEWER);
             }
-            set { mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_STANDALONE_DATA_VIEWER, 0); }
+            set { mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_FM_DATA_VIEWER, 0); }
         }
 
         private void SmallImageFailed(object sender, System.Windows.ExceptionRoutedEventArgs e)
@@ -303,7 +303,7 @@ namespace WindowsUI
                 CloudFilesView.SelectedIndex = (int)CloudFileViews.kTileView;
             }
 
-            mModel.GetRegistryHelperManagedModel().WriterPersistentInformation((uint)PersistentState.kTileView, (int)CloudFileViews.kTileView);
+            mModel.GetRegistryHelperManagedModel().WriterPersistentInformation((int)PersistentState.kTileView, (int)CloudFileViews.kTileView);
         }
 
         private void SwitchToListView(bool forceView)
@@ -316,7 +316,7 @@ namespace WindowsUI
                 CloudFilesView.SelectedIndex = (int)CloudFileViews.kListView;
             }
 
-            mModel.GetRegistryHelperManagedModel().WriterPersistentInformation((uint)PersistentState.kTileView, (int)CloudFileViews.kListView);
+            mModel.GetRegistryHelperManagedModel().WriterPersistentInformation((int)PersistentState.kTileView, (int)CloudFileViews.kListView);
         }
 
         #region Registry and init
@@ -494,16 +494,16 @@ namespace WindowsUI
         {
             switch (mModel.GetLaunchCenterView())
             {
-                case (uint)InitialView.kFMID:
+                case (int)InitialView.kFMID:
                     MyApps_Click(null, null);
                     break;
-                case (uint)InitialView.kFavorites:
+                case (int)InitialView.kFavorites:
                     Favorites_Click(null, null);
                     break;
-                case (uint)InitialView.kRecents:
+                case (int)InitialView.kRecents:
                     Recents_Click(null, null);
                     break;
-                case (uint)InitialView.kCreate:
+                case (int)InitialView.kCreate:
                     Create_Click(null, null);
                     break;
             }
@@ -521,9 +521,9 @@ namespace WindowsUI
         {
             get
             {
-                return this.mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_PAUSE_ON_ERROR);
+                return this.mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_DEBUG_PAUSE_ON_ERROR);
             }
-            set { mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_PAUSE_ON_ERROR, 0); }
+            set { mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_DEBUG_PAUSE_ON_ERROR, 0); }
         }
 
         public string NameOfToggleScriptTriggers
@@ -531,7 +531,7 @@ namespace WindowsUI
             get
             {
                 // don't localize
-                return this.mModel.FMCommandName((uint)FMMenuCmd.ID_TOGGLE_SCRIPT_TRIGGERS).Replace("&", "_");
+                return this.mModel.FMCommandName((uint)FMMenuCmd.ID_DEBUG_TOGGLE_TRIGGERS).Replace("&", "_");
             }
         }
 
@@ -539,7 +539,7 @@ namespace WindowsUI
         {
             get
             {
-                if (this.mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_MY_APPS_SEND_MIRALOR_FEEDBACK) == false)
+                if (this.mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_HELP_SEND_FEEDBACK) == false)
                     return System.Windows.Visibility.Collapsed;
 
                 return System.Windows.Visibility.Visible;
@@ -976,14 +976,14 @@ namespace WindowsUI
             uint cmdID = System.Convert.ToUInt32(e.Parameter);
             IntPtr windowHandle = IntPtr.Zero;
 
-            // The offset from ID_FM_WINDOW_FIRST is matched against the enumeration order of
+            // The offset from ID_GO_TO_WINDOW is matched against the enumeration order of
             // mOtherWindows. This is the same order in which OnWindowSubmenuOpened numbered the
             // items, so the dictionary must not change between building the menu and choosing an
             // item.
-            if (cmdID >= (uint)FMMenuCmd.ID_FM_WINDOW_FIRST && cmdID < (uint)FMMenuCmd.ID_FM_WINDOW_LAST)
+            if (cmdID >= (uint)FMMenuCmd.ID_GO_TO_WINDOW && cmdID < (uint)FMMenuCmd.ID_FM_WINDOW_LAST)
             {
                 uint index = 0;
-                uint windowIdOffset = cmdID - (uint)FMMenuCmd.ID_FM_WINDOW_FIRST;
+                uint windowIdOffset = cmdID - (uint)FMMenuCmd.ID_GO_TO_WINDOW;
                 // find the corresponding window handle
                 foreach (KeyValuePair<IntPtr, String> kvp in mOtherWindows)
                 {
@@ -995,19 +995,19 @@ namespace WindowsUI
                     index++;
                 }
             }
-            else if (cmdID == (uint)FMMenuCmd.ID_STANDALONE_FILE_CLOSE_WINDOW)
+            else if (cmdID == (uint)FMMenuCmd.ID_FILE_CLOSE)
             {
                 Close();
                 return;
             }
-            else if (cmdID == (uint)FMMenuCmd.ID_STANDALONE_MINIMIZE_APP)
+            else if (cmdID == (uint)FMMenuCmd.ID_FM_MINIMIZE_WINDOW)
             {
                 this.WindowState = System.Windows.WindowState.Minimized;
                 return;
             }
-            else if (cmdID >= (uint)FMMenuCmd.ID_FM_FILE_HOSTS_FIRST && cmdID < (uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST)
+            else if (cmdID >= (uint)FMMenuCmd.ID_FAVORITE_HOST && cmdID < (uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST)
             {
-                uint index = (cmdID - (uint)FMMenuCmd.ID_FM_FILE_HOSTS_FIRST);
+                uint index = (cmdID - (uint)FMMenuCmd.ID_FAVORITE_HOST);
                 string name, address;
                 name = address = "";
                 mModel.GetFavoriteHostsModelWrapper().GetHostInfoByIndex(index, ref name, ref address);
@@ -1017,9 +1017,9 @@ namespace WindowsUI
             else
             {
                 uint ssApps = mModel.GetAppsManagedModel().CountOfApps();
-                // cmdIndex is unsigned, so a command below ID_FM_OPEN_FAVORITE_FIRST wraps to a
+                // cmdIndex is unsigned, so a command below ID_FAVORITE_FILE wraps to a
                 // very large value and fails the range check.
-                uint cmdIndex = cmdID - (uint)FMMenuCmd.ID_FM_OPEN_FAVORITE_FIRST;
+                uint cmdIndex = cmdID - (uint)FMMenuCmd.ID_FAVORITE_FILE;
                 if (cmdIndex >= 0 && cmdIndex <= ssApps)
                 {
                     // A cmdIndex equal to the app count is consumed here without opening anything.
@@ -1096,7 +1096,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // The offset is capped at LAST - FIRST, so hosts beyond the range all
                         // share the last command ID.
-                        child.CommandParameter = (uint)(FMMenuCmd.ID_FM_FILE_HOSTS_FIRST + (ui <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FM_FILE_HOSTS_FIRST) ? (int)ui : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FM_FILE_HOSTS_FIRST)));
+                        child.CommandParameter = (uint)(FMMenuCmd.ID_FAVORITE_HOST + (ui <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)ui : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
                         item.Items.Add(child);
                     }
                 }
@@ -1141,7 +1141,7 @@ namespace WindowsUI
                         child.Header = string.Format("{0}", shortcut + name.Replace("_", "__"));
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // Recents use no cap here, so the command ID grows with the index.
-                        child.CommandParameter = (uint)FMMenuCmd.ID_FM_OPEN_RECENTS_FIRST + index;
+                        child.CommandParameter = (uint)FMMenuCmd.ID_FM_FILE_MRU_FIRST + index;
                         item.Items.Add(child);
                     }
                 }
@@ -1188,7 +1188,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // Indices above 255 are capped at 255, so every favourite past the 256th
                         // sends the same command ID.
-                        child.CommandParameter = (uint)(FMMenuCmd.ID_FM_OPEN_FAVORITE_FIRST + (index <= 255 ? (int)index : 255));
+                        child.CommandParameter = (uint)(FMMenuCmd.ID_FAVORITE_FILE + (index <= 255 ? (int)index : 255));
                         item.Items.Add(child);
                     }
                 }
@@ -1289,7 +1289,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // This offset must match the lookup in ExecuteFMCommand, which walks
                         // mOtherWindows in the same order.
-                        child.CommandParameter = (uint)(FMMenuCmd.ID_FM_WINDOW_FIRST + index);
+                        child.CommandParameter = (uint)(FMMenuCmd.ID_GO_TO_WINDOW + index);
                         // The entry for this window is shown checked.
                         if (activeWindowHandle.Equals(kvp.Key))
                         {
@@ -1306,7 +1306,7 @@ namespace WindowsUI
         {
             get
             {
-                if (this.mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_STANDALONE_SET_BROWSER_PREFERENCES) == false)
+                if (this.mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_FM_BROWSER_SETTINGS) == false)
                     return System.Windows.Visibility.Collapsed;
 
                 return System.Windows.Visibility.Visible;
@@ -1317,7 +1317,7 @@ namespace WindowsUI
         {
             get
             {
-                if (this.mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_LAUNCHCENTER_FILE_SHARING) == false)
+                if (this.mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_FM_SHARING_XDBC) == false)
                     return System.Windows.Visibility.Collapsed;
 
                 return System.Windows.Visibility.Visible;
@@ -1344,7 +1344,7 @@ namespace WindowsUI
         {
             get
             {
-                return mModel.IsFMCommandEnabled((uint)FMMenuCmd.ID_LAUNCHCENTER_CHECK_FOR_UPDATES);
+                return mModel.IsFMCommandEnabled((uint)FMMenuCmd.ID_FM_DOWNLOADS_UPDATES);
             }
         }
 
@@ -1877,7 +1877,7 @@ namespace WindowsUI
             {
                 // With no stored value, the default is kTileView (1), which is non-zero, so tile
                 // view wins.
-                if (mModel.GetRegistryHelperManagedModel().ReadPersistentInformation((uint)PersistentState.kTileView, (int)CloudFileViews.kTileView) != 0)
+                if (mModel.GetRegistryHelperManagedModel().ReadPersistentInformation((int)PersistentState.kTileView, (int)CloudFileViews.kTileView) != 0)
                 {
                     SwitchToTileView(true);
                 }

@@ -891,7 +891,7 @@ namespace WindowsUI
 			else
 			{
 				tab = mModel.GetRegistryHelper().ReadPersistentInformation(
-					(int)PersistentState.kTabPosition, (uint)(int)FPConstants.Panes.kTabIndex_Local);
+					(int)PersistentState.kTabPosition, (int)FPConstants.Panes.kTabIndex_Local);
 			}
 
 			TabNavigation.SelectedIndex = tab;

@@ -329,12 +329,12 @@ namespace WindowsUI
 				}
 				else
 				{
-					if (ret == (int)FileMakerError.kErrFileAlreadyExists)
+					if (ret == (int)DBError.kFileFileAlreadyExistsOnCloud)
 					{
 						string fileAlreadyExistsErrormsg = string.Format(FindResource("FileAlreadyExistsError").ToString(), defaultFileName);
 						MessageBox.Show(fileAlreadyExistsErrormsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					else if (ret == (int)FileMakerError.kErrCreateCloudDownload)
+					else if (ret == (int)DBError.kErrCreateCloudDownload)
 					{
 						string createCloudErrorMsg = string.Format(FindResource("CreateClouderror").ToString(), defaultFileName);
 						MessageBox.Show(createCloudErrorMsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
