@@ -38,9 +38,9 @@ namespace WindowsUI.Addon
 
         public bool ActionAddState => mCtrlStates[0];
 
-        public bool ActionUpdateState => mCtrlStates[0];
+        public bool ActionUpdateState => mCtrlStates[1];
 
-        public bool ActionUpdateMatchingState => mCtrlStates[1];
+        public bool ActionUpdateMatchingState => mCtrlStates[2];
 
         public bool AddRemainingState => mCtrlStates[3];
 
