@@ -24,7 +24,7 @@ namespace WindowsUI
             InitializeComponent();
             mModel = model;
             IDC_ADDACCOUNT_ACCOUNT_NAME_EDIT.SetAssociatedButton(0, IDC_ADDACCOUNT_ACCOUNT_NAME_BUTTON, mModel);
-            IDC_ADDACCOUNT_PASSWORD_EDIT.SetAssociatedButton(0, IDC_ADDACCOUNT_PASSWORD_BUTTON, mModel);
+            IDC_ADDACCOUNT_PASSWORD_EDIT.SetAssociatedButton(1, IDC_ADDACCOUNT_PASSWORD_BUTTON, mModel);
             Loaded += Window_Loaded;
         }
         
@@ -337,9 +337,7 @@ namespace WindowsUI
         private void DoSpecifyPassword(Object sender, RoutedEventArgs e)
         {
             string calcString = IDC_ADDACCOUNT_PASSWORD_EDIT.Text;
-            // This passes calc index 0 just as the account name does, while loading and saving use
-            // 1 for the password.
-            if (mModel.SpecifyCalcString(0, ref calcString))
+            if (mModel.SpecifyCalcString(1, ref calcString))
             {
                 IDC_ADDACCOUNT_PASSWORD_EDIT.Text = calcString;
                 IDC_ADDACCOUNT_PASSWORD_EDIT.Focus();
