@@ -14,7 +14,7 @@ namespace WindowsUI.Scripting
     /// <summary>
     /// Interaction logic for EditWorkspace
     /// </summary>
-    public partial class EditWorkspace : FMWindow, IComponentConnector
+    public partial class EditWorkspace : FMWindow
     {
         void OpenProblemScriptsInTabs()
         {

@@ -18,7 +18,7 @@ namespace WindowsUI.Scripting
     /// <summary>
     /// Interaction logic for EditWorkspace.xaml
     /// </summary>
-    public partial class EditWorkspace : FMWindow, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class EditWorkspace : FMWindow
     {
         #region Event Handling Methods
 

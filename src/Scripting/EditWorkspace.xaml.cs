@@ -71,7 +71,6 @@ namespace WindowsUI.Scripting
         private bool mSyncScriptsListAndTabs = true;
 
         #region Properties
-        DelayInvoker SearchInvoker { get; set; }
         private bool mIsFirstRightPanelDisplay = true;
         private bool mIsFirstDescriptionDisplay = true;
         private bool mIsFirstLeftPanelDisplay = true;
