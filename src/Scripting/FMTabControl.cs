@@ -34,7 +34,7 @@ namespace WindowsUI.Scripting
         public event TabRevealActiveHandler TabRevealActive;
 
         protected List<FMTab> mTabs = new List<FMTab>();
-        protected StackPanel mStrip = new StackPanel { Orientation = Orientation.Horizontal };
+        protected StackPanel mStrip = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
 
         public FMTabControl()
         {
