@@ -1,4 +1,3 @@
-using PackageSpellMapDLL;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
