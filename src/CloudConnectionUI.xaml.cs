@@ -35,7 +35,7 @@ namespace WindowsUI
             string error = string.Empty;
             if (mModel.WantsLogin())
             {
-                if (mModel.Login(tbName.Text, tbPassword.SecurePassword, out error))
+                if (mModel.Login(tbName.Text, tbPassword.SecurePassword, ref error))
                 {
                     this.Close();
                 }
@@ -94,9 +94,9 @@ namespace WindowsUI
         private void clickme(object sender, RoutedEventArgs e)
         {
             string name = tbName.Text;
-            // The reset dialog returns the name through the out parameter; the name box changes
+            // The reset dialog returns the name through the ref parameter; the name box changes
             // only when the dialog reports success.
-            if (mModel.ResetPasswordDialog(out name))
+            if (mModel.ResetPasswordDialog(ref name))
             {
                 tbName.Text = name;
             }
