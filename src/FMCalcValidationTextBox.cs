@@ -79,7 +79,9 @@ namespace WindowsUI
             string calcString = GetCalcString();
             int errStart = 0;
             int errEnd = 0;
-            bool valid = model.ValidateCalcString(mCalcPos, ref calcString, ref errStart, ref errEnd);
+            Func<bool> validate = () => model.ValidateCalcString(mCalcPos, ref calcString, ref errStart, ref errEnd);
+            FMWindow window = System.Windows.Window.GetWindow(this) as FMWindow;
+            bool valid = window != null ? window.ValidateCalc(validate) : validate();
             if (valid)
             {
                 NeedsValidation = false;

@@ -106,7 +106,8 @@ namespace WindowsUI
         }
 
         /// <summary>
-        /// Called before and after a calc of the window is validated.
+        /// Called before and after a calc of the window is validated (the host may show an alert
+        /// meanwhile).
         /// </summary>
         protected virtual void OnCalcWillValidate()
         {
@@ -114,6 +115,22 @@ namespace WindowsUI
 
         protected virtual void OnCalcDidValidate()
         {
+        }
+
+        /// <summary>
+        /// A calc box of the window validates through this.
+        /// </summary>
+        internal bool ValidateCalc(Func<bool> validate)
+        {
+            OnCalcWillValidate();
+            try
+            {
+                return validate();
+            }
+            finally
+            {
+                OnCalcDidValidate();
+            }
         }
 
         /// <summary>
