@@ -55,6 +55,9 @@ namespace WindowsUI
         {
         }
 
+        /// <summary>
+        /// The three flags are those of the five-parameter form: resize, minimizeBox, maximizeBox.
+        /// </summary>
         public FMWindow(int id, bool UsesStandardButtons, bool UsesDialogStyle, bool UsesProductStyle)
             : this(id, UsesStandardButtons, UsesDialogStyle, UsesProductStyle, null)
         {
