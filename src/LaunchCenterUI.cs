@@ -1096,7 +1096,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // The offset is capped at LAST - FIRST, so hosts beyond the range all
                         // share the last command ID.
-                        child.CommandParameter = (uint)(FMMenuCmd.ID_FAVORITE_HOST + (ui <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)ui : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
+                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_FAVORITE_HOST + (ui <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)ui : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
                         item.Items.Add(child);
                     }
                 }
@@ -1188,7 +1188,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // Indices above 255 are capped at 255, so every favourite past the 256th
                         // sends the same command ID.
-                        child.CommandParameter = (uint)(FMMenuCmd.ID_FAVORITE_FILE + (index <= 255 ? (int)index : 255));
+                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_FAVORITE_FILE + (index <= 255 ? (int)index : 255));
                         item.Items.Add(child);
                     }
                 }
@@ -1289,7 +1289,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // This offset must match the lookup in ExecuteFMCommand, which walks
                         // mOtherWindows in the same order.
-                        child.CommandParameter = (uint)(FMMenuCmd.ID_GO_TO_WINDOW + index);
+                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_GO_TO_WINDOW + index);
                         // The entry for this window is shown checked.
                         if (activeWindowHandle.Equals(kvp.Key))
                         {

@@ -1396,7 +1396,7 @@ namespace WindowsUI
 						menuItem.Header = name.Replace("_", "__");
 						menuItem.Command = this.Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
 						// Same cap as for hosts: files past offset 255 all share the last command.
-						menuItem.CommandParameter = (uint)(FPConstants.FavoriteFile_CmdIDRange.CMD_OPEN_FAVORITE_1 + (i <= 255 ? i : 255));
+						menuItem.CommandParameter = (uint)((int)FPConstants.FavoriteFile_CmdIDRange.CMD_OPEN_FAVORITE_1 + (i <= 255 ? i : 255));
 						mi.Items.Insert(0, menuItem);
 					}
 				}
