@@ -161,6 +161,7 @@ namespace WindowsUI.Scripting
             }
 
             tab.Owner = this;
+            tab.ContextMenu = CreateTabMenu(tab);
             mTabs.Add(tab);
             mStrip.Children.Add(tab);
             Renumber();
@@ -382,6 +383,29 @@ namespace WindowsUI.Scripting
                 SelectTab(tab);
             if (ApplicationCommands.Close.CanExecute(null, this))
                 ApplicationCommands.Close.Execute(null, this);
+        }
+
+        /// <summary>
+        /// The tab's own menu: reveal its script in the list, rename it, refresh its steps from the
+        /// host, or close it.
+        /// </summary>
+        private ContextMenu CreateTabMenu(FMTab tab)
+        {
+            ContextMenu menu = new ContextMenu();
+            MenuItem reveal = new MenuItem { Header = "Reveal in Script List" };
+            reveal.Click += delegate { RaiseTabReveal(tab.Index); };
+            MenuItem rename = new MenuItem { Header = "Rename" };
+            rename.Click += delegate { OnTabDoubleClicked(tab); };
+            MenuItem refresh = new MenuItem { Header = "Refresh" };
+            refresh.Click += delegate { if (SelectTab(tab)) RaiseTabRefresh(tab.Index); };
+            MenuItem close = new MenuItem { Header = "Close" };
+            close.Click += delegate { OnTabCloseClicked(tab); };
+            menu.Items.Add(reveal);
+            menu.Items.Add(rename);
+            menu.Items.Add(refresh);
+            menu.Items.Add(new Separator());
+            menu.Items.Add(close);
+            return menu;
         }
 
         private void KillPreviewTab()
