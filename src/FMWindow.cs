@@ -55,6 +55,9 @@ namespace WindowsUI
         {
         }
 
+        /// <summary>
+        /// The three flags are those of the five-parameter form: resize, minimizeBox, maximizeBox.
+        /// </summary>
         public FMWindow(int id, bool UsesStandardButtons, bool UsesDialogStyle, bool UsesProductStyle)
             : this(id, UsesStandardButtons, UsesDialogStyle, UsesProductStyle, null)
         {
@@ -106,7 +109,8 @@ namespace WindowsUI
         }
 
         /// <summary>
-        /// Called before and after a calc of the window is validated.
+        /// Called before and after a calc of the window is validated (the host may show an alert
+        /// meanwhile).
         /// </summary>
         protected virtual void OnCalcWillValidate()
         {
@@ -114,6 +118,22 @@ namespace WindowsUI
 
         protected virtual void OnCalcDidValidate()
         {
+        }
+
+        /// <summary>
+        /// A calc box of the window validates through this.
+        /// </summary>
+        internal bool ValidateCalc(Func<bool> validate)
+        {
+            OnCalcWillValidate();
+            try
+            {
+                return validate();
+            }
+            finally
+            {
+                OnCalcDidValidate();
+            }
         }
 
         /// <summary>
