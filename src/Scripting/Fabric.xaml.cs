@@ -33,6 +33,7 @@ namespace WindowsUI.Scripting
         private bool mHasDialogUp;
         private bool mIgnoreSelectionChange;
         private bool mRenderPending;
+        private bool mResizeRenderQueued;
 
         private bool mExecutionPointerActive;
         private short[] mProblemIndexes = new short[0];
@@ -338,18 +339,24 @@ namespace WindowsUI.Scripting
         /// </summary>
         private void fabric_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            if (!e.WidthChanged || mScript == null)
+            if (!e.WidthChanged || mScript == null || mResizeRenderQueued)
                 return;
+            mResizeRenderQueued = true;
             Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
+                mResizeRenderQueued = false;
                 if (!HasWidgetUp())
                     Render(false);
             }));
         }
 
+        /// <summary>
+        /// Keeps the view's scroll position for when its tab is shown again. A change of the
+        /// rows' extent is a render, not the user scrolling, and is not kept.
+        /// </summary>
         private void fabric_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            if (mScriptView != null && e.VerticalChange != 0)
+            if (mScriptView != null && e.VerticalChange != 0 && e.ExtentHeightChange == 0)
                 mScriptView.VerticalOffset = e.VerticalOffset;
         }
 
