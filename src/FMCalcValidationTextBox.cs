@@ -24,8 +24,9 @@ namespace WindowsUI
         private string mAcceptedText = "";
 
         /// <summary>
-        /// Set when the text changes and cleared when it passes validation, so a focus change
-        /// checks only the boxes that were edited.
+        /// Set when the user changes the text (it changes while the box has the focus) and cleared
+        /// when it passes validation, so a focus change checks only the boxes that were edited.
+        /// Text put in by the dialog, from the model or the Specify dialog, does not set it.
         /// </summary>
         internal bool NeedsValidation { get; set; }
 
@@ -110,7 +111,8 @@ namespace WindowsUI
                 return;
             }
             mAcceptedText = Text;
-            NeedsValidation = true;
+            if (IsKeyboardFocusWithin)
+                NeedsValidation = true;
             base.OnTextChanged(e);
         }
     }
