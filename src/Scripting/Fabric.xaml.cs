@@ -41,6 +41,7 @@ namespace WindowsUI.Scripting
         // keyboard tabbing through the parameters of the selected step; -1 is none, and one past
         // the last parameter is the plus or calc badge
         private int mTabIndex = -1;
+        private FabricItem mTabRow;
         private TabbingAdorner mTabbingAdorner;
         private ScrollBarAdorner mScrollBarAdorner;
 
@@ -187,7 +188,7 @@ namespace WindowsUI.Scripting
             mIgnoreSelectionChange = true;
             fabric.Items.Clear();
             mIgnoreSelectionChange = false;
-            mTabIndex = -1;
+            ClearTabbing();
             mProblemIndexes = new short[0];
             if (mScrollBarAdorner != null)
                 mScrollBarAdorner.DrawIndices(null, mProblemIndexes);
@@ -216,9 +217,7 @@ namespace WindowsUI.Scripting
                 CloseCommentWidget(null);
             }
             mRenderPending = false;
-            mTabIndex = -1;
-            if (mTabbingAdorner != null)
-                mTabbingAdorner.ClearFeedback();
+            ClearTabbing();
 
             ComputeProblemIndexes();
             mIgnoreSelectionChange = true;
@@ -951,6 +950,9 @@ namespace WindowsUI.Scripting
         private void DrawTabbing(FabricItem item)
         {
             int count = ParameterCount(item);
+            if (mTabRow != null && mTabRow != item)
+                mTabRow.TabbedIntoPlus = false;
+            mTabRow = item;
             item.TabbedIntoPlus = mTabIndex == count;
             if (mTabbingAdorner == null)
                 return;
@@ -972,9 +974,9 @@ namespace WindowsUI.Scripting
 
         private void ClearTabbing()
         {
-            FabricItem item = SelectedRow();
-            if (item != null)
-                item.TabbedIntoPlus = false;
+            if (mTabRow != null)
+                mTabRow.TabbedIntoPlus = false;
+            mTabRow = null;
             mTabIndex = -1;
             if (mTabbingAdorner != null)
                 mTabbingAdorner.ClearFeedback();
