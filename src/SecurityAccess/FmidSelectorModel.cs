@@ -8,7 +8,7 @@ namespace WindowsUI.SecurityAccess
     /// <summary>
     /// A subclass of the popover model which handles the creation of an appropriate popover for FMiD.
     /// </summary>
-    internal class FmidSelectorModel : BasicPopoverManagedModel
+    public class FmidSelectorModel : BasicPopoverManagedModel
     {
         /// <summary>
         /// The window interop helper.
