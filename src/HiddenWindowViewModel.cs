@@ -1,9 +1,10 @@
+using System.Windows;
 using System.Windows.Input;
 
 namespace WindowsUI
 {
     /// <summary>
-    /// One item of the launch center's "Show Window" menu: a hidden document window. Choosing it
+    /// One item of a launch center's "Show Window" menu: a hidden document window. Choosing it
     /// sends ID_SHOW_WINDOW + index through the window's RelayFMCommand, which hands the command
     /// to the host to show the window.
     /// </summary>
@@ -11,9 +12,9 @@ namespace WindowsUI
     {
         private readonly int mIndex;
         private readonly WindowStatePair mWindowState;
-        private readonly LaunchCenterUI mOwner;
+        private readonly FrameworkElement mOwner;
 
-        public HiddenWindowViewModel(int index, WindowStatePair windowState, LaunchCenterUI owner)
+        public HiddenWindowViewModel(int index, WindowStatePair windowState, FrameworkElement owner)
         {
             mIndex = index;
             mWindowState = windowState;

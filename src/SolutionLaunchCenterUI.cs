@@ -961,7 +961,7 @@ namespace WindowsUI
 					mOtherWindows.Add(otherWindowRefs[i], otherWindowNames[i]);
 				}
 
-				return null;
+				return mHiddenWindows.Select((windowState, index) => new HiddenWindowViewModel(index, windowState, this));
 			}
 		}
 
