@@ -158,6 +158,7 @@ namespace WindowsUI
 	            	files[j].UploadStatusStr = newFile.UploadStatusStr;
 	            	files[j].IsProgressIndeterminate = newFile.IsProgressIndeterminate;
 	            	files[j].IsFileOpenable = newFile.IsFileOpenable;
+	            	files[j].CanOpenEncryptedFiles = newFile.CanOpenEncryptedFiles;
 	            }
 	            else
 	            {

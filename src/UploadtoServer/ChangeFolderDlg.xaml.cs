@@ -152,14 +152,15 @@ namespace WindowsUI.UploadtoServer
 
             var newFolder = mModel.CreateSubfolder(mSelectedFoder);
 
-            // ContainerFromItem only finds top-level items; for a nested folder item is null, and
-            // item.IsExpanded would then throw.
+            // ContainerFromItem only finds top-level items; a nested folder is expanded through
+            // the IsExpanded that its row binds.
             var item = (TreeViewItem)folderTreeView.ItemContainerGenerator.ContainerFromItem(mSelectedFoder);
 
             // Show the new entry
             mSelectedFoder.IsExpanded = true;
             mSelectedFoder.IsSelected = false;
-            item.IsExpanded = true;
+            if (item != null)
+                item.IsExpanded = true;
             newFolder.IsSelected = true;
 
             // Adjust the focus
