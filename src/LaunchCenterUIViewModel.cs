@@ -85,14 +85,16 @@ namespace WindowsUI
         {
             get
             {
-                // Only starter solutions and basic templates have a section. Every other kind,
-                // including the add-on kind, returns null.
+                // Starter solutions, basic templates and add-on templates have a section. Every
+                // other kind returns null.
                 switch (this.appKind)
                 {
                     case DynamicTemplateKind.kDynamicTemplateKindStarterSolution:
                         return this.starterGroup;
                     case DynamicTemplateKind.kDynamicTemplateKindBasicTemplate:
                         return this.basicGroup;
+                    case DynamicTemplateKind.kDynamicTemplateKindAddOnTemplate:
+                        return this.addOnGroup;
                 }
                 return null;
             }
