@@ -386,19 +386,24 @@ namespace WindowsUI.Scripting
         }
 
         /// <summary>
-        /// The tab's own menu: reveal its script in the list, rename it, refresh its steps from the
-        /// host, or close it.
+        /// The tab's own menu, the only place that raises TabReveal and TabRefresh: reveal its
+        /// script in the list (the host first selects it in its tree), rename it, refresh its steps
+        /// from the host, or close it.
         /// </summary>
         private ContextMenu CreateTabMenu(FMTab tab)
         {
             ContextMenu menu = new ContextMenu();
             MenuItem reveal = new MenuItem { Header = "Reveal in Script List" };
-            reveal.Click += delegate { RaiseTabReveal(tab.Index); };
-            MenuItem rename = new MenuItem { Header = "Rename" };
+            reveal.Click += delegate
+            {
+                ((FMScriptTab)tab).ScriptView.GetScriptView().RevealInTree();
+                RaiseTabReveal(tab.Index);
+            };
+            MenuItem rename = new MenuItem { Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceMenuFileRenameScriptID) };
             rename.Click += delegate { OnTabDoubleClicked(tab); };
             MenuItem refresh = new MenuItem { Header = "Refresh" };
             refresh.Click += delegate { if (SelectTab(tab)) RaiseTabRefresh(tab.Index); };
-            MenuItem close = new MenuItem { Header = "Close" };
+            MenuItem close = new MenuItem { Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceCloseScriptTab) };
             close.Click += delegate { OnTabCloseClicked(tab); };
             menu.Items.Add(reveal);
             menu.Items.Add(rename);
