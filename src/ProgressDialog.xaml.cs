@@ -24,6 +24,10 @@ namespace WindowsUI {
         protected override void OnSourceInitialized(EventArgs e)
         {
             base.OnSourceInitialized(e); 
+
+            string title = "";
+            mModel.GetWindowTitle(ref title);
+            Title = title;
  
             int mode = mModel.GetProgressMode();
             if (mode == 0)

@@ -13,6 +13,7 @@ namespace WindowsUI
     {
         private IWinToastWPFModelWrapper mWinToastModel;
         private const string groupName = "fmp";
+        private static readonly Dictionary<string, OnActivated> sActivationHandlers = new Dictionary<string, OnActivated>();
         public WinToast(IWinToastWPFModelWrapper model)
         {
             mWinToastModel = model;
@@ -99,14 +100,14 @@ namespace WindowsUI
                     });
                 }
                 var action = "NotificationSelected";
-                // A handler is added each time a notification is queued and never removed, so one
-                // click can be reported once per earlier instance.
-                ToastNotificationManagerCompat.OnActivated += toastArgs =>
+                // Each handler answers only for its own notification, and queuing the same name
+                // again replaces the earlier handler, so one click is reported once.
+                OnActivated handler = toastArgs =>
                 {
                     ToastArguments args = ToastArguments.Parse(toastArgs.Argument);
 
-                    // Activations without "conversationId" are ignored.
-                    if (args.Contains("conversationId"))
+                    // Activations without this notification's "conversationId" are ignored.
+                    if (args.Contains("conversationId") && args["conversationId"] == name)
                     {
                         conversationId = args["conversationId"];
 
@@ -127,6 +128,13 @@ namespace WindowsUI
                         ClearPendingAndDeliveredNotification(conversationId);
                     }
                 };
+                OnActivated earlier;
+                if (sActivationHandlers.TryGetValue(name, out earlier))
+                {
+                    ToastNotificationManagerCompat.OnActivated -= earlier;
+                }
+                sActivationHandlers[name] = handler;
+                ToastNotificationManagerCompat.OnActivated += handler;
             }
             else
             {
