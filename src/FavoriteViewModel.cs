@@ -76,9 +76,10 @@ namespace WindowsUI
                 return;
 
             count = 0;
-            // count is the index passed to GetFavorite and also the position in mChildren. It
-            // advances for every entry, including those with an empty name.
-            while (mDataModel.GetFavorite(count, ref childName, 
+            int index = 0;
+            // index is the entry passed to GetFavorite and advances for every entry; count is the
+            // position in mChildren and advances only for named entries, which alone become rows.
+            while (mDataModel.GetFavorite(index++, ref childName, 
                                           ref childHost, ref childItem, 
                                           ref state))
             {
@@ -122,8 +123,8 @@ namespace WindowsUI
                     // HostKey and 0, with state 0. After an empty-named entry they are not reset.
                     childItem = 0;
                     state = 0;
+                    count++;
                 }
-                count++;
             }
 
             // Remove extra children
@@ -131,7 +132,7 @@ namespace WindowsUI
             if (count < mChildren.Count)
             {
                 // Every child at index count or beyond is dropped, leaving mChildren the same
-                // length as the entries the model returned.
+                // length as the named entries the model returned.
                 for (int i = mChildren.Count - 1; i >= count; i--)
                     mChildren.RemoveAt(i);
                 update = true;

@@ -68,7 +68,7 @@ namespace WindowsUI.Tests.LaunchCenter
         }
 
         [Fact]
-        public void ExpandingARowExpandsItsHostAndTheRoot()
+        public void ExpandingARowExpandsItsHostAndTheRootAndCollapsingItLeavesThemExpanded()
         {
             var tree = new FavoriteTreeViewModel(this.model);
             var hostA = tree.FavoriteCollection[0];
@@ -77,16 +77,8 @@ namespace WindowsUI.Tests.LaunchCenter
 
             Assert.True(hostA.IsExpanded && tree.FavoriteRoot.IsExpanded);
             Assert.False(tree.FavoriteCollection[1].IsExpanded);
-        }
-
-        [Fact]
-        public void CollapsingARowLeavesItsHostExpanded()
-        {
-            var hostA = new FavoriteTreeViewModel(this.model).FavoriteCollection[0];
-            hostA.Children[1].IsExpanded = true;
 
             hostA.Children[1].IsExpanded = false;
-
             Assert.True(hostA.IsExpanded);
         }
 
@@ -110,14 +102,19 @@ namespace WindowsUI.Tests.LaunchCenter
         [Fact]
         public void ReloadingAnUnchangedListKeepsRowStateAndRaisesNothing()
         {
-            var hostA = new FavoriteTreeViewModel(this.model).FavoriteCollection[0];
+            var tree = new FavoriteTreeViewModel(this.model);
+            var hostA = tree.FavoriteCollection[0];
             hostA.Children[0].IsSelected = true;
             var changes = new List<string>();
             hostA.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            tree.FavoriteRoot.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
 
             hostA.LoadChildren();
+            // The root's list has an unnamed entry between its hosts.
+            tree.FavoriteRoot.LoadChildren();
 
             Assert.True(hostA.Children[0].IsSelected);
+            Assert.Equal(new[] { "Host A", "Host B" }, Names(tree.FavoriteCollection));
             Assert.Empty(changes);
         }
 
