@@ -105,18 +105,9 @@ namespace WindowsUI.DataImport
 
         #region DataImportPopoverDelegate
 
-        /// <summary>
-        /// The popover reads a fourth state, whether "add remaining" can be chosen; when the model
-        /// gives only the three action states, it can be chosen for the update actions.
-        /// </summary>
         public void GetImportActionInfo(out TImportAction action, out bool addRemaining, out bool[] states)
         {
-            bool[] actionStates;
-            action = (TImportAction)mModel.GetImportAction(out addRemaining, out actionStates);
-            states = new bool[Math.Max(actionStates.Length, 4)];
-            Array.Copy(actionStates, states, actionStates.Length);
-            if (actionStates.Length < 4)
-                states[3] = action != TImportAction.IOpAdd;
+            action = (TImportAction)mModel.GetImportAction(out addRemaining, out states);
         }
 
         public void SetImportAction(TImportAction action, bool addRemaining)

@@ -1,16 +1,13 @@
-using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Input;
 
 namespace WindowsUI.DataImport
 {
     /// <summary>
     /// Lists the target fields for the row of its SpecTargetFieldPopoverModel; the chosen field
-    /// goes to the model and closes the popover. The text box filters the list by name.
+    /// goes to the model and closes the popover.
     /// </summary>
     public partial class SpecTargetFieldPopover : UserControl
     {
@@ -23,18 +20,12 @@ namespace WindowsUI.DataImport
             InitializeComponent();
             LoadTargetFields();
             buttonManageDatabase.Visibility = mModel.AllowToManageDatabase() ? Visibility.Visible : Visibility.Collapsed;
-            Loaded += (sender, e) => textBoxFilter.Focus();
+            Loaded += (sender, e) => listBoxTargetFields.Focus();
         }
 
-        /// <summary>
-        /// Escape first clears a filter; only with an empty filter does it close the popover.
-        /// </summary>
         public bool AllowToCloseByEscape()
         {
-            if (textBoxFilter.Text.Length == 0)
-                return true;
-            textBoxFilter.Text = "";
-            return false;
+            return true;
         }
 
         private void LoadTargetFields()
@@ -47,9 +38,6 @@ namespace WindowsUI.DataImport
             ObservableCollection<object> fields;
             mModel.GetTargetFields(row, out fields);
             listBoxTargetFields.ItemsSource = fields;
-            ICollectionView view = CollectionViewSource.GetDefaultView(fields);
-            if (view != null)
-                view.Filter = item => item.ToString().IndexOf(textBoxFilter.Text, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
 
         private void SelectField()
@@ -59,12 +47,6 @@ namespace WindowsUI.DataImport
                 return;
             mModel.TargetFieldSelected(field);
             mModel.DismissPopover(this);
-        }
-
-        private void textBoxFilter_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (listBoxTargetFields != null && listBoxTargetFields.ItemsSource != null)
-                CollectionViewSource.GetDefaultView(listBoxTargetFields.ItemsSource).Refresh();
         }
 
         private void listBoxTargetFields_MouseUp(object sender, MouseButtonEventArgs e)

@@ -183,11 +183,6 @@ namespace WindowsUI.LayoutObjectTree
 			mModel.CommandClear();
 		}
 
-		private void Duplicate_Executed(object sender, ExecutedRoutedEventArgs e)
-		{
-			mModel.CommandDuplicate();
-		}
-
 		private void Undo_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			mModel.CommandUndo();
