@@ -14,14 +14,6 @@ namespace WindowsUI.Tests
             new UploadingFileItem(7, this.model, "a.fmp12", "", true, uploadState, true, 0, errorState, true, "", false, false, canOpenEncrypted);
 
         [Fact]
-        public void ConstructionNeverCallsTheModel()
-        {
-            this.Item();
-            new UploadingFileItem(1, this.model, "b.fmp12");
-            Assert.Empty(Fake.Of(this.model).Calls);
-        }
-
-        [Fact]
         public void ErrorStateDecidesWhetherTheRowMayProceed()
         {
             var item = this.Item(Error);

@@ -24,11 +24,15 @@ namespace WindowsUI.Tests.ManageLayouts
             LayoutItem sub = Row(folder, (int)NodeType.kNodeTypeFolder);
             LayoutItem layout = Row(sub, (int)NodeType.kNodeTypeLayout);
 
+            var raised = new System.Collections.Generic.List<string>();
+            folder.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
             folder.Expanded = false;
 
             Assert.True(folder.ShouldBeVisible);
             Assert.False(sub.ShouldBeVisible);
             Assert.False(layout.ShouldBeVisible);
+            Assert.Equal(("\u25B8", "\u25BE", ""), (folder.ExpanderGlyph, sub.ExpanderGlyph, layout.ExpanderGlyph));
+            Assert.Contains("ExpanderGlyph", raised);
         }
 
         [Fact]
@@ -53,6 +57,13 @@ namespace WindowsUI.Tests.ManageLayouts
             Assert.True(layout.IsOverCheckbox(10));
             Assert.False(layout.IsOverCheckbox(folder.TextMarginLeft));
             Assert.Equal(16, layout.TextMarginLeft - folder.TextMarginLeft);
+        }
+
+        [Fact]
+        public void ARowShowsItsScriptTriggerCountOnlyWhenItHasTriggers()
+        {
+            Assert.Equal("(2)", new LayoutItem(null, null, true, (int)NodeType.kNodeTypeLayout, 2, "x", "", "", 0, false, false, true).ScriptTriggerText);
+            Assert.Equal("", Row(null, (int)NodeType.kNodeTypeLayout).ScriptTriggerText);
         }
     }
 }

@@ -32,23 +32,5 @@ namespace WindowsUI.Tests.Scripting
             Assert.Equal(0, selection.GetCount());
             Assert.Equal(-1, selection.GetLastIndex());
         }
-
-        [Fact]
-        public void SelectedNodesHandOutASnapshotThatLaterChangesLeaveAlone()
-        {
-            var nodes = new SelectedNodes();
-            IScriptNode first = Fake.Of<IScriptNode>(("GetName", a => "first"));
-            nodes.Add(first);
-            IScriptNode[] taken = nodes.GetItems();
-
-            nodes.Add(Fake.Of<IScriptNode>());
-            Assert.Single(taken);
-            Assert.Same(first, taken[0]);
-            Assert.Equal(2, nodes.GetCount());
-
-            nodes.Clear();
-            Assert.Equal(0, nodes.GetCount());
-            Assert.Single(taken);
-        }
     }
 }

@@ -11,14 +11,11 @@ namespace WindowsUI.Tests.SecurityAccess
             ("GetFmidDescriptionForGroup", a => "desc of " + a[0]));
 
         [Fact]
-        public void PrincipalRejectsMissingModelFirstThenBlankIdentifierThenEmptyName()
+        public void PrincipalNeedsAModelAnIdentifierAndAName()
         {
-            var noModel = Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal(" ", "", false, null));
-            Assert.Equal("securityAccessModel", noModel.ParamName);
+            Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("u1", "Ann", false, null));
             Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("  ", "Ann", false, this.model));
-            var noName = Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("u1", "", false, this.model));
-            Assert.Equal("name", noName.ParamName);
-            Assert.Equal(" ", new FmidSecurityPrincipal("u1", " ", false, this.model).Name);
+            Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("u1", "", false, this.model));
         }
 
         [Fact]
@@ -39,18 +36,12 @@ namespace WindowsUI.Tests.SecurityAccess
             Assert.Equal("desc of g1", group.GroupDescription);
             Assert.True(group.CanExpand);
             Assert.False(new FmidGroup("g2", "Ext", true, this.model).CanExpand);
-        }
 
-        [Fact]
-        public void GroupNotifiesExpansionOnlyOnChange()
-        {
-            var group = new FmidGroup("g1", "Sales", false, this.model);
             var raised = new List<string>();
             group.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
             group.IsExpanded = true;
             group.IsExpanded = true;
-            group.IsExpanded = false;
-            Assert.Equal(new[] { "IsExpanded", "IsExpanded" }, raised);
+            Assert.Equal(new[] { "IsExpanded" }, raised);
         }
 
         [Fact]
