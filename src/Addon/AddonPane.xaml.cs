@@ -6,8 +6,8 @@ using System.Windows.Input;
 namespace WindowsUI.Addon
 {
 	/// <summary>
-	/// The Add-ons tab of the objects pane: the installed add-ons in an AddonTreeView and the
-	/// add-ons that can be installed in an AddonTileView; the model remembers which one is shown.
+	/// The Add-ons tab of the objects pane: the installed add-ons as a list (AddonTreeView) or as
+	/// tiles (AddonTileView); the model remembers which one is shown.
 	/// All open panes share one AddonEventCenter, so a change made in one refreshes them all.
 	/// </summary>
 	public partial class AddonPane : UserControl
@@ -24,7 +24,8 @@ namespace WindowsUI.Addon
 		{
 			InitializeComponent();
 			addonTileView.OwnerPane = this;
-			addonTileView.AddonCollection.MouseDoubleClick += AddonCollection_MouseDoubleClick;
+			treeViewButton.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kAddonViewButtonTooltipListStrID);
+			tileViewButton.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kAddonViewButtonTooltipTilesStrID);
 			addonTreeView.TreeRebuilt += addonTreeView_TreeRebuilt;
 		}
 
@@ -119,27 +120,6 @@ namespace WindowsUI.Addon
 		private void marketplaceButton_Click(object sender, RoutedEventArgs e)
 		{
 			mModel?.GotoMarketplace();
-		}
-
-		/// <summary>
-		/// Double-clicking a tile installs that add-on. One that needs a relationship is
-		/// installed only where the model allows it; a result of 0 means success.
-		/// </summary>
-		private void AddonCollection_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-		{
-			AddonRepresentation addon = addonTileView.AddonCollection.SelectedItem as AddonRepresentation;
-			if (mModel == null || addon == null)
-			{
-				return;
-			}
-			if (addon.Info.mRequireRelationship && !mModel.CanInstallWithRelationship())
-			{
-				return;
-			}
-			if (mModel.InstallAddon(addon.addonID) == 0)
-			{
-				EventCenter.NotifyChanged("RefreshUI");
-			}
 		}
 
 		private void HelpCommand_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -54,8 +54,8 @@ namespace WindowsUI.Addon
 	}
 
 	/// <summary>
-	/// The add-ons that are not installed yet, as tiles grouped by category. Inside the add-on pane
-	/// a double-click installs one; the Select Template dialog uses the selected tile.
+	/// Add-ons as tiles grouped by category: inside the add-on pane the installed ones, in the
+	/// Select Template dialog the ones that can be installed, of which it uses the selected tile.
 	/// </summary>
 	public partial class AddonTileView : UserControl
 	{
@@ -70,7 +70,8 @@ namespace WindowsUI.Addon
 		}
 
 		/// <summary>
-		/// The pane or window that shows this view.
+		/// The pane or window that shows this view; LoadAddons lists the installed add-ons when it
+		/// is the add-on pane.
 		/// </summary>
 		public System.Windows.FrameworkElement OwnerPane { get; set; }
 
@@ -83,10 +84,11 @@ namespace WindowsUI.Addon
 			{
 				return;
 			}
-			AddonInfoModel.GetAddonCategories(false, out string[] categories);
+			bool installed = OwnerPane is AddonPane;
+			AddonInfoModel.GetAddonCategories(installed, out string[] categories);
 			foreach (string category in categories ?? new string[0])
 			{
-				foreach (AddonInfo addon in AddonInfoModel.GetAddonsOfCategory(false, category) ?? new AddonInfo[0])
+				foreach (AddonInfo addon in AddonInfoModel.GetAddonsOfCategory(installed, category) ?? new AddonInfo[0])
 				{
 					if (addon.mCategory == null)
 					{
