@@ -206,22 +206,22 @@ namespace WindowsUI
             Image imgCtrl = null;
             if(sender == btnRemPanel)
             {
-                imagePath = @"./SlideControlImages/HUDRemoveItemOnWin.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDRemoveItemOnWin.png";
                 imgCtrl = imgRemoveSlide;
            }
             else if(sender == btnAddPanel)
             {
-                imagePath = @"./SlideControlImages/HUDAddItemOnWin.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDAddItemOnWin.png";
                 imgCtrl = imgAddSlide;
             }
             else if(sender == btnNextPanel)
             {
-                imagePath = @"./SlideControlImages/HUDGoRightItemOnWin.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDGoRightItemOnWin.png";
                 imgCtrl = imgNextPanel;
             }
             else if(sender == btnPrevPanel)
             {
-                imagePath = @"./SlideControlImages/HUDGoLeftItemOnWin.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDGoLeftItemOnWin.png";
                 imgCtrl = imgPrevPanel;
             }
 
@@ -238,22 +238,22 @@ namespace WindowsUI
             Image imgCtrl = null;
             if (sender == btnRemPanel)
             {
-                imagePath = @"./SlideControlImages/HUDRemoveItemWin@2x.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDRemoveItemWin@2x.png";
                 imgCtrl = imgRemoveSlide;
             }
             else if (sender == btnAddPanel)
             {
-                imagePath = @"./SlideControlImages/HUDAddItemWin@2x.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDAddItemWin@2x.png";
                 imgCtrl = imgAddSlide;
             }
             else if (sender == btnNextPanel)
             {
-                imagePath = @"./SlideControlImages/HUDGoRightItemWin.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDGoRightItemWin.png";
                 imgCtrl = imgNextPanel;
             }
             else if (sender == btnPrevPanel)
             {
-                imagePath = @"./SlideControlImages/HUDGoLeftItemWin.png";
+                imagePath = @"/WindowsUI;component/SlideControlImages/HUDGoLeftItemWin.png";
                 imgCtrl = imgPrevPanel;
             }
 

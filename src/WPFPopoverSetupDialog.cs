@@ -45,7 +45,7 @@ namespace WindowsUI
             // The model stores the direction as an int; it is cast to Edge to pick the image.
             Edge popoverDirection = (Edge) modelWrapper.GetPopoverDirection();
             // Marks the current direction by swapping in the "On" variant of its image. The paths
-            // are relative to the application.
+            // name this library's own resources.
             BitmapImage popoverOn = new BitmapImage(new Uri(GetPopoverOnImage(popoverDirection, out popoverOnImg), UriKind.Relative));
             popoverOnImg.Source = popoverOn;
 
@@ -140,19 +140,19 @@ namespace WindowsUI
             {
                 case Edge.kLeft:
                 default:
-                    imgFilepath = "Popover/HUDPopoverRightOnWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverRightOnWin.png";
                     imgObj = imgPopoverRight;
                     break;
                 case Edge.kRight:
-                    imgFilepath = "Popover/HUDPopoverLeftOnWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverLeftOnWin.png";
                     imgObj = imgPopoverLeft;
                     break;
                 case Edge.kTop:
-                    imgFilepath = "Popover/HUDPopoverBottomOnWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverBottomOnWin.png";
                     imgObj = imgPopoverBottom;
                     break;
                 case Edge.kBottom:
-                    imgFilepath = "Popover/HUDPopoverTopOnWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverTopOnWin.png";
                     imgObj = imgPopoverTop;
                     break;
             }
@@ -169,19 +169,19 @@ namespace WindowsUI
             {
                 case Edge.kLeft:
                 default:
-                    imgFilepath = "Popover/HUDPopoverRightWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverRightWin.png";
                     imgObj = imgPopoverRight;
                     break;
                 case Edge.kRight:
-                    imgFilepath = "Popover/HUDPopoverLeftWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverLeftWin.png";
                     imgObj = imgPopoverLeft;
                     break;
                 case Edge.kTop:
-                    imgFilepath = "Popover/HUDPopoverBottomWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverBottomWin.png";
                     imgObj = imgPopoverBottom;
                     break;
                 case Edge.kBottom:
-                    imgFilepath = "Popover/HUDPopoverTopWin.png";
+                    imgFilepath = "/WindowsUI;component/Popover/HUDPopoverTopWin.png";
                     imgObj = imgPopoverTop;
                     break;
             }

@@ -26,92 +26,92 @@ namespace WindowsUI.LayoutObjectTree
             switch (type)
             {
                 case LayoutObjectType.kTextType:
-                    uriString = "Icons/Type_Text_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Text_24x24.png";
                     break;
                 case LayoutObjectType.kGraphicType:
-                    uriString = "Icons/Type_Graphic_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Graphic_24x24.png";
                     break;
                 case LayoutObjectType.kLineType:
-                    uriString = "Icons/Type_Line_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Line_24x24.png";
                     break;
                 case LayoutObjectType.kRectType:
-                    uriString = "Icons/Type_Rectangle_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Rectangle_24x24.png";
                     break;
                 case LayoutObjectType.kRRectType:
-                    uriString = "Icons/Type_RoundedRectangle_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_RoundedRectangle_24x24.png";
                     break;
                 case LayoutObjectType.kOvalType:
-                    uriString = "Icons/Type_Ellipse_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Ellipse_24x24.png";
                     break;
                 case LayoutObjectType.kGroupType:
-                    uriString = "Icons/Type_Group_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Group_24x24.png";
                     break;
                 case LayoutObjectType.kPortalType:
-                    uriString = "Icons/Type_Portal_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Portal_24x24.png";
                     break;
                 case LayoutObjectType.kButtonType:
-                    uriString = "Icons/Type_Button_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Button_24x24.png";
                     break;
                 case LayoutObjectType.kTabType:
-                    uriString = "Icons/Type_TabControl_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_TabControl_24x24.png";
                     break;
                 case LayoutObjectType.kTabPanelType:
-                    uriString = "Icons/Type_TabPanel_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_TabPanel_24x24.png";
                     break;
                 case LayoutObjectType.kExternalType:
-                    uriString = "Icons/Type_WebViewer_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_WebViewer_24x24.png";
                     break;
                 case LayoutObjectType.kPopoverButtonType:
-                    uriString = "Icons/Type_PopoverButton_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_PopoverButton_24x24.png";
                     break;
                 case LayoutObjectType.kPopoverType:
-                    uriString = "Icons/Type_PopoverPanel_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_PopoverPanel_24x24.png";
                     break;
                 case LayoutObjectType.kDotType:
-                    uriString = "Icons/Type_DotControl_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_DotControl_24x24.png";
                     break;
                 case LayoutObjectType.kDotPanelType:
-                    uriString = "Icons/Type_DotPanel_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_DotPanel_24x24.png";
                     break;
                 case LayoutObjectType.kSegmentedBarType:
-                    uriString = "Icons/Type_SegmentedBar_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_SegmentedBar_24x24.png";
                     break;
                 case LayoutObjectType.kChartType:
-                    uriString = "Icons/Type_Chart_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Chart_24x24.png";
                     break;
                 // Plain field and edit-box field types share the same icon.
                 case LayoutObjectType.kFieldType:
                 case LayoutObjectType.kFieldEditBoxType:
-                    uriString = "Icons/Type_FieldEditBox_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldEditBox_24x24.png";
                     break;
                 case LayoutObjectType.kFieldDropDownListType:
-                    uriString = "Icons/Type_FieldDropDownList_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldDropDownList_24x24.png";
                     break;
                 case LayoutObjectType.kFieldPopUpMenuType:
-                    uriString = "Icons/Type_FieldPopupMenu_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldPopupMenu_24x24.png";
                     break;
                 case LayoutObjectType.kFieldCheckboxSetType:
-                    uriString = "Icons/Type_FieldCheckboxSet_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldCheckboxSet_24x24.png";
                     break;
                 case LayoutObjectType.kFieldRadioButtonSetType:
-                    uriString = "Icons/Type_FieldRadioButtonSet_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldRadioButtonSet_24x24.png";
                     break;
                 case LayoutObjectType.kFieldDropDownCalendarType:
-                    uriString = "Icons/Type_FieldDropDownCalendar_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldDropDownCalendar_24x24.png";
                     break;
                 case LayoutObjectType.kFieldSecureTextType:
-                    uriString = "Icons/Type_FieldConcealedEditBox_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldConcealedEditBox_24x24.png";
                     break;
                 case LayoutObjectType.kFieldContainerType:
-                    uriString = "Icons/Type_FieldContainer_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_FieldContainer_24x24.png";
                     break;
                 case LayoutObjectType.kGroupedButtonType:
-                    uriString = "Icons/Type_GroupedButton_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_GroupedButton_24x24.png";
                     break;
                 // Any unlisted type gets the unknown icon and is cached under its own key like the
                 // others.
                 default:
-                    uriString = "Icons/Type_Unknown_24x24.png";
+                    uriString = "/WindowsUI;component/LayoutObjectTree/Icons/Type_Unknown_24x24.png";
                     break;
             }
             

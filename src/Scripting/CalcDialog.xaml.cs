@@ -2058,11 +2058,11 @@ namespace WindowsUI.Scripting
         {
             if (mRightPanelVisible)
             {
-                this.toggleRightPanel.Tag = new BitmapImage(new Uri(@"./Icons/RightPaneOnWin.png", UriKind.Relative));
+                this.toggleRightPanel.Tag = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/RightPaneOnWin.png", UriKind.Relative));
             }
             else
             {
-                this.toggleRightPanel.Tag = new BitmapImage(new Uri(@"./Icons/RightPaneOffWin.png", UriKind.Relative));
+                this.toggleRightPanel.Tag = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/RightPaneOffWin.png", UriKind.Relative));
             }
         }
         #endregion

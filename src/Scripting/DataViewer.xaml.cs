@@ -46,7 +46,7 @@ namespace WindowsUI.Scripting
             authenticateButton.Visibility = Visibility.Visible;
             authenticateButton.IsEnabled = mModel.UpdateCommandEnablement(DebuggerCommand.kAuthenticate);
             authenticateButton.ToolTip = mModel.TooltipForCommand(DebuggerCommand.kAuthenticate);
-            string icon = mModel.GetScriptAuthenticated() ? "./Icons/ScriptUnlockedWin.png" : "./Icons/ScriptLockedWin.png";
+            string icon = mModel.GetScriptAuthenticated() ? "/WindowsUI;component/Scripting/Icons/ScriptUnlockedWin.png" : "/WindowsUI;component/Scripting/Icons/ScriptLockedWin.png";
             authenticateImage.Source = new BitmapImage(new Uri(icon, UriKind.Relative));
         }
 

@@ -375,11 +375,11 @@ namespace WindowsUI.Scripting
         {
             if(mModel.GetEnableScriptTriggers())
             {
-                this.buttonSetScriptTriggers.Tag = new BitmapImage(new Uri("./Icons/TriggersOnWin.png", UriKind.Relative));
+                this.buttonSetScriptTriggers.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/TriggersOnWin.png", UriKind.Relative));
             }
             else
             {
-                this.buttonSetScriptTriggers.Tag = new BitmapImage(new Uri("./Icons/TriggersOffWin.png", UriKind.Relative));
+                this.buttonSetScriptTriggers.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/TriggersOffWin.png", UriKind.Relative));
             }
 
             buttonSetScriptTriggers.IsEnabled = mModel.UpdateCommandEnablement(DebuggerCommand.kToggleScriptTriggers);
@@ -398,22 +398,22 @@ namespace WindowsUI.Scripting
             {
                 if (isAuthenticated)
                 {
-                    authenticateScript.Tag = new BitmapImage(new Uri("./Icons/ScriptUnlockedWin.png", UriKind.Relative));
+                    authenticateScript.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ScriptUnlockedWin.png", UriKind.Relative));
                 }
                 else
                 {
-                    authenticateScript.Tag = new BitmapImage(new Uri("./Icons/ScriptLockedWin.png", UriKind.Relative));
+                    authenticateScript.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ScriptLockedWin.png", UriKind.Relative));
                 }
             }
             else
             {
                 if (isAuthenticated)
                 {
-                    authenticateScript.Tag = new BitmapImage(new Uri("./Icons/ScriptUnlockedDisabledWin.png", UriKind.Relative));
+                    authenticateScript.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ScriptUnlockedDisabledWin.png", UriKind.Relative));
                 }
                 else
                 {
-                    authenticateScript.Tag = new BitmapImage(new Uri("./Icons/ScriptLockDisabledWin.png", UriKind.Relative));
+                    authenticateScript.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ScriptLockDisabledWin.png", UriKind.Relative));
                 }
             }
             authenticateScript.ToolTip = mModel.TooltipForCommand(DebuggerCommand.kAuthenticate);
@@ -440,19 +440,19 @@ namespace WindowsUI.Scripting
             {
                 if(mModel.IsDataViewerVisible())
                 {
-                    buttonOpenDataViewer.Tag = new BitmapImage(new Uri("./Icons/DataViewerOnWin.png", UriKind.Relative));
+                    buttonOpenDataViewer.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/DataViewerOnWin.png", UriKind.Relative));
                     buttonOpenDataViewer.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptsDebugCloseDataViewer);
                 }
                 else
                 {
-                    buttonOpenDataViewer.Tag = new BitmapImage(new Uri("./Icons/DataViewerOffWin.png", UriKind.Relative));
+                    buttonOpenDataViewer.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/DataViewerOffWin.png", UriKind.Relative));
                     buttonOpenDataViewer.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptsDebugOpenDataViewer);
                 }
             }
             else
             {
                 // When disabled the tooltip is left as it was and only the icon changes.
-                buttonOpenDataViewer.Tag = new BitmapImage(new Uri("./Icons/DataViewerDisabledWin.png", UriKind.Relative));
+                buttonOpenDataViewer.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/DataViewerDisabledWin.png", UriKind.Relative));
             }
         }
 
@@ -465,17 +465,17 @@ namespace WindowsUI.Scripting
             {
                 if (mModel.IsScriptRunning())
                 {
-                    buttonContinue.Tag = new BitmapImage(new Uri("./Icons/PauseWin.png", UriKind.Relative));
+                    buttonContinue.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/PauseWin.png", UriKind.Relative));
                     buttonContinue.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptsDebugWinPause);
                 }
                 else
                 {
-                    buttonContinue.Tag = new BitmapImage(new Uri("./Icons/ContinueWin.png", UriKind.Relative));
+                    buttonContinue.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ContinueWin.png", UriKind.Relative));
                 }
             }
             else
             {
-                buttonContinue.Tag = new BitmapImage(new Uri("./Icons/ContinueDisabledWin.png", UriKind.Relative));
+                buttonContinue.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ContinueDisabledWin.png", UriKind.Relative));
             }
         }
 

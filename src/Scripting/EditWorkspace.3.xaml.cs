@@ -31,7 +31,7 @@ namespace WindowsUI.Scripting
                 // state and visibility, so the same rule reaches it.
                 if (this.mSortAlphabetically || scriptStepItem.PlugInID != 0)
                 {
-                    addToFavorites.Tag = new BitmapImage(new Uri("./Icons/FavoritesOffDisabledWin.png", UriKind.Relative));
+                    addToFavorites.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/FavoritesOffDisabledWin.png", UriKind.Relative));
                     addToFavorites.IsEnabled = false;
                 }
 
@@ -41,12 +41,12 @@ namespace WindowsUI.Scripting
                     if (scriptStepItem.IsFavorites())
                     {
                         addToFavorites.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kScriptingRemoveStepFromFavorites);
-                        addToFavorites.Tag = new BitmapImage(new Uri("./Icons/FavoritesOnWin.png", UriKind.Relative));
+                        addToFavorites.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/FavoritesOnWin.png", UriKind.Relative));
                     }
                     else
                     {
                         addToFavorites.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kScriptingAddStepToFavorites);
-                        addToFavorites.Tag = new BitmapImage(new Uri("./Icons/FavoritesOffWin.png", UriKind.Relative));
+                        addToFavorites.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/FavoritesOffWin.png", UriKind.Relative));
                     }
                 }
 
@@ -61,7 +61,7 @@ namespace WindowsUI.Scripting
                 // This branch covers folders and an empty selection. Only the icon, description
                 // and help button are reset here; the button's enabled state and tooltip keep
                 // their earlier values.
-                addToFavorites.Tag = new BitmapImage(new Uri("./Icons/FavoritesOffDisabledWin.png", UriKind.Relative));
+                addToFavorites.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/FavoritesOffDisabledWin.png", UriKind.Relative));
                 labelDescription.Text = "";
                 externalHelp.IsEnabled = false;
             }

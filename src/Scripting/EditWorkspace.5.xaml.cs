@@ -557,32 +557,32 @@ namespace WindowsUI.Scripting
                 switch (type)
                 {
                     case CompatibilityType.kCompatibilityWindows:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWindowsWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWindowsSmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWindowsWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWindowsSmallWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityOSX:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityOSXWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityOSXSmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityOSXWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityOSXSmallWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityIOS:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityIOSWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityIOSSmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityIOSWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityIOSSmallWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityServer:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityServerWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityServerSmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityServerWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityServerSmallWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityWebDirect:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWebDirectWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWebDirectSmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWebDirectWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWebDirectSmallWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityCustomWebPublishing:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityCWPWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityCWPSmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityCWPWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityCWPSmallWin.png", UriKind.Relative));
                         break;
                     default:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilitySmallWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilitySmallWin.png", UriKind.Relative));
                         break;
                 }
             }
@@ -591,32 +591,32 @@ namespace WindowsUI.Scripting
                 switch (type)
                 {
                     case CompatibilityType.kCompatibilityWindows:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWindowsDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWindowsSmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWindowsDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWindowsSmallDisabledWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityOSX:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityOSXDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityOSXSmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityOSXDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityOSXSmallDisabledWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityIOS:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityIOSDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityIOSSmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityIOSDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityIOSSmallDisabledWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityServer:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityServerDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityServerSmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityServerDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityServerSmallDisabledWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityWebDirect:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWebDirectDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityWebDirectSmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWebDirectDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityWebDirectSmallDisabledWin.png", UriKind.Relative));
                         break;
                     case CompatibilityType.kCompatibilityCustomWebPublishing:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityCWPDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityCWPSmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityCWPDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityCWPSmallDisabledWin.png", UriKind.Relative));
                         break;
                     default:
-                        buttonCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilityDisabledWin.png", UriKind.Relative));
-                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("./Icons/CompatibilitySmallDisabledWin.png", UriKind.Relative));
+                        buttonCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilityDisabledWin.png", UriKind.Relative));
+                        buttonSmallCompatibility.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CompatibilitySmallDisabledWin.png", UriKind.Relative));
                         break;
                 }
             }
@@ -627,16 +627,16 @@ namespace WindowsUI.Scripting
             if (isEnabled)
             {
                 if (mIsLeftPanelShown)
-                    buttonLeftPanel.Tag = new BitmapImage(new Uri("./Icons/LeftPaneOnWin.png", UriKind.Relative));
+                    buttonLeftPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/LeftPaneOnWin.png", UriKind.Relative));
                 else
-                    buttonLeftPanel.Tag = new BitmapImage(new Uri("./Icons/LeftPaneOffWin.png", UriKind.Relative));
+                    buttonLeftPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/LeftPaneOffWin.png", UriKind.Relative));
             }
             else
             {
                 if (mIsLeftPanelShown)
-                    buttonLeftPanel.Tag = new BitmapImage(new Uri("./Icons/LeftPaneOnDisabledWin.png", UriKind.Relative));
+                    buttonLeftPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/LeftPaneOnDisabledWin.png", UriKind.Relative));
                 else
-                    buttonLeftPanel.Tag = new BitmapImage(new Uri("./Icons/LeftPaneOffDisabledWin.png", UriKind.Relative));
+                    buttonLeftPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/LeftPaneOffDisabledWin.png", UriKind.Relative));
             }
         }
 
@@ -710,20 +710,20 @@ namespace WindowsUI.Scripting
             {
                 if (buttonOn)
                 {
-                    buttonRightPanel.Tag = new BitmapImage(new Uri("./Icons/RightPaneOnWin.png", UriKind.Relative));
-                    buttonSmallRightPanel.Tag = new BitmapImage(new Uri("./Icons/RightPanelOnSmallWin.png", UriKind.Relative));
+                    buttonRightPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/RightPaneOnWin.png", UriKind.Relative));
+                    buttonSmallRightPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/RightPanelOnSmallWin.png", UriKind.Relative));
                 }
                 else {
-                    buttonRightPanel.Tag = new BitmapImage(new Uri("./Icons/RightPaneOffWin.png", UriKind.Relative));
-                    buttonSmallRightPanel.Tag = new BitmapImage(new Uri("./Icons/RightPanelOffSmallWin.png", UriKind.Relative));
+                    buttonRightPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/RightPaneOffWin.png", UriKind.Relative));
+                    buttonSmallRightPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/RightPanelOffSmallWin.png", UriKind.Relative));
                 }
             }
             else
             {
                 if (buttonOn)
-                    buttonRightPanel.Tag = new BitmapImage(new Uri("./Icons/RightPaneOnDisabledWin.png", UriKind.Relative));
+                    buttonRightPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/RightPaneOnDisabledWin.png", UriKind.Relative));
                 else
-                    buttonRightPanel.Tag = new BitmapImage(new Uri("./Icons/RightPaneOffDisabledWin.png", UriKind.Relative));
+                    buttonRightPanel.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/RightPaneOffDisabledWin.png", UriKind.Relative));
             }
         }
 

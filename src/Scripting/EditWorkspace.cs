@@ -653,12 +653,12 @@ namespace WindowsUI.Scripting
             // The icon and tooltip name the other mode, the one a click switches to.
             if (mSortAlphabetically)
             {
-                sortLibrary.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("./Icons/SortAZOffWin.png", UriKind.Relative));
+                sortLibrary.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/SortAZOffWin.png", UriKind.Relative));
                 sortLibrary.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kScriptingShowScriptStepsByCategory);
             }
             else
             {
-                sortLibrary.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("./Icons/SortAZOnWin.png", UriKind.Relative));
+                sortLibrary.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/SortAZOnWin.png", UriKind.Relative));
                 sortLibrary.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kScriptingShowScriptStepsAlphabetically);
             }
         }
@@ -694,13 +694,13 @@ namespace WindowsUI.Scripting
             // The tooltip and menu header name the action a click will take.
             if (mShowMenuItems)
             {
-                buttonShowInMenu.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("./Icons/ShowMenuItemsOnWin.png", UriKind.Relative));
+                buttonShowInMenu.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ShowMenuItemsOnWin.png", UriKind.Relative));
                 buttonShowInMenu.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceHideScriptsManagmentTooltip);
                 menuMainViewShowHideScriptMenuManagement.Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceMenuViewHideScriptMenuManagement);
             }
             else
             {
-                buttonShowInMenu.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("./Icons/ShowMenuItemsWin.png", UriKind.Relative));
+                buttonShowInMenu.Tag = new System.Windows.Media.Imaging.BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ShowMenuItemsWin.png", UriKind.Relative));
                 buttonShowInMenu.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceShowScriptsManagmentTooltip);
                 menuMainViewShowHideScriptMenuManagement.Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceMenuViewShowScriptMenuManagement);
             }

@@ -863,11 +863,11 @@ namespace WindowsUI.Scripting
                 {
                     if (this.PlusIconHover || PopoverDisplayed)
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/optionsBadgeHighlightWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/optionsBadgeHighlightWin.png", UriKind.Relative));
                     }
                     else if (this.Selected || this.mStepHover)
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/optionsBadgeWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/optionsBadgeWin.png", UriKind.Relative));
                     }
                     else
                     {
@@ -881,11 +881,11 @@ namespace WindowsUI.Scripting
                 {
                     if (this.PlusIconHover || PopoverDisplayed)
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/calcFuncBadgeHighlightWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/calcFuncBadgeHighlightWin.png", UriKind.Relative));
                     }
                     else if (this.Selected || this.mStepHover)
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/calcFuncBadgeWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/calcFuncBadgeWin.png", UriKind.Relative));
                     }
                     else
                     {
@@ -918,26 +918,26 @@ namespace WindowsUI.Scripting
                 {
                     if (mIsActiveExecPointer)
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/PointerBreakpointWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/PointerBreakpointWin.png", UriKind.Relative));
                     }
                     else
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/ClearPointerBreakpointWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ClearPointerBreakpointWin.png", UriKind.Relative));
                     }
                 }
                 else if (mHasBreakpoint && !mHasExecPointer)
                 {
-                    theImage.Source = new BitmapImage(new Uri("./Icons/BreakpointWin.png", UriKind.Relative));
+                    theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/BreakpointWin.png", UriKind.Relative));
                 }
                 else if (!mHasBreakpoint && mHasExecPointer)
                 {
                     if (mIsActiveExecPointer)
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/PointerWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/PointerWin.png", UriKind.Relative));
                     }
                     else
                     {
-                        theImage.Source = new BitmapImage(new Uri("./Icons/ClearPointerWin.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/ClearPointerWin.png", UriKind.Relative));
                     }
                 }
                 mHasIcon = (theImage.Source != null);
@@ -964,11 +964,11 @@ namespace WindowsUI.Scripting
                     {
                         if (mIsCollapsed)
                         {
-                            theImage.Source = new BitmapImage(new Uri("./Icons/toggleCollapse.png", UriKind.Relative));
+                            theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleCollapse.png", UriKind.Relative));
                         }
                         else
                         {
-                            theImage.Source = new BitmapImage(new Uri("./Icons/toggleExpandTransparent.png", UriKind.Relative));
+                            theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleExpandTransparent.png", UriKind.Relative));
                         }
                     }
                     else
@@ -983,7 +983,7 @@ namespace WindowsUI.Scripting
                             };
                             theImage.RenderTransform = scaleTrans;
                         }
-                        theImage.Source = new BitmapImage(new Uri("./Icons/toggleExpandTransparent.png", UriKind.Relative));
+                        theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleExpandTransparent.png", UriKind.Relative));
                     }
                 }
                 // for a hovered toggle icon
@@ -1007,11 +1007,11 @@ namespace WindowsUI.Scripting
                                     };
                                     theImage.RenderTransform = scaleTrans;
                                 }
-                                theImage.Source = new BitmapImage(new Uri("./Icons/toggleLineHovered.png", UriKind.Relative));
+                                theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleLineHovered.png", UriKind.Relative));
                             }
                             else
                             {
-                                theImage.Source = new BitmapImage(new Uri("./Icons/toggleExpandTransparent.png", UriKind.Relative));
+                                theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleExpandTransparent.png", UriKind.Relative));
                             }
                         }
                         else
@@ -1020,11 +1020,11 @@ namespace WindowsUI.Scripting
                             {
                                 if (mIsCollapsed)
                                 {
-                                    theImage.Source = new BitmapImage(new Uri("./Icons/toggleCollapse.png", UriKind.Relative));
+                                    theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleCollapse.png", UriKind.Relative));
                                 }
                                 else if (!mCollapsableStepInBlockNotPaired) // collapsible or commented
                                 {
-                                    theImage.Source = new BitmapImage(new Uri("./Icons/toggleExpand.png", UriKind.Relative));
+                                    theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleExpand.png", UriKind.Relative));
                                 }
                                 else
                                 {
@@ -1038,7 +1038,7 @@ namespace WindowsUI.Scripting
                                         };
                                         theImage.RenderTransform = scaleTrans;
                                     }
-                                    theImage.Source = new BitmapImage(new Uri("./Icons/toggleLineHovered.png", UriKind.Relative));
+                                    theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleLineHovered.png", UriKind.Relative));
                                 }
                             }
                             else
@@ -1053,7 +1053,7 @@ namespace WindowsUI.Scripting
                                     };
                                     theImage.RenderTransform = scaleTrans;
                                 }
-                                theImage.Source = new BitmapImage(new Uri("./Icons/toggleExpandTransparent.png", UriKind.Relative));
+                                theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleExpandTransparent.png", UriKind.Relative));
                             }
                         }
                     }
@@ -1071,11 +1071,11 @@ namespace WindowsUI.Scripting
                         }
                         if (mIsInBlock)
                         {
-                            theImage.Source = new BitmapImage(new Uri("./Icons/toggleLineHovered.png", UriKind.Relative));
+                            theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleLineHovered.png", UriKind.Relative));
                         }
                         else
                         {
-                            theImage.Source = new BitmapImage(new Uri("./Icons/toggleExpandTransparent.png", UriKind.Relative));
+                            theImage.Source = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/toggleExpandTransparent.png", UriKind.Relative));
                         }
                     }
                 }

@@ -21,7 +21,7 @@ namespace WindowsUI.Scripting
                 mEmpty.Width = 16;
                 mEmpty.Height = 16;
                 mEmpty.Source = new BitmapImage(
-                    new Uri("./Icons/TriangleRightWin.png", UriKind.Relative));
+                    new Uri("/WindowsUI;component/Scripting/Icons/TriangleRightWin.png", UriKind.Relative));
             }
             return mEmpty;
         }

@@ -342,11 +342,11 @@ namespace WindowsUI.Scripting
         {
             if (mIsExpanded)
             {
-                mImage.Source = new BitmapImage(new Uri(@"./Icons/TriangleDownWin.png", UriKind.Relative));
+                mImage.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/TriangleDownWin.png", UriKind.Relative));
             }
             else
             {
-                mImage.Source = new BitmapImage(new Uri(@"./Icons/TriangleRightWin.png", UriKind.Relative));
+                mImage.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/TriangleRightWin.png", UriKind.Relative));
             }
         }
 
@@ -381,7 +381,7 @@ namespace WindowsUI.Scripting
         {
             if (mVisibleToSiriShortcut)
             {
-                mVisibleToSiriShortcutIcon.Source = new BitmapImage(new Uri(@"./Icons/DonatedScript.png", UriKind.Relative));
+                mVisibleToSiriShortcutIcon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/DonatedScript.png", UriKind.Relative));
                 mVisibleToSiriShortcutIcon.Width = 16;
             }
             else
@@ -397,7 +397,7 @@ namespace WindowsUI.Scripting
         {
             if (mFullAccess)
             {
-                mFullAccessIcon.Source = new BitmapImage(new Uri(@"./Icons/GrantAccessWin.png", UriKind.Relative));
+                mFullAccessIcon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/GrantAccessWin.png", UriKind.Relative));
                 mFullAccessIcon.Width = 16;
             }
             else
@@ -487,7 +487,7 @@ namespace WindowsUI.Scripting
         {
             if (mIsDirty)
             {
-                mIsDirtyIcon.Source = new BitmapImage(new Uri(@"./Icons/ScriptModifiedWin.png", UriKind.Relative));
+                mIsDirtyIcon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/ScriptModifiedWin.png", UriKind.Relative));
             }
             else
             {
@@ -618,11 +618,11 @@ namespace WindowsUI.Scripting
                                 
                 if (mType == ScriptItemType.Script)
                 {
-                    icon.Source = new BitmapImage(new Uri(@"./Icons/scriptWin.png", UriKind.Relative));
+                    icon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/scriptWin.png", UriKind.Relative));
                 }
                 else if (mType == ScriptItemType.Folder)
                 {
-                    icon.Source = new BitmapImage(new Uri(@"./Icons/FolderWin.png", UriKind.Relative));
+                    icon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/FolderWin.png", UriKind.Relative));
                 }
                 else if (mType == ScriptItemType.Separator)
                 {

@@ -61,7 +61,7 @@ namespace WindowsUI.Scripting
                 switch (mType)
                 {
                     case StackFrameType.kScript:
-                        i.Source = new BitmapImage(new System.Uri("./Icons/scriptWin.png", System.UriKind.Relative));
+                        i.Source = new BitmapImage(new System.Uri("/WindowsUI;component/Scripting/Icons/scriptWin.png", System.UriKind.Relative));
                         break;
                 }
                 return i;
@@ -78,7 +78,7 @@ namespace WindowsUI.Scripting
                 // Inactive frames still get an 8x8 Image, just with no source.
                 if (mIsActive)
                 {
-                    i.Source = new BitmapImage(new System.Uri("./Icons/CallStackExecPointer.png", System.UriKind.Relative));
+                    i.Source = new BitmapImage(new System.Uri("/WindowsUI;component/Scripting/Icons/CallStackExecPointer.png", System.UriKind.Relative));
                 }
                 return i;
             }
