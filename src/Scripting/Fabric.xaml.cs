@@ -87,6 +87,12 @@ namespace WindowsUI.Scripting
 
         public bool HasQueuedNotifications { get; set; }
 
+        private void RaiseSelectionChanged()
+        {
+            if (SelectionChanged != null)
+                SelectionChanged(this, EventArgs.Empty);
+        }
+
         public bool IsDragging { get; private set; }
 
         /// <summary>
@@ -369,9 +375,17 @@ namespace WindowsUI.Scripting
             }
         }
 
+        /// <summary>
+        /// The row whose container, or a part of whose template, raised an event.
+        /// </summary>
+        private static FabricItem RowOf(object sender)
+        {
+            return (sender as FrameworkElement).DataContext as FabricItem;
+        }
+
         private void FabricRow_Loaded(object sender, RoutedEventArgs e)
         {
-            FabricItem item = (sender as ListBoxItem).Content as FabricItem;
+            FabricItem item = RowOf(sender);
             if (item == null || item.Step == null)
                 return;
             if (!item.IsLoaded)
@@ -381,23 +395,29 @@ namespace WindowsUI.Scripting
 
         private void FabricRow_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            FabricItem item = (sender as ListBoxItem).Content as FabricItem;
+            FabricItem item = RowOf(sender);
             if (item != null)
                 item.ToggleLineHeight = e.NewSize.Height;
         }
 
         private void FabricRow_MouseEnter(object sender, MouseEventArgs e)
         {
-            FabricItem item = (sender as ListBoxItem).Content as FabricItem;
-            if (item != null)
-                item.StepHover = true;
+            SetHover(sender, (item, hover) => item.StepHover = hover, true);
         }
 
         private void FabricRow_MouseLeave(object sender, MouseEventArgs e)
         {
-            FabricItem item = (sender as ListBoxItem).Content as FabricItem;
+            SetHover(sender, (item, hover) => item.StepHover = hover, false);
+        }
+
+        /// <summary>
+        /// Marks the row of sender as hovered or not, through the setter of the part hovered.
+        /// </summary>
+        private static void SetHover(object sender, Action<FabricItem, bool> setHover, bool hover)
+        {
+            FabricItem item = RowOf(sender);
             if (item != null)
-                item.StepHover = false;
+                setHover(item, hover);
         }
 
         #endregion
@@ -439,8 +459,7 @@ namespace WindowsUI.Scripting
                 selection.Add(((FabricItem)selected).Index);
             }
             ClearTabbing();
-            if (SelectionChanged != null)
-                SelectionChanged(this, EventArgs.Empty);
+            RaiseSelectionChanged();
         }
 
         /// <summary>
@@ -486,8 +505,7 @@ namespace WindowsUI.Scripting
             mScript.Selection = copy;
             ApplySelectionToRows();
             ScrollSelectionIntoView();
-            if (SelectionChanged != null)
-                SelectionChanged(this, EventArgs.Empty);
+            RaiseSelectionChanged();
         }
 
         /// <summary>
@@ -561,8 +579,7 @@ namespace WindowsUI.Scripting
             mScript.CalcScriptCollapseStatus();
             Render(true);
             ScrollSelectionIntoView();
-            if (SelectionChanged != null)
-                SelectionChanged(this, EventArgs.Empty);
+            RaiseSelectionChanged();
         }
 
         private bool CanEdit()
@@ -573,10 +590,19 @@ namespace WindowsUI.Scripting
             return true;
         }
 
+        /// <summary>
+        /// Runs an edit on the script when it may be edited, and renders it again when the host
+        /// made the change.
+        /// </summary>
+        private void Edit(Func<bool> command)
+        {
+            if (CanEdit() && command())
+                AfterEdit();
+        }
+
         public void AddStep(verbType stepID, int pluginID, int externalID)
         {
-            if (CanEdit() && mScript.AddStep(stepID, pluginID, externalID))
-                AfterEdit();
+            Edit(() => mScript.AddStep(stepID, pluginID, externalID));
         }
 
         public void CutSelection()
@@ -596,38 +622,32 @@ namespace WindowsUI.Scripting
 
         public void PasteSteps()
         {
-            if (CanEdit() && mScript.PasteSteps())
-                AfterEdit();
+            Edit(() => mScript.PasteSteps());
         }
 
         public void DeleteSelection()
         {
-            if (CanEdit() && mScript.DeleteSelection())
-                AfterEdit();
+            Edit(() => mScript.DeleteSelection());
         }
 
         public void DuplicateSelection()
         {
-            if (CanEdit() && mScript.DuplicateSelection())
-                AfterEdit();
+            Edit(() => mScript.DuplicateSelection());
         }
 
         public void DisableSelection()
         {
-            if (CanEdit() && HasSelection() && mScript.DisableSelection())
-                AfterEdit();
+            Edit(() => HasSelection() && mScript.DisableSelection());
         }
 
         public void DoUndo()
         {
-            if (CanEdit() && mScript.DoUndo())
-                AfterEdit();
+            Edit(() => mScript.DoUndo());
         }
 
         public void DoRedo()
         {
-            if (CanEdit() && mScript.DoRedo())
-                AfterEdit();
+            Edit(() => mScript.DoRedo());
         }
 
         public string GetUndoCommandText(bool bReturnCantUndo)
@@ -685,11 +705,7 @@ namespace WindowsUI.Scripting
                     item.HasBreakpoint = hasBreakpoint;
             }
             if (mDebugHost != null)
-            {
-                short index = mDebugHost.GetExecutionPointerIndex();
-                if (index >= 0 && index < fabric.Items.Count)
-                    ((FabricItem)fabric.Items[index]).SetExecutionPointer(mExecutionPointerActive);
-            }
+                SetExecutionPointer(mDebugHost.GetExecutionPointerIndex(), mExecutionPointerActive);
         }
 
         public void SetExecutionPointer(short index, bool isActive)
@@ -732,22 +748,23 @@ namespace WindowsUI.Scripting
             CollapseCommand(index => mScript.ExpandSubSteps(index));
         }
 
-        public void CollapseAllSteps()
+        private void AllStepsCommand(Action command)
         {
             if (mScript == null)
                 return;
             CloseWidgets();
-            mScript.CollapseAllSteps();
+            command();
             AfterEdit();
+        }
+
+        public void CollapseAllSteps()
+        {
+            AllStepsCommand(() => mScript.CollapseAllSteps());
         }
 
         public void ExpandAllSteps()
         {
-            if (mScript == null)
-                return;
-            CloseWidgets();
-            mScript.ExpandAllSteps();
-            AfterEdit();
+            AllStepsCommand(() => mScript.ExpandAllSteps());
         }
 
         public bool IsCollapsableItemSelected()
@@ -796,7 +813,7 @@ namespace WindowsUI.Scripting
         /// </summary>
         private void Toggle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            FabricItem item = (sender as FrameworkElement).DataContext as FabricItem;
+            FabricItem item = RowOf(sender);
             if (mScript == null || item == null || !(item.IsCollapsableStep || (item.IsStepDisabled && item.IsCollapsableDisabledStep)))
                 return;
             e.Handled = true;
@@ -810,16 +827,12 @@ namespace WindowsUI.Scripting
 
         private void Toggle_MouseEnter(object sender, MouseEventArgs e)
         {
-            FabricItem item = (sender as FrameworkElement).DataContext as FabricItem;
-            if (item != null)
-                item.ToggleIconHover = true;
+            SetHover(sender, (item, hover) => item.ToggleIconHover = hover, true);
         }
 
         private void Toggle_MouseLeave(object sender, MouseEventArgs e)
         {
-            FabricItem item = (sender as FrameworkElement).DataContext as FabricItem;
-            if (item != null)
-                item.ToggleIconHover = false;
+            SetHover(sender, (item, hover) => item.ToggleIconHover = hover, false);
         }
 
         #endregion
@@ -1062,16 +1075,12 @@ namespace WindowsUI.Scripting
 
         private void Plus_MouseEnter(object sender, MouseEventArgs e)
         {
-            FabricItem item = (sender as FrameworkElement).DataContext as FabricItem;
-            if (item != null)
-                item.PlusIconHover = true;
+            SetHover(sender, (item, hover) => item.PlusIconHover = hover, true);
         }
 
         private void Plus_MouseLeave(object sender, MouseEventArgs e)
         {
-            FabricItem item = (sender as FrameworkElement).DataContext as FabricItem;
-            if (item != null)
-                item.PlusIconHover = false;
+            SetHover(sender, (item, hover) => item.PlusIconHover = hover, false);
         }
 
         /// <summary>
@@ -1079,7 +1088,7 @@ namespace WindowsUI.Scripting
         /// </summary>
         private void FabricRow_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            FabricItem item = (sender as ListBoxItem).Content as FabricItem;
+            FabricItem item = RowOf(sender);
             if (item == null || IsReadOnly() || item.Step.GetID() != verbType.vComment)
                 return;
             int index = FirstTabStop(item);
@@ -1343,8 +1352,7 @@ namespace WindowsUI.Scripting
             {
                 int id = mCommentParameter.GetIScriptStepParameter().GetID();
                 CloseCommentWidget(e);
-                TabToParameterWithID(id);
-                MoveTab((Keyboard.Modifiers & ModifierKeys.Shift) == 0);
+                TabFromParameter(id, (Keyboard.Modifiers & ModifierKeys.Shift) == 0);
             }
         }
 
@@ -1355,8 +1363,8 @@ namespace WindowsUI.Scripting
         }
 
         /// <summary>
-        /// Used by the calc widget: after Tab commits its formula, the focus frame moves on from
-        /// that parameter.
+        /// Used by the calc widget and the comment box: after Tab commits the value, the focus
+        /// frame moves on from that parameter.
         /// </summary>
         internal void TabFromParameter(int id, bool forward)
         {
