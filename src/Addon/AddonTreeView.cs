@@ -60,10 +60,16 @@ namespace WindowsUI.Addon
 
 		private void AddonTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
 		{
-			if (mSelectedItem != null)
+			AddonTreeViewItem previous = mSelectedItem;
+			if (previous != null)
 			{
-				mSelectedItem.CommitAddonName();
-				mSelectedItem.SelectionVisualState = AddonTreeViewItem.SelectionState.Default;
+				previous.CommitAddonName();
+				previous.SelectionVisualState = AddonTreeViewItem.SelectionState.Default;
+				// A committed rename rebuilds the tree, which then holds its own selection.
+				if (mSelectedItem != previous)
+				{
+					return;
+				}
 			}
 			mSelectedItem = e.NewValue as AddonTreeViewItem;
 			RefreshSelectionState();
