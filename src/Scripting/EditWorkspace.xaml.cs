@@ -164,6 +164,25 @@ namespace WindowsUI.Scripting
             // The description starts shown, so the menu item starts out offering to hide it.
             menuMainViewShowHideHelpPane.Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceMenuViewHideStepDescriptionID);
 
+            // The view's fixed texts that the host has strings for. The compatibility choices of
+            // the combo box and of both menus stand in the order of CompatibilityType.
+            FMStringIDs[] compatibilityNames = { FMStringIDs.kScriptCompatibilityAll, FMStringIDs.kScriptCompatibilityMac,
+                FMStringIDs.kScriptCompatibilityWindows, FMStringIDs.kScriptCompatibilityServer, FMStringIDs.kScriptCompatibilityIOS,
+                FMStringIDs.kScriptCompatibilityCustomWeb, FMStringIDs.kScriptCompatibilityInstantWeb };
+            MenuItem[] compatibilityMenuItems = { menuMainCompatibilityAll, menuMainCompatibilityMacintosh, menuMainCompatibilityWindows,
+                menuMainCompatibilityServer, menuMainCompatibilityIOS, menuMainCompatibilityCWP, menuMainCompatibilityWebDirect };
+            ContextMenu compatibilityContextMenu = (ContextMenu)Resources["CompatibilityContextMenu"];
+            for (int i = 0; i < compatibilityNames.Length; ++i)
+            {
+                string name = Strings.GetLocalizedFMString(compatibilityNames[i]);
+                ((ComboBoxItem)comboCompatibility.Items[i]).Content = name;
+                compatibilityMenuItems[i].Header = name;
+                ((MenuItem)compatibilityContextMenu.Items[i]).Header = name;
+            }
+            buttonOK.Content = Strings.GetLocalizedFMString(FMStringIDs.kOKStrID);
+            buttonCancel.Content = Strings.GetLocalizedFMString(FMStringIDs.kCancelStrID);
+            menuMainCloseTab.Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceCloseScriptTab);
+
             UpdateCompatibilityButton(CompatibilityType.kCompatibilityAll, false);
             UpdateLeftPanelButton(false);
             UpdateRightPanelButton(false);
