@@ -145,7 +145,7 @@ namespace WindowsUI
             string profileUrl = mModel.GetSignInManagedModel().GetProfileURL();
             if (profileUrl.Length > 0)
             {
-                System.Diagnostics.Process.Start(profileUrl);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(profileUrl) { UseShellExecute = true });
             }
         }
 
@@ -154,7 +154,7 @@ namespace WindowsUI
             string notificationsUrl = mModel.GetSignInManagedModel().GetNotificationURL();
             if (notificationsUrl.Length > 0)
             {
-                System.Diagnostics.Process.Start(notificationsUrl);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(notificationsUrl) { UseShellExecute = true });
             }
         }
 
@@ -428,11 +428,11 @@ namespace WindowsUI
                     Teams.Items.Add(item);
                 }
                 int defaultTeam = mModel.GetSignInManagedModel().DefaultSelectedTeam();
-                // When the model reports -1, meaning it has no stored choice, the team at index 1
-                // is selected.
+                // When the model reports -1, meaning it has no stored choice, the first team is
+                // selected.
                 if (defaultTeam == -1)
                 {
-                    defaultTeam = 1;
+                    defaultTeam = 0;
                 }
 
                 Teams.SelectedIndex = defaultTeam;
@@ -710,6 +710,7 @@ namespace WindowsUI
                     displayPath = displayPath,
                     tileViewDisplayPath = tileViewDisplayPath,
                     fullPath = displayPath,
+                    teamUUID = teamUUID,
                 });
             }
 
@@ -1756,7 +1757,7 @@ namespace WindowsUI
 
         private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
-            Process.Start(e.Uri.AbsoluteUri);
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
         }
 
         private async void LoadFMIDFiles(uint teamIndex)

@@ -653,7 +653,7 @@ namespace WindowsUI
         private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
             // consuming app should use their default browser rather than our own makeshift web view.
-            Process.Start(e.Uri.AbsoluteUri);
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
         }
 
         private void InProductNotificationCloseBtn_Click(object sender, RoutedEventArgs e)
