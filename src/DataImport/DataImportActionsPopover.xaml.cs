@@ -127,6 +127,10 @@ namespace WindowsUI.DataImport
         public DataImportActionsPopover(IPopoverManagedModel model)
         {
             InitializeComponent();
+            rbAdd.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportActionAddStrID);
+            rbUpdateInOrder.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportActionUpdateStrID);
+            rbUpdateByMatching.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportActionUpdateMatchingStrID);
+            checkBoxAddRemaining.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportActionAddRemainingStrID);
             mModel = model as DataImportActionPopoverModel;
             Loaded += Dialog_Loaded;
         }

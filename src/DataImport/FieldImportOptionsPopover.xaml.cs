@@ -67,6 +67,9 @@ namespace WindowsUI.DataImport
             mModel = model as MappingOptionsPopoverModel;
             mModel.GetAvailableMappingStates(out mAvailableStates);
             InitializeComponent();
+            labelImport.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportMappingStateImportStrID);
+            labelDoNotImport.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportMappingStateNoImportStrID);
+            labelMatch.Content = Strings.GetLocalizedDBString(DBStringIDs.kImportMappingStateMatchStrID);
             Loaded += Dialog_Loaded;
         }
 
