@@ -154,6 +154,10 @@ namespace WindowsUI.Scripting
         {
             mInRename = true;
             tabName.Text = Title;
+            // Emptying the undo stack keeps an earlier rename's text from being undone into this
+            // one; the workspace's Undo command reads CanUndo while the box is open.
+            tabName.UndoLimit = 0;
+            tabName.UndoLimit = -1;
             label.Visibility = Visibility.Collapsed;
             tabName.Visibility = Visibility.Visible;
             tabName.SelectAll();
@@ -169,6 +173,9 @@ namespace WindowsUI.Scripting
         {
             if (!mInRename)
                 return;
+            // The rename ends before the script is asked: the message about a refused name takes
+            // the focus from the box, and that lost focus must not commit a second time.
+            mInRename = false;
             string name = tabName.Text.Trim();
             bool renamed = name.Length > 0 && name != mScriptView.TabName
                 && mScriptView.GetScriptView().ValidateName(name, true) && mScriptView.SetName(name);
