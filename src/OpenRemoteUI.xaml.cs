@@ -131,8 +131,7 @@ namespace WindowsUI
             ListView menuListView = null;
             if (mi != null)
             {
-                // Tag is bound to the context menu's PlacementTarget. When the target is the
-                // ListView itself rather than an item, the cast gives null, so nothing is added.
+                // Tag is bound to the context menu's PlacementTarget, the row it was opened on.
                 menuListView = ItemsControl.ItemsControlFromItemContainer(mi.Tag as ListViewItem) as ListView;
             }
 			if (menuListView != null)
@@ -490,9 +489,9 @@ namespace WindowsUI
             }
             else
             {
-                // For a row that is not selected, only the model is updated here. The item's
-                // favorite flag is left unchanged.
+                // For a row that is not selected, only that row changes.
                 FileRepresentation fileRep = ((FrameworkElement)sender).DataContext as FileRepresentation;
+                fileRep.favorite = (sender as ToggleButton).IsChecked.Value;
                 selectedfiles = new string[1];
                 selectedfiles[0] = fileRep.fullPath;
             }
