@@ -195,7 +195,7 @@ namespace WindowsUI.Scripting
             if (!mIsWindowClosing)
             {
                 view.SetInTab(false);
-                if (scriptTab.Preview)
+                if (mWorkspaceModel.IsPreviewScriptView(view))
                     mWorkspaceModel.SetPreviewScriptView(null);
                 if (closeScriptView)
                     mWorkspaceModel.CloseScriptView(view);
@@ -310,8 +310,24 @@ namespace WindowsUI.Scripting
                     if (script != null)
                         scriptTab.ScriptView.TabName = script.GetName();
                 }
+            }
+            InvalidateVisual();
+        }
+
+        /// <summary>
+        /// The workspace changes a view's tab name or the model's preview view and then asks the
+        /// bar to redraw: each tab shows its name as it now stands, and is a preview tab only
+        /// while the model says so.
+        /// </summary>
+        public new void InvalidateVisual()
+        {
+            foreach (FMTab tab in mTabs)
+            {
+                FMScriptTab scriptTab = (FMScriptTab)tab;
+                scriptTab.Preview = mWorkspaceModel.IsPreviewScriptView(scriptTab.ScriptView.GetScriptView());
                 tab.Refresh(tab.Index == mActiveIndex);
             }
+            base.InvalidateVisual();
         }
 
         /// <summary>
@@ -417,7 +433,7 @@ namespace WindowsUI.Scripting
         {
             foreach (FMTab tab in mTabs)
             {
-                if (((FMScriptTab)tab).Preview)
+                if (mWorkspaceModel.IsPreviewScriptView(((FMScriptTab)tab).ScriptView.GetScriptView()))
                 {
                     DeleteTab(tab, true);
                     return;
