@@ -890,6 +890,8 @@ namespace WindowsUI
 				// in AllScreens.
 				mMouseCaptureElem = mTransLayers.ElementAt(0);
 				System.Windows.Input.Mouse.Capture(mMouseCaptureElem, CaptureMode.Element);
+				Mouse.AddPreviewMouseDownOutsideCapturedElementHandler(mMouseCaptureElem, PreviewMouseDownOutsideCapturedElementHandler);
+				Mouse.AddPreviewMouseUpOutsideCapturedElementHandler(mMouseCaptureElem, PreviewMouseUpOutsideCapturedElementHandler);
 				StartCaptureTimer();
 			}
 			else
@@ -901,6 +903,8 @@ namespace WindowsUI
 					mCaptureTimer = null;
 				}
 
+				Mouse.RemovePreviewMouseDownOutsideCapturedElementHandler(mMouseCaptureElem, PreviewMouseDownOutsideCapturedElementHandler);
+				Mouse.RemovePreviewMouseUpOutsideCapturedElementHandler(mMouseCaptureElem, PreviewMouseUpOutsideCapturedElementHandler);
 				if (mMouseCaptureElem.IsMouseCaptured)
 				{
 					System.Windows.Input.Mouse.Capture(null);
