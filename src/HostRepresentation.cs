@@ -12,9 +12,32 @@ namespace WindowsUI
 
         private bool mSelected;
         private bool mExpanded;
+        private string mHostName;
+        private string mHostAddress;
 
-        public string HostName { get; set; }
-        public string HostAddress { get; set; }
+        /// <summary>
+        /// The picker's edit callback renames a shown row, so the name and address notify.
+        /// </summary>
+        public string HostName
+        {
+            get { return mHostName; }
+            set
+            {
+                mHostName = value;
+                OnPropertyChanged("HostName");
+                OnPropertyChanged("DisplayName");
+            }
+        }
+
+        public string HostAddress
+        {
+            get { return mHostAddress; }
+            set
+            {
+                mHostAddress = value;
+                OnPropertyChanged("HostAddress");
+            }
+        }
 
         /// <summary>
         /// The name shown for the host; the picker stores it as HostName.

@@ -295,6 +295,8 @@ namespace WindowsUI
 
                     // add the host (local, favorite, signIn) to the category (bonjour, favorites, fmid)
                     host[i].HostEntries.Add(hostRep);
+                    // The edit callback finds the row to rename through this key.
+                    keyToHostRepresentationDictionary[childKey] = hostRep;
                 }
             }
 
@@ -360,6 +362,7 @@ namespace WindowsUI
                             string lastKeyPath = ServerPickerController.KeyForChildAtIndexForKey(0, mFavoritesCategory.keyPath);
                             HostRepresentation hostRepresentation = new HostRepresentation { HostName = ServerPickerController.GetHostName(lastKeyPath), HostAddress = ServerPickerController.GetHostAddress(lastKeyPath), fullKeyPath = lastKeyPath, selected = true };
                             mFavoritesCategory.HostEntries.Insert(0, hostRepresentation);
+                            keyToHostRepresentationDictionary[lastKeyPath] = hostRepresentation;
                             mFavoritesCategory.Expanded = true;
                         }
 
