@@ -44,8 +44,8 @@ namespace WindowsUI
         }
 
         /// <summary>
-        /// Validates the deferred calc box, if any, between OnCalcWillValidate and OnCalcDidValidate,
-        /// and clears it.
+        /// Validates the deferred calc box, if any, and clears it. The box validates through the
+        /// window, so OnCalcWillValidate and OnCalcDidValidate run around the check.
         /// </summary>
         protected void ValidateDeferredCalcEdit()
         {
@@ -55,9 +55,7 @@ namespace WindowsUI
                 return;
 
             mValidatingDeferredCalcEdit = true;
-            OnCalcWillValidate();
             calcEdit.ValidateCalcString();
-            OnCalcDidValidate();
             mValidatingDeferredCalcEdit = false;
         }
     }
