@@ -40,7 +40,6 @@ namespace WindowsUI
             get { return mSuppressValidation; }
         }
 
-        internal int CalcPos { get { return mCalcPos; } }
         internal Button AssociatedButton { get { return mAssociatedButton; } }
 
         /// <summary>
