@@ -678,7 +678,7 @@ namespace WindowsUI.Scripting
 
                 CalcItem item = new CalcItem(result, parent, isFilter, true, mIsHighContrast);
 
-                if (rightFilter != FunctionFilter.kAllFunctionsByType && item.Type != CalcCompletionType.kFolder)
+                if (rightFilter != FunctionFilter.kAllFunctionsByName && item.Type != CalcCompletionType.kFolder)
                 {
                     item.Indent = 1;
                 }
