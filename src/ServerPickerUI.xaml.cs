@@ -188,6 +188,9 @@ namespace WindowsUI
             {
                 uint index = (uint)i;
                 string key = ServerPickerController.KeyForChildAtIndexForKey(index, lastSelectedHostFullKeyPath);
+                // The category and its hosts carry their team's ID; the category's expanded state
+                // is stored under it.
+                orgId = ServerPickerController.GetOrgID(key);
                 Uri uri = null;
 
                 if (ServerPickerController.IsFMIDNode(key) || ServerPickerController.IsSignInNode(key))
