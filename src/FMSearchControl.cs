@@ -1,20 +1,17 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace WindowsUI
 {
     /// <summary>
-    /// A search field: the text box the user types the filter into, the number of results the
-    /// owner reports through ResultCount, and a button that clears the search. TextChanged is
-    /// raised for every change of the text.
+    /// A search field: the text box the user types the filter into and the number of results the
+    /// owner reports through ResultCount. TextChanged is raised for every change of the text.
     /// </summary>
     public class FMSearchControl : UserControl
     {
         public TextBox searchTextBox;
         private readonly TextBlock mResultLabel;
-        private readonly Button mClearButton;
         private int mResultCount;
 
         public event EventHandler TextChanged;
@@ -29,37 +26,20 @@ namespace WindowsUI
                 Foreground = SystemColors.GrayTextBrush,
                 IsHitTestVisible = false
             };
-            mClearButton = new Button { Content = "\u2715", Focusable = false, Padding = new Thickness(4, 0, 4, 0) };
 
             var grid = new Grid();
             grid.ColumnDefinitions.Add(new ColumnDefinition());
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             Grid.SetColumnSpan(searchTextBox, 2);
             Grid.SetColumn(mResultLabel, 1);
-            Grid.SetColumn(mClearButton, 2);
             grid.Children.Add(searchTextBox);
             grid.Children.Add(mResultLabel);
-            grid.Children.Add(mClearButton);
             Content = grid;
 
             searchTextBox.TextChanged += (sender, e) =>
             {
                 UpdateResultState();
                 TextChanged?.Invoke(this, EventArgs.Empty);
-            };
-            searchTextBox.KeyDown += (sender, e) =>
-            {
-                if (e.Key == Key.Escape && HasText)
-                {
-                    Text = "";
-                    e.Handled = true;
-                }
-            };
-            mClearButton.Click += (sender, e) =>
-            {
-                Text = "";
-                searchTextBox.Focus();
             };
             UpdateResultState();
         }
@@ -98,7 +78,6 @@ namespace WindowsUI
         {
             mResultLabel.Text = mResultCount.ToString();
             mResultLabel.Visibility = HasText ? Visibility.Visible : Visibility.Collapsed;
-            mClearButton.Visibility = HasText ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }
