@@ -45,14 +45,6 @@ namespace WindowsUI
             mTextBox.TextChanged += (sender, e) => TextChanged?.Invoke(this, e);
             mUpButton.Click += (sender, e) => Step(1);
             mDownButton.Click += (sender, e) => Step(-1);
-            mTextBox.PreviewKeyDown += (sender, e) =>
-            {
-                if (e.Key == Key.Up || e.Key == Key.Down)
-                {
-                    Step(e.Key == Key.Up ? 1 : -1);
-                    e.Handled = true;
-                }
-            };
         }
 
         public string Text
