@@ -402,9 +402,10 @@ namespace WindowsUI.Scripting
         }
 
         /// <summary>
-        /// The tab's own menu, the only place that raises TabReveal and TabRefresh: reveal its
-        /// script in the list (the host first selects it in its tree), rename it, refresh its steps
-        /// from the host, or close it.
+        /// The tab's own menu, the only place that raises TabReveal and TabRefresh, with the items
+        /// of the older tab bar: reveal its script in the list (the host first selects it in its
+        /// tree), rename it, check it for problems (its steps are rebuilt with the problem steps
+        /// marked), or close it.
         /// </summary>
         private ContextMenu CreateTabMenu(FMTab tab)
         {
@@ -417,13 +418,19 @@ namespace WindowsUI.Scripting
             };
             MenuItem rename = new MenuItem { Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceMenuFileRenameScriptID) };
             rename.Click += delegate { OnTabDoubleClicked(tab); };
-            MenuItem refresh = new MenuItem { Header = "Refresh" };
-            refresh.Click += delegate { if (SelectTab(tab)) RaiseTabRefresh(tab.Index); };
+            MenuItem checkForProblems = new MenuItem { Header = "Check for Problems" };
+            checkForProblems.Click += delegate
+            {
+                if (!SelectTab(tab))
+                    return;
+                ((FMScriptTab)tab).ScriptView.GetScriptView().SetHighlightProblems(true);
+                RaiseTabRefresh(tab.Index);
+            };
             MenuItem close = new MenuItem { Header = Strings.GetLocalizedFMString(FMStringIDs.kFMScriptWorkspaceCloseScriptTab) };
             close.Click += delegate { OnTabCloseClicked(tab); };
             menu.Items.Add(reveal);
             menu.Items.Add(rename);
-            menu.Items.Add(refresh);
+            menu.Items.Add(checkForProblems);
             menu.Items.Add(new Separator());
             menu.Items.Add(close);
             return menu;
