@@ -142,9 +142,14 @@ namespace WindowsUI
             {
                 if (panel.Item1.Visibility == Visibility.Visible)
                 {
-                    // Uses the declared Height, so a panel without an explicit Height adds NaN and
-                    // spoils the total.
-                    childHeight += panel.Item1.Height + panel.Item2;
+                    // A panel without an explicit Height counts with the height its content asks for.
+                    double height = panel.Item1.Height;
+                    if (double.IsNaN(height))
+                    {
+                        panel.Item1.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                        height = panel.Item1.DesiredSize.Height;
+                    }
+                    childHeight += height + panel.Item2;
                 }
             }
 			
@@ -157,7 +162,7 @@ namespace WindowsUI
 			
 			// Changes the window by the difference only, e.g. 300 high with content going from 120
 			// to 180 gives 360.
-			Height = Height + (newHeight - mCurrentHeight);
+			Height = (double.IsNaN(Height) ? ActualHeight : Height) + (newHeight - mCurrentHeight);
             
 			mCurrentHeight = newHeight;
 		}
