@@ -12,7 +12,7 @@ namespace WindowsUI
         public const int SharingState_NoUsers = 1;
         public const int SharingState_SpecifyUsers = 2;
 
-        private const int ID_FM_BROWSER_SETTINGS = 0xC00D; // 49293 decimal
+        private const int ID_FM_BROWSER_SETTINGS = 0xC08D; // 49293 decimal
 
         public FMBrowserSettingsUI(IFMBrowserSettingsManagedModel model) :
             base(ID_FM_BROWSER_SETTINGS, true, true, false, null)
@@ -235,8 +235,11 @@ namespace WindowsUI
 
         private void dontDisplayCheckbox_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // Only the first selected file is changed here, even when several are selected.
-            this.mModel.setFileHidden(this.listFiles.SelectedIndex, this.dontDisplayCheckbox.IsChecked.Value);
+            // Every selected file is changed, as the box shows the whole selection.
+            foreach (System.Windows.Controls.ListViewItem item in this.listFiles.SelectedItems)
+            {
+                this.mModel.setFileHidden(this.listFiles.Items.IndexOf(item), this.dontDisplayCheckbox.IsChecked.Value);
+            }
         }
     }
 }
