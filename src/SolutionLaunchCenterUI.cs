@@ -504,6 +504,7 @@ namespace WindowsUI
 			else
 			{
 				FileRepresentation val = (sender as System.Windows.Controls.Primitives.ToggleButton).DataContext as FileRepresentation;
+				val.favorite = (sender as ToggleButton).IsChecked.Value;
 				favoriteArrayToAddOrRemove = new String[1];
 				favoriteArrayToAddOrRemove[0] = val.fullPath;
 			}
