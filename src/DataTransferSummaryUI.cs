@@ -66,7 +66,7 @@ namespace WindowsUI
             // nothing. Process.Start opens the file with its associated program.
             if ( mModel.HasAssociatedLogFile() && System.IO.File.Exists(sLogFileFullPath) )
             {
-                Process.Start(sLogFileFullPath);
+                Process.Start(new ProcessStartInfo(sLogFileFullPath) { UseShellExecute = true });
             }
         }
     }

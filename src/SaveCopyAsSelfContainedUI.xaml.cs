@@ -60,7 +60,7 @@ namespace WindowsUI
             // the shell's associated application.
             if (File.Exists(associatedLog))
             {
-                System.Diagnostics.Process.Start(associatedLog);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(associatedLog) { UseShellExecute = true });
             }
         }
     }
