@@ -1272,8 +1272,8 @@ namespace WindowsUI
 						System.Windows.Controls.MenuItem menuItem = new System.Windows.Controls.MenuItem();
 						if (index <= 9)
 						{
-							// Only the first ten entries get an access key: index 0 to 9 give _1
-							// to _9, then _0.
+							// Only the first ten entries get an access key: index 0 to 8 give _1
+							// to _9, and index 9 gives _0.
 							menuItem.Header = String.Format("_{0} {1}", (index + 1) % 10, pair.Value);
 						}
 						else
