@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -211,17 +212,9 @@ namespace WindowsUI
 					}
 					if ((customApp.appKind == DynamicTemplateKind.kDynamicTemplateKindAddOnTemplate) || (customApp.appKind == DynamicTemplateKind.kDynamicTemplateKindBasicTemplate))
 					{
-						// Add-on templates use the list position as it stands, which matches the
-						// index of the add-on kind only while nothing is listed ahead of them.
-						int selectedIndex = CustomApps.SelectedIndex;
-						if (customApp.appKind == DynamicTemplateKind.kDynamicTemplateKindBasicTemplate)
-						{
-							// Basic templates are listed after the new-solution tiles, so the list
-							// position is moved back by three to get the index inside the basic
-							// kind; if the result is negative no summary is fetched and the panel
-							// keeps whatever it showed before.
-							selectedIndex -= 3;
-						}
+						// The model counts each kind from zero, and LoadCustomApps adds a kind's
+						// tiles in that order, so the index is the tile's place among its own kind.
+						int selectedIndex = customAppsCollection.Where(app => app.appKind == customApp.appKind).ToList().IndexOf(customApp);
 						if (selectedIndex >= 0)
 						{
 							uint index = Convert.ToUInt32(selectedIndex);
