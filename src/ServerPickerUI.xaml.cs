@@ -363,7 +363,7 @@ namespace WindowsUI
                             // A new favourite is read from child index 0 and inserted at the top,
                             // which assumes the controller places new favourites first.
                             string lastKeyPath = ServerPickerController.KeyForChildAtIndexForKey(0, mFavoritesCategory.keyPath);
-                            HostRepresentation hostRepresentation = new HostRepresentation { HostName = ServerPickerController.GetHostName(lastKeyPath), HostAddress = ServerPickerController.GetHostAddress(lastKeyPath), fullKeyPath = lastKeyPath, selected = true };
+                            HostRepresentation hostRepresentation = new HostRepresentation { HostName = ServerPickerController.GetHostName(lastKeyPath), HostAddress = ServerPickerController.GetHostAddress(lastKeyPath), fullKeyPath = lastKeyPath, selected = true, MenuType = HostRepresentation.MenuTypeEnum.kFavoriteHost };
                             mFavoritesCategory.HostEntries.Insert(0, hostRepresentation);
                             keyToHostRepresentationDictionary[lastKeyPath] = hostRepresentation;
                             mFavoritesCategory.Expanded = true;
