@@ -428,6 +428,12 @@ namespace WindowsUI
 			}
         }
 
+        private void TreeViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // The press position that the drag threshold below is measured from.
+            mLastMouseDown = e.GetPosition(tvFavorites);
+        }
+
         private void TreeViewItem_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
             try
