@@ -41,6 +41,9 @@ namespace WindowsUI
                 }
                 else
                 {
+                    // The model hands back the reason in error, for the user to read.
+                    MessageBox.Show(this, error, mModel.GetMessageBoxTitle(), MessageBoxButton.OK, MessageBoxImage.Error);
+
                     // After a failure, focus goes to the password if a name was typed, otherwise
                     // back to the empty name box, with its text selected for retyping.
                     if (tbName.Text.Length != 0)
