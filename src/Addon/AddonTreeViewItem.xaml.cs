@@ -500,9 +500,10 @@ namespace WindowsUI.Addon
                                 DataObject dataObj = new DataObject();
                                 // The streams are handed over with autoConvert off. They stay open
                                 // until the modal DoDragDrop returns, because the using blocks
-                                // close only after it.
+                                // close only after it. The size goes under the drag-image size
+                                // format, as the field picker's drag sends it.
                                 dataObj.SetData("Mac-AOID", aoidStream, false);
-                                dataObj.SetData("Mac-XML2", sizeStream, false);
+                                dataObj.SetData("Mac-XMLD", sizeStream, false);
 
                                 DragDrop.DoDragDrop(this, dataObj, DragDropEffects.Copy);
                             }
