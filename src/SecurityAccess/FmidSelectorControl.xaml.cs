@@ -99,6 +99,8 @@ namespace WindowsUI.SecurityAccess
                 return;
             }
 
+            // The search box shows how many users and groups match the text, over all categories.
+            int resultCount = 0;
             foreach (FmidSelectorCategory category in this.Categories)
             {
                 // Setting the filter resets each category's cached members, so HasMembers on the
@@ -110,8 +112,10 @@ namespace WindowsUI.SecurityAccess
                 if (this.SearchBox.HasText && category.HasMembers)
                 {
                     category.IsExpanded = true;
+                    resultCount += category.Members.Count;
                 }
             }
+            this.SearchBox.ResultCount = resultCount;
         }
 
         /// <summary>
@@ -327,8 +331,6 @@ namespace WindowsUI.SecurityAccess
                     }
                 }
             }
-
-            this.SearchBox.ResultCount++;
         }
 
         /// <summary>
@@ -347,8 +349,6 @@ namespace WindowsUI.SecurityAccess
                     this.SetCheckMark(true);
                 }
             }
-
-            this.SearchBox.ResultCount++;
         }
 
         /// <summary>
