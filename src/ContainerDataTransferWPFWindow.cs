@@ -167,13 +167,14 @@ namespace WindowsUI
         private void ListBoxItem_Checked(object sender, RoutedEventArgs e)
         {
             // Tag is bound to the item's ID, which is its model index.
-            int index = Convert.ToInt32((sender as System.Windows.Controls.CheckBox).Tag.ToString());
+            System.Windows.Controls.CheckBox checkBox = sender as System.Windows.Controls.CheckBox;
+            int index = Convert.ToInt32(checkBox.Tag.ToString());
             this.IDC_CONTAINERXFER_FIELDS_LISTBOX.SelectedIndex = index;
             if ( index > -1 && index < mModel.GetNumberOfFieldItems() )
             {
-                // This flips the model flag rather than copying IsChecked, so box and model agree
-                // only while they start out equal.
-                mModel.SetChecked(index, !mModel.IsChecked(index));
+                // The box's state is copied, so the Checked events raised when a rebuilt list binds
+                // its boxes leave the model as it is.
+                mModel.SetChecked(index, checkBox.IsChecked == true);
             }
             SyncInfoToListBox();
             MaintainEnablements();
@@ -181,7 +182,7 @@ namespace WindowsUI
 
         private void ListBoxItem_Unchecked(object sender, RoutedEventArgs e)
         {
-            // Both directions toggle the model the same way.
+            // Both directions copy the box's state to the model.
             ListBoxItem_Checked(sender, e);
         }
 
