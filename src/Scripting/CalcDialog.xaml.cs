@@ -971,7 +971,7 @@ namespace WindowsUI.Scripting
             // Don't hunt and scroll for errors paying no attention.
             if (err.OK() == false && (isBeta || startup))
             {
-                AdjustSelection(startPosIn, errLen, textBox.Text);
+                AdjustSelection(startPosIn, errLen, envnString);
             }
         }
 
