@@ -2014,14 +2014,14 @@ namespace WindowsUI.Scripting
         private void buttonStorageOptions_Click(object sender, RoutedEventArgs e)
         {
             int startPos; int selLength;
-            if (mModel.SetValue(textBox.Text, out startPos, out selLength).OK())
+            string fixedReturn = textBox.Text.Replace(Environment.NewLine, "\r");
+            if (mModel.SetValue(fixedReturn, out startPos, out selLength).OK())
             {
                 mModel.LaunchStorageOptions();
             }
             else
             {
-                textBox.SelectionStart = startPos;
-                textBox.SelectionLength = selLength;
+                AdjustSelection(startPos, selLength, fixedReturn);
                 Keyboard.Focus(textBox);
             }
         }
