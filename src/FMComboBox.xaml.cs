@@ -48,7 +48,7 @@ namespace WindowsUI
         /// <summary>
         /// Looks for the first item whose upper-cased, trimmed text starts with m_enteredString,
         /// wrapping past the end. checkSelected true includes the current item, false starts at the
-        /// next one. At most Count-1 items are tried; with 3 items from index 1 it checks 1, 2, 0.
+        /// next one. Every item is tried once; with 3 items from index 1 it checks 1, 2, 0.
         /// </summary>
         private bool SelectComboBoxItem(ComboBox cb, bool checkSelected)
         {
@@ -63,7 +63,7 @@ namespace WindowsUI
             {
                 startIndex = 0;
             }
-            for (i=startIndex;count<cb.Items.Count-1;i++)
+            for (i=startIndex;count<cb.Items.Count;i++)
             {
                 if (i >= cb.Items.Count) 
                 {
