@@ -481,11 +481,11 @@ namespace WindowsUI
                 ListViewData data = container.Content as ListViewData;
                 int index = data.Row - 1 + startOfParamCalPos;
                 int start = 0;
-                int length = 0;
+                int end = 0;
                 string calculationString = editbox.Text;
-                // On failure the model reports the offending range, which is selected in the
-                // still-open editor so the user can correct it.
-                if (mModel.ValidateCalcString(index, ref calculationString, ref start, ref length))
+                // On failure the model reports the offending range as start and end offsets, which
+                // is selected in the still-open editor so the user can correct it.
+                if (mModel.ValidateCalcString(index, ref calculationString, ref start, ref end))
                 {
                     mModel.SetCalcString(index, ref calculationString);
                     // The text binding is one-way, so the accepted value is copied into the row
@@ -499,7 +499,7 @@ namespace WindowsUI
                 {
                     editbox.IsEditing = true;
                     editbox.Focus();
-                    editbox.Select(start, length);
+                    editbox.Select(start, end - start);
                 }
             }
         }
