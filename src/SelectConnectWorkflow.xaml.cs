@@ -102,10 +102,13 @@ namespace WindowsUI
                 // Default selection
                 int selIdx = mModel.GetSelectedTeamIndex();
                 // An invalid selection from the model falls back to the first row. The visible
-                // list skips null names, so its row numbers may not match model indices.
+                // list skips null names, so the model's team is found by the index in each Tag.
                 if (!mModel.TeamIdxIsValid(selIdx))
-                    selIdx = 0;
-                IDC_SCWF_TEAMS.SelectedIndex = selIdx;
+                    IDC_SCWF_TEAMS.SelectedIndex = 0;
+                else
+                    foreach (ComboBoxItem teamItem in IDC_SCWF_TEAMS.Items)
+                        if ((int)teamItem.Tag == selIdx)
+                            IDC_SCWF_TEAMS.SelectedItem = teamItem;
             }
 
             mProcessingTeamsPopup = false;
