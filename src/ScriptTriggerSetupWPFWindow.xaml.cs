@@ -274,6 +274,16 @@ namespace WindowsUI
             mModel.SetEventFind(mModel.GetSelectedEventIdx(), false);
         }
 
+        private void PreviewChecked(Object sender, RoutedEventArgs e)
+        {
+            mModel.SetEventPreview(mModel.GetSelectedEventIdx(), true);
+        }
+
+        private void PreviewUnchecked(Object sender, RoutedEventArgs e)
+        {
+            mModel.SetEventPreview(mModel.GetSelectedEventIdx(), false);
+        }
+
         private void OnOK(Object sender, RoutedEventArgs e)
         {
             DialogResult = true; //Set dialog result as true               
