@@ -72,7 +72,7 @@ namespace WindowsUI
                 if (_minimizButtonState != value)
                 {
                     _minimizButtonState = value;
-                    OnPropertyChanged("MinimmizeButtonState");
+                    OnPropertyChanged("MinimizeButtonState");
                 }
             }
         }
