@@ -57,6 +57,8 @@ namespace WindowsUI {
             BitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(bImg));
             encoder.Save(strm);
+            // Save leaves the stream at its end; the second bitmap reads it from the start.
+            strm.Position = 0;
 
             BitmapImage newBitmapImage = new BitmapImage();
             newBitmapImage.BeginInit();
