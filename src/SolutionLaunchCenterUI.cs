@@ -1374,7 +1374,7 @@ namespace WindowsUI
 						// past that shares the last command.
 						int parameterIndex = (i + countOfFavoriteFiles);
 
-						menuItem.Header = String.Format("{0} ({1})", hostName, hostComputer);
+						menuItem.Header = String.Format("{0} ({1})", hostName.Replace("_", "__"), hostComputer);
 						menuItem.Command = this.Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
 						menuItem.CommandParameter = (uint)((uint)FPConstants.FavoriteFile_CmdIDRange.CMD_OPEN_FAVORITE_1 + (parameterIndex <= 255 ? parameterIndex : 255));
 						mi.Items.Insert(0, menuItem);
