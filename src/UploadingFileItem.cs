@@ -104,8 +104,7 @@ namespace WindowsUI
         // If true, show the openWithProCheckbox States for an item
         public bool ShowOpenWithProCheckBox
         {
-            // Reads three other properties but is raised only from the ErrorState setter, so a
-            // later change to CanOpenEncryptedFiles alone does not refresh it.
+            // Raised from the ErrorState and CanOpenEncryptedFiles setters, the values it reads.
             get { return CanOpenEncryptedFiles && OkToProceed && !IsWarning;  }
         }
 
@@ -152,6 +151,7 @@ namespace WindowsUI
                 if (canOpenEncryptedFiles == value) return;
                 canOpenEncryptedFiles = value;
                 Notify("CanOpenEncryptedFiles");
+                Notify("ShowOpenWithProCheckBox");
             }
         }
 

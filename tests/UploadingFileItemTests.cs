@@ -67,6 +67,17 @@ namespace WindowsUI.Tests
         }
 
         [Fact]
+        public void ARefreshedEncryptedOpenFlagRefreshesTheOpenWithProCheckBox()
+        {
+            var item = this.Item(canOpenEncrypted: false);
+            var raised = new List<string>();
+            item.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            item.CanOpenEncryptedFiles = true;
+            Assert.Contains("ShowOpenWithProCheckBox", raised);
+            Assert.True(item.ShowOpenWithProCheckBox);
+        }
+
+        [Fact]
         public void IncludedAndOpenHostedTellTheModelOnlyOnARealChange()
         {
             var item = this.Item();
