@@ -346,7 +346,7 @@ namespace WindowsUI.ManageLayouts
 								// stays just after the last item.
 								ILayoutNode newParentNode = (lastItemParent == null ? null : lastItemParent.Parent == null ? null : lastItemParent.Parent.Node);
 								int insertPosition = 0;
-								if(newParentNode == null)
+								if(lastItemParent == null)
 								{
 									insertPosition = Items.IndexOf(lastItem);
 								}
