@@ -27,8 +27,8 @@ namespace WindowsUI
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            // A TextBlock shows underscores as they are, so the text is not escaped for access keys.
             string text = m_Model.GetDialogText();
-            text = text.Replace("_", "__");
             IDC_SELFCONTAINEDCOPYERROR_TEXT_STATIC.Text = text;
 
             this.IDOK.Focus();
