@@ -25,7 +25,8 @@ namespace WindowsUI
             string tempString = mModel.GetDisplayPath();
             
             IDC_FILEPATHDISPLAY_ACCESSTEXT.Foreground = System.Windows.Media.Brushes.DarkBlue;
-            IDC_FILEPATHDISPLAY_ACCESSTEXT.Text = tempString;
+            // AccessText takes "_" as an access-key marker; doubling it shows the path as it is.
+            IDC_FILEPATHDISPLAY_ACCESSTEXT.Text = tempString.Replace("_", "__");
             // The model stores the field names row as 0 when the first record is skipped and -1
             // when it is imported; the checkbox maps onto those two values.
             IDC_FIELDNAMES_CHKBOX.IsChecked = mModel.GetFieldNamesRow() == 0; // checked = 0, unchecked = -1
