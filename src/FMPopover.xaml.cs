@@ -97,8 +97,8 @@ namespace WindowsUI
 
         /// <summary>
         /// Returns Rect.Empty on any failure, such as an element not yet connected to a
-        /// presentation source. The position is in device pixels while the size is divided by the
-        /// DPI factor; at 150% a 100x40 element reports 66.7x26.7.
+        /// presentation source. The position is in device pixels and the size is divided by the
+        /// DPI factor, so it is in device pixels too; at 150% a 100x40 element reports 150x60.
         /// </summary>
         public static Rect GetAbsolutePlacement(FrameworkElement element, bool relativeToScreen = false)
         {
@@ -229,7 +229,7 @@ namespace WindowsUI
                 {
                     // 5 is an arbitrary number which is the height of the below arrow..
                     double offsetTop = 5 / dpiFactor;
-                    Top = mOwnerScreenRect.Top * dpiFactor - this.ActualHeight + offsetTop;
+                    Top = (mOwnerScreenRect.Top + offsetTop) * dpiFactor - this.ActualHeight;
                 }
             }
 
