@@ -157,16 +157,16 @@ namespace WindowsUI.Scripting
 		}
 
 		/// <summary>
-		/// The first ten items are the menu's fixed entries. Everything after them is the window
+		/// The first eight items are the menu's fixed entries. Everything after them is the window
 		/// list from the previous opening, so it is removed and rebuilt each time, with the active
 		/// window checked.
 		/// </summary>
 		private void mainMenuWindow_SubmenuOpened(object sender, RoutedEventArgs e)
 		{
 			// clear out old open windows
-			if (mainMenuWindow.Items.Count > 10)
+			if (mainMenuWindow.Items.Count > 8)
 			{
-				for (int i = mainMenuWindow.Items.Count - 1; i >= 10; i--)
+				for (int i = mainMenuWindow.Items.Count - 1; i >= 8; i--)
 				{
 					mainMenuWindow.Items.RemoveAt(i);
 				}
