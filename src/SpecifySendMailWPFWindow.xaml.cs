@@ -120,7 +120,7 @@ namespace WindowsUI
             {
                 IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex = 1;
             }
-            else if (mModel.GetMailOption(FMEnums.MailSettings.kEncryptionType))
+            else if (mModel.GetMailOption(FMEnums.MailSettings.kSendViaOAuthAuthentication))
             {
                 IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex = 2;
             }
@@ -162,7 +162,7 @@ namespace WindowsUI
             // Index 0 clears both flags, which stands for the email client. Index 1 is SMTP and
             // index 2 is OAuth.
             mModel.SetMailOption(FMEnums.MailSettings.kSendViaSMTP, IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex == 1);
-            mModel.SetMailOption(FMEnums.MailSettings.kEncryptionType, IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex == 2);
+            mModel.SetMailOption(FMEnums.MailSettings.kSendViaOAuthAuthentication, IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex == 2);
             // IsChecked.Value throws if IsChecked is null. This relies on SetItems having given
             // every radio and check box a bool.
             mModel.SetMailOption(FMEnums.MailSettings.kSendMultiple, IDC_SENDMAIL_MULT_RADIO.IsChecked.Value);
@@ -291,7 +291,7 @@ namespace WindowsUI
             // Writing the flags now keeps OnSpecifySMTPOptions, which reads kSendViaSMTP, in step
             // with the combo before OK is pressed.
             mModel.SetMailOption(FMEnums.MailSettings.kSendViaSMTP, IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex == 1);
-            mModel.SetMailOption(FMEnums.MailSettings.kEncryptionType, IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex == 2);
+            mModel.SetMailOption(FMEnums.MailSettings.kSendViaOAuthAuthentication, IDC_SENDMAIL_SENDVIA_COMBO.SelectedIndex == 2);
 
             switch (item)
             {
