@@ -553,8 +553,8 @@ namespace WindowsUI
             // Switch back to UI thread to manipulate the data since it's UI bound.
             await this.Dispatcher.BeginInvoke((Delegate)new Action(() =>
             {
-                // Kinds are added in this fixed order, and the selection code counts on it: the
-                // index offset for basic templates assumes the new-solution tiles come first.
+                // Kinds are added in this fixed order, each kind's tiles in the model's index order,
+                // which the selection code counts on.
                 if ((visibleKinds & (int)ModelKind.kNewSolution) != 0)
                 {
                     LoadCustomApps(DynamicTemplateKind.kDynamicTemplateKindNewSolution, customAppsCollection);
