@@ -82,8 +82,8 @@ namespace WindowsUI.Scripting
         public EditWorkspace(IEditWorkspaceManagedModel model, IScripting scriptModel, WorkspaceType workspaceType, IScriptView scriptView) 
             : base(WorkspaceType.kButtonModal == workspaceType || 
                 WorkspaceType.kModal == workspaceType ? IDD_EDIT_SCRIPT_MODAL : IDD_EDIT_SCRIPT,
-                WorkspaceType.kButtonModal == workspaceType || WorkspaceType.kModal == workspaceType,
                 true,
+                (WorkspaceType.kButtonModal == workspaceType || WorkspaceType.kModal == workspaceType) ? false : true,
                 (WorkspaceType.kButtonModal == workspaceType || WorkspaceType.kModal == workspaceType) ? false : true,
                 model)
 		{
