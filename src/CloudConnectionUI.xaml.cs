@@ -27,6 +27,10 @@ namespace WindowsUI
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             WindowHelper.InitWindow(this, true, false);
+            // The web view shows the page the model names for this connection.
+            string url = mModel.GetWebURL();
+            if (!string.IsNullOrEmpty(url))
+                WebView.Navigate(url);
             tbName.Focus();
         }
 
