@@ -487,6 +487,12 @@ namespace WindowsUI.Scripting
                     Strings.Log("**** EditWorkspace -- HandleUpdate : WorkspaceCommand.kMinimize");
                     WindowState = WindowState.Minimized;
                     break;
+                case WorkspaceCommand.kBringToFront:
+                    Strings.Log("**** EditWorkspace -- HandleUpdate : WorkspaceCommand.kBringToFront");
+                    if (WindowState == WindowState.Minimized)
+                        WindowState = WindowState.Normal;
+                    Activate();
+                    break;
                 case WorkspaceCommand.kPromoteNotification:
                     Strings.Log("**** EditWorkspace -- HandleUpdate : WorkspaceCommand.kPromoteNotification");
                     // A secondary window's title is built from its script, so it is refreshed
