@@ -11,7 +11,7 @@ namespace WindowsUI.Tests
         private readonly ICommonUploadModel model = Fake.Of<ICommonUploadModel>();
 
         private UploadingFileItem Item(int errorState = Ok, int uploadState = NotUploaded, bool canOpenEncrypted = true) =>
-            new UploadingFileItem(7, this.model, "a.fmp12", "", true, uploadState, true, 0, errorState, true, "", false, false, canOpenEncrypted);
+            new UploadingFileItem(7, this.model, "a.db", "", true, uploadState, true, 0, errorState, true, "", false, false, canOpenEncrypted);
 
         [Fact]
         public void ErrorStateDecidesWhetherTheRowMayProceed()
