@@ -78,8 +78,6 @@ namespace WindowsUI.Scripting
     public class FMScriptTabControl : FMTabControl
     {
         private IEditWorkspaceManagedModel mWorkspaceModel;
-        private IScripting mScriptingModel;
-        private WorkspaceType mWorkspaceType;
         private EditWorkspace mWorkspace;
         private int mActiveIndex = -1;
 
@@ -96,8 +94,6 @@ namespace WindowsUI.Scripting
         public void Init(IEditWorkspaceManagedModel workspaceModel, IScripting scriptingModel, WorkspaceType workspaceType, EditWorkspace workspace)
         {
             mWorkspaceModel = workspaceModel;
-            mScriptingModel = scriptingModel;
-            mWorkspaceType = workspaceType;
             mWorkspace = workspace;
         }
 
@@ -433,6 +429,8 @@ namespace WindowsUI.Scripting
             menu.Items.Add(checkForProblems);
             menu.Items.Add(new Separator());
             menu.Items.Add(close);
+            // Checking for problems needs access to the script.
+            menu.Opened += delegate { checkForProblems.IsEnabled = ((FMScriptTab)tab).ScriptView.GetScript().HasAccess(); };
             return menu;
         }
 

@@ -7,16 +7,14 @@ namespace WindowsUI.Scripting
     public class ScriptView
     {
         private IScriptView mScriptView;
-        private EditWorkspace mWorkspace;
         private Selection mSelection = new Selection();
 
         /// <summary>
-        /// workspace is null when the view is shown read-only by the debugger.
+        /// The callers hand in their workspace, null in the debugger; the view needs nothing from it.
         /// </summary>
         public ScriptView(IScriptView scriptView, EditWorkspace workspace)
         {
             mScriptView = scriptView;
-            mWorkspace = workspace;
             IScript script = scriptView.GetScript();
             TabName = script != null ? script.GetName() : string.Empty;
         }
