@@ -327,7 +327,7 @@ namespace WindowsUI
 						string fileAlreadyExistsErrormsg = string.Format(FindResource("FileAlreadyExistsError").ToString(), defaultFileName);
 						MessageBox.Show(fileAlreadyExistsErrormsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					else if (ret == (int)DBError.kErrCreateCloudDownload)
+					else if (ret == (int)DBError.kFileCannotBeCreateOnCloud)
 					{
 						string createCloudErrorMsg = string.Format(FindResource("CreateClouderror").ToString(), defaultFileName);
 						MessageBox.Show(createCloudErrorMsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
