@@ -45,7 +45,6 @@ namespace WindowsUI
         public string DisplayName
         {
             get { return HostName; }
-            set { HostName = value; }
         }
 
         public string fullKeyPath { get; set; }
