@@ -26,6 +26,7 @@ namespace WindowsUI.Addon
 			addonTileView.OwnerPane = this;
 			treeViewButton.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kAddonViewButtonTooltipListStrID);
 			tileViewButton.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kAddonViewButtonTooltipTilesStrID);
+			installButton.ToolTip = Strings.GetLocalizedFMString(FMStringIDs.kInstallAddonTitleStrID);
 			addonTreeView.TreeRebuilt += addonTreeView_TreeRebuilt;
 		}
 

@@ -86,11 +86,7 @@ namespace WindowsUI.Addon
 		private void AddonTreeView_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
 			DependencyObject source = e.OriginalSource as DependencyObject;
-			while (source != null && !(source is AddonTreeViewItem))
-			{
-				source = System.Windows.Media.VisualTreeHelper.GetParent(source);
-			}
-			(source as AddonTreeViewItem)?.RefreshContextMenu();
+			(source as AddonTreeViewItem ?? source.FindVisualParent<AddonTreeViewItem>())?.RefreshContextMenu();
 		}
 	}
 }

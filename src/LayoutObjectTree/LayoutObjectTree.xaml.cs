@@ -145,8 +145,7 @@ namespace WindowsUI.LayoutObjectTree
 		private void showAllButton_Click(object sender, RoutedEventArgs e)
 		{
 			mModel?.ShowAll();
-			treeView.RebuildTreeAsync();
-			RefreshShowAllButton();
+			RebuildTree();
 		}
 
 		private void treeView_LayoutObjectVisibilityChanged(object sender, EventArgs e)

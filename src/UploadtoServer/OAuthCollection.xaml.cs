@@ -1,15 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 namespace WindowsUI.UploadtoServer
 {
     /// <summary>
-    /// One button for each sign-in provider of the host's OAuth model. After a provider is chosen
-    /// the model is polled until it holds a session (the go-to-next handler is then called) or an
-    /// error (which the model displays).
+    /// One ExternalAccount button for each sign-in provider of the host's OAuth model. After a
+    /// provider is chosen the model is polled until it holds a session (the go-to-next handler is
+    /// then called) or an error (which the model displays).
     /// </summary>
     public partial class OAuthCollection : UserControl
     {
@@ -34,27 +36,25 @@ namespace WindowsUI.UploadtoServer
 
         public void LoadOAuthIcons()
         {
-            providerPanel.Children.Clear();
-            if (mModel == null || !mModel.IsOAuthEnabled())
-                return;
-
-            uint count = mModel.GetNumberOfOAuthProviders();
-            for (int index = 0; index < count; index++)
+            List<ExternalAccount> accounts = new List<ExternalAccount>();
+            if (mModel != null && mModel.IsOAuthEnabled())
             {
-                string iconURL = "", providerName = "";
-                int providerID = 0;
-                if (!mModel.GetOAuthProviderInfo(index, ref iconURL, ref providerName, ref providerID))
-                    continue;
+                uint count = mModel.GetNumberOfOAuthProviders();
+                for (int index = 0; index < count; index++)
+                {
+                    string iconURL = "", providerName = "";
+                    int providerID = 0;
+                    if (!mModel.GetOAuthProviderInfo(index, ref iconURL, ref providerName, ref providerID))
+                        continue;
 
-                Button button = new Button { Tag = index, ToolTip = providerName, Margin = new Thickness(0, 0, 6, 6), Padding = new Thickness(4) };
-                Uri iconUri;
-                if (!string.IsNullOrEmpty(iconURL) && Uri.TryCreate(iconURL, UriKind.RelativeOrAbsolute, out iconUri))
-                    button.Content = new Image { Source = new BitmapImage(iconUri), Width = 24, Height = 24 };
-                else
-                    button.Content = providerName;
-                button.Click += OnProviderClick;
-                providerPanel.Children.Add(button);
+                    Uri iconUri;
+                    ImageSource icon = null;
+                    if (!string.IsNullOrEmpty(iconURL) && Uri.TryCreate(iconURL, UriKind.RelativeOrAbsolute, out iconUri))
+                        icon = new BitmapImage(iconUri);
+                    accounts.Add(new ExternalAccount(new AuthenticateExternalAccountCommand(index, LoginProvider), icon, providerName));
+                }
             }
+            providerList.ItemsSource = accounts;
         }
 
         public void ShutdownOAuthTimer()
@@ -66,10 +66,10 @@ namespace WindowsUI.UploadtoServer
             }
         }
 
-        private void OnProviderClick(object sender, RoutedEventArgs e)
+        private void LoginProvider(int index)
         {
             ShutdownOAuthTimer();
-            if (!mModel.LoginOAuthProvider((int)((Button)sender).Tag))
+            if (!mModel.LoginOAuthProvider(index))
             {
                 if (mModel.HasOAuthError())
                     mModel.DisplayOAuthError();
