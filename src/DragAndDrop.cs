@@ -25,11 +25,8 @@ namespace WindowsUI
             "DidDrop", RoutingStrategy.Bubble, typeof(EventHandler<DidDropEventArgs>), typeof(DragAndDrop));
 
         public static void AddAllowDragHandler(DependencyObject d, EventHandler<AllowDragEventArgs> handler) { ((UIElement)d).AddHandler(AllowDragEvent, handler); }
-        public static void RemoveAllowDragHandler(DependencyObject d, EventHandler<AllowDragEventArgs> handler) { ((UIElement)d).RemoveHandler(AllowDragEvent, handler); }
         public static void AddAllowDropHandler(DependencyObject d, EventHandler<AllowDropEventArgs> handler) { ((UIElement)d).AddHandler(AllowDropEvent, handler); }
-        public static void RemoveAllowDropHandler(DependencyObject d, EventHandler<AllowDropEventArgs> handler) { ((UIElement)d).RemoveHandler(AllowDropEvent, handler); }
         public static void AddDidDropHandler(DependencyObject d, EventHandler<DidDropEventArgs> handler) { ((UIElement)d).AddHandler(DidDropEvent, handler); }
-        public static void RemoveDidDropHandler(DependencyObject d, EventHandler<DidDropEventArgs> handler) { ((UIElement)d).RemoveHandler(DidDropEvent, handler); }
 
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached(
             "IsEnabled", typeof(bool), typeof(DragAndDrop), new PropertyMetadata(false, OnIsEnabledChanged));
