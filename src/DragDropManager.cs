@@ -169,9 +169,9 @@ namespace WindowsUI
         /// </summary>
         private static ColorElementTag.ColorType WellTypeAt(DependencyObject element)
         {
-            for (; element != null; element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            for (FrameworkElement fe = Common.Helper.FindVisualAncestor<FrameworkElement>(element); fe != null; fe = fe.FindVisualParent<FrameworkElement>())
             {
-                if (element is FrameworkElement fe && fe.Tag is ColorElementTag tag)
+                if (fe.Tag is ColorElementTag tag)
                     return tag.GetElmtType();
             }
             return ColorElementTag.ColorType.ColorTypeSwatch;

@@ -38,14 +38,24 @@ namespace WindowsUI
         }
 
         /// <summary>
-        /// The nearest ancestor of type T, or null.
+        /// The nearest ancestor of type T, or null. Past an element that is no visual, such as a
+        /// Run, the walk goes on through its logical parent.
         /// </summary>
         public static T FindVisualParent<T>(this DependencyObject child) where T : DependencyObject
         {
-            DependencyObject parent = child == null ? null : VisualTreeHelper.GetParent(child);
+            DependencyObject parent = ParentOf(child);
             while (parent != null && !(parent is T))
-                parent = VisualTreeHelper.GetParent(parent);
+                parent = ParentOf(parent);
             return parent as T;
+        }
+
+        private static DependencyObject ParentOf(DependencyObject element)
+        {
+            if (element == null)
+                return null;
+            return element is Visual || element is System.Windows.Media.Media3D.Visual3D
+                ? VisualTreeHelper.GetParent(element)
+                : LogicalTreeHelper.GetParent(element);
         }
 
         /// <summary>

@@ -16,11 +16,7 @@ namespace WindowsUI.Common
         /// </summary>
         public static T FindVisualAncestor<T>(DependencyObject element) where T : DependencyObject
         {
-            while (element != null && !(element is T))
-                element = element is Visual || element is System.Windows.Media.Media3D.Visual3D
-                    ? VisualTreeHelper.GetParent(element)
-                    : LogicalTreeHelper.GetParent(element);
-            return element as T;
+            return element as T ?? FMUtils.FindVisualParent<T>(element);
         }
 
         /// <summary>
