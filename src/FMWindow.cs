@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
@@ -160,12 +159,12 @@ namespace WindowsUI
             if (mHasInteropLayer && Owner == null && helper.Owner == IntPtr.Zero && appKeyGetter != null)
                 helper.Owner = appKeyGetter.GetMainWndHwnd();
 
-            int style = GetWindowLong(mHwnd, GWL_STYLE);
+            int style = WindowHelper.GetWindowLong(mHwnd, WindowHelper.GWL_STYLE);
             if (!mMinimizeBox)
-                style &= ~WS_MINIMIZEBOX;
+                style &= ~WindowHelper.WS_MINIMIZEBOX;
             if (!mMaximizeBox)
-                style &= ~WS_MAXIMIZEBOX;
-            SetWindowLong(mHwnd, GWL_STYLE, style);
+                style &= ~WindowHelper.WS_MAXIMIZEBOX;
+            WindowHelper.SetWindowLong(mHwnd, WindowHelper.GWL_STYLE, style);
 
             RestorePosition();
         }
@@ -232,15 +231,5 @@ namespace WindowsUI
                 return;
             appKeyGetter.AddOrUpdateDialogPosition(templateID, (int)Left, (int)Top, (int)(Left + ActualWidth), (int)(Top + ActualHeight));
         }
-
-        private const int GWL_STYLE = -16;
-        private const int WS_MAXIMIZEBOX = 0x10000;
-        private const int WS_MINIMIZEBOX = 0x20000;
-
-        [DllImport("user32.dll")]
-        private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
-
-        [DllImport("user32.dll")]
-        private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
     }
 }
