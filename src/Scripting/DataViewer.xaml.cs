@@ -6,9 +6,9 @@ using System.Windows.Media.Imaging;
 namespace WindowsUI.Scripting
 {
     /// <summary>
-    /// The data viewer pane, shown in the debugger and in its own window. The host fills in the
-    /// current and watch values when it is asked to update the viewer; this control asks for that
-    /// when it becomes visible and offers the script's authenticate button where it is shown.
+    /// The data viewer pane, shown in the debugger and in its own window. The host shows the
+    /// current and watch values itself when it is asked to update the viewer; this control asks for
+    /// that when it becomes visible and offers the script's authenticate button where it is shown.
     /// </summary>
     public partial class DataViewer : UserControl
     {
