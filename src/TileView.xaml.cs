@@ -324,12 +324,12 @@ namespace WindowsUI
 				{
 					if (ret == (int)DBError.kFileFileAlreadyExistsOnCloud)
 					{
-						string fileAlreadyExistsErrormsg = string.Format(FindResource("FileAlreadyExistsError").ToString(), defaultFileName);
+						string fileAlreadyExistsErrormsg = string.Format(Strings.GetLocalizedFMString(FMStringIDs.kFileFileAlreadyExistsOnCloudStrID), defaultFileName);
 						MessageBox.Show(fileAlreadyExistsErrormsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
 					else if (ret == (int)DBError.kFileCannotBeCreateOnCloud)
 					{
-						string createCloudErrorMsg = string.Format(FindResource("CreateClouderror").ToString(), defaultFileName);
+						string createCloudErrorMsg = string.Format(Strings.GetLocalizedFMString(FMStringIDs.kFileCannotBeCreateOnCloudStrID), defaultFileName);
 						MessageBox.Show(createCloudErrorMsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
 				}
