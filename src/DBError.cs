@@ -578,6 +578,7 @@ namespace WindowsUI
         /// </summary>
         kFileCannotBeCreateOnCloud = 3960,
         kFileFileAlreadyExistsOnCloud = 3961,
+        kErrCreateCloudDownload = 3962,         //The new hosted file could not be created from the downloaded template.
         kErr_MustHaveFieldSelected = 4100,
         kErr_PlugInExceptionCaught = 4101,
         kWarn_LibraryObjectExists = 4102,

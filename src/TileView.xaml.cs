@@ -327,7 +327,7 @@ namespace WindowsUI
 						string fileAlreadyExistsErrormsg = string.Format(Strings.GetLocalizedFMString(FMStringIDs.kFileFileAlreadyExistsOnCloudStrID), defaultFileName);
 						MessageBox.Show(fileAlreadyExistsErrormsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					else if (ret == (int)DBError.kFileCannotBeCreateOnCloud)
+					else if (ret == (int)DBError.kErrCreateCloudDownload)
 					{
 						string createCloudErrorMsg = string.Format(Strings.GetLocalizedFMString(FMStringIDs.kFileCannotBeCreateOnCloudStrID), defaultFileName);
 						MessageBox.Show(createCloudErrorMsg, "FileMaker Pro", MessageBoxButton.OK, MessageBoxImage.Error);
