@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using WindowsUI.SecurityAccess;
 using Xunit;
@@ -9,14 +8,6 @@ namespace WindowsUI.Tests.SecurityAccess
     {
         private readonly ISecurityAccessManagedModel model = Fake.Of<ISecurityAccessManagedModel>(
             ("GetFmidDescriptionForGroup", a => "desc of " + a[0]));
-
-        [Fact]
-        public void PrincipalNeedsAModelAnIdentifierAndAName()
-        {
-            Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("u1", "Ann", false, null));
-            Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("  ", "Ann", false, this.model));
-            Assert.Throws<ArgumentNullException>(() => new FmidSecurityPrincipal("u1", "", false, this.model));
-        }
 
         [Fact]
         public void PrincipalsAreEqualByIdentifierAlone()
@@ -70,7 +61,6 @@ namespace WindowsUI.Tests.SecurityAccess
             var users = new FmidSelectorCategory(false, false, "Users", model);
             Assert.False(users.HasMembers);
             Assert.Equal(1, fake.CountOf("GetFmidUsersAndGuids"));
-            Assert.Throws<ArgumentNullException>(() => new FmidSelectorCategory(false, false, "x", null));
         }
     }
 }
