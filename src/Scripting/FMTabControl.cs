@@ -148,7 +148,6 @@ namespace WindowsUI.Scripting
                 KillPreviewTab();
 
             IScriptView view = scriptTab.ScriptView.GetScriptView();
-            scriptTab.ScriptView.TabName = view.GetScript().GetName();
             view.SetInTab(true);
             if (IsSpecialTabMode)
             {
