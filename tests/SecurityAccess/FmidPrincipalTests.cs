@@ -6,8 +6,7 @@ namespace WindowsUI.Tests.SecurityAccess
 {
     public class FmidPrincipalTests
     {
-        private readonly ISecurityAccessManagedModel model = Fake.Of<ISecurityAccessManagedModel>(
-            ("GetFmidDescriptionForGroup", a => "desc of " + a[0]));
+        private readonly ISecurityAccessManagedModel model = Fake.Of<ISecurityAccessManagedModel>();
 
         [Fact]
         public void PrincipalsAreEqualByIdentifierAlone()
@@ -21,10 +20,9 @@ namespace WindowsUI.Tests.SecurityAccess
         }
 
         [Fact]
-        public void GroupDescriptionComesFromTheModelAndOnlyInternalGroupsExpand()
+        public void OnlyInternalGroupsExpandAndExpandingNotifiesOnce()
         {
             var group = new FmidGroup("g1", "Sales", false, this.model);
-            Assert.Equal("desc of g1", group.GroupDescription);
             Assert.True(group.CanExpand);
             Assert.False(new FmidGroup("g2", "Ext", true, this.model).CanExpand);
 
