@@ -138,8 +138,8 @@ namespace WindowsUI.Scripting
         }
 
         /// <summary>
-        /// Adds a tab at the end and, when asked, makes it active (with TabDeactivated for the old
-        /// tab and TabActivated for the new one) and scrolls it into sight.
+        /// Adds a tab at the end and, when asked or when it is a preview, makes it active (with
+        /// TabDeactivated for the old tab and TabActivated for the new one) and scrolls it into sight.
         /// </summary>
         public void AddTab(FMTab tab, bool activate, bool bringIntoView = true)
         {
@@ -161,7 +161,7 @@ namespace WindowsUI.Scripting
             mStrip.Children.Add(tab);
             Renumber();
 
-            if (activate)
+            if (activate || IsSpecialTabMode)
                 ActivateTab(tab.Index);
             if (bringIntoView)
                 tab.BringIntoView();
@@ -204,7 +204,12 @@ namespace WindowsUI.Scripting
         public void DeleteAllTabs()
         {
             foreach (FMTab tab in mTabs)
-                ((FMScriptTab)tab).ScriptView.GetScriptView().SetInTab(false);
+            {
+                IScriptView view = ((FMScriptTab)tab).ScriptView.GetScriptView();
+                view.SetInTab(false);
+                if (!mIsWindowClosing)
+                    mWorkspaceModel.CloseScriptView(view);
+            }
             mTabs.Clear();
             mStrip.Children.Clear();
             mActiveIndex = -1;

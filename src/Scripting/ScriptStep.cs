@@ -74,13 +74,13 @@ namespace WindowsUI.Scripting
         public IScriptStepParameter[] GetVisibleParameters()
         {
             if (mVisibleParameters == null)
-                mVisibleParameters = mStep.GetVisibleParameters() ?? new IScriptStepParameter[0];
+                mVisibleParameters = mStep.GetVisibleParameters();
             return mVisibleParameters;
         }
 
         public IScriptStepParameter[] GetOptionalParameters()
         {
-            return mStep.GetOptionalParameters() ?? new IScriptStepParameter[0];
+            return mStep.GetOptionalParameters();
         }
 
         public int GetParameterCount()

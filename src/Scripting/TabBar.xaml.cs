@@ -442,7 +442,7 @@ namespace WindowsUI.Scripting
 				if (isPreviewTab)
 				{
 					buttonPreviewTab.SetValue(Canvas.LeftProperty, location.X);
-					buttonPreviewTab.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/PreviewTab.png", UriKind.Relative));
+					buttonPreviewTab.Tag = new BitmapImage(new Uri("./Icons/PreviewTab.png", UriKind.Relative));
 					buttonPreviewTab.Visibility = Visibility.Visible;				
 				}
 
@@ -865,7 +865,7 @@ namespace WindowsUI.Scripting
 					{
 						mMouseOverTabIndex = i;
 						buttonCloseTab.SetValue(Canvas.LeftProperty, borderX - kCloseIconSize - horizontalOffset);
-						buttonCloseTab.Tag = new BitmapImage(new Uri("/WindowsUI;component/Scripting/Icons/CloseTab.png", UriKind.Relative));
+						buttonCloseTab.Tag = new BitmapImage(new Uri("./Icons/CloseTab.png", UriKind.Relative));
 						buttonCloseTab.Visibility = Visibility.Visible;
 						this.InvalidateVisual();
 						return;
