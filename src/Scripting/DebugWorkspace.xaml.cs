@@ -47,6 +47,8 @@ namespace WindowsUI.Scripting
 
             InitializeComponent();
 
+            Title = mModel.GetDialogTitle();
+
             // The unprivileged placeholder shares a grid cell with the fabric and starts hidden;
             // RebuildFabric switches between the two.
             unprivilegedGrid.Visibility = Visibility.Hidden;

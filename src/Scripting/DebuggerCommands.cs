@@ -9,7 +9,7 @@ namespace WindowsUI.Scripting
     public static class DebuggerCommands
     {
         public static readonly RoutedCommand EditScript = new RoutedCommand("EditScript", typeof(DebuggerCommands));
-        public static readonly RoutedCommand ToggleBreakpoint = new RoutedCommand("ToggleBreakpoint", typeof(DebuggerCommands));
+        public static readonly RoutedCommand ToggleBreakpoint = new RoutedCommand("ToggleBreakpoint", typeof(DebuggerCommands), new InputGestureCollection { new KeyGesture(Key.B, ModifierKeys.Control) });
         public static readonly RoutedCommand Continue = new RoutedCommand("Continue", typeof(DebuggerCommands));
         public static readonly RoutedCommand Halt = new RoutedCommand("Halt", typeof(DebuggerCommands));
         public static readonly RoutedCommand StepOver = new RoutedCommand("StepOver", typeof(DebuggerCommands));
