@@ -44,11 +44,6 @@ namespace WindowsUI.Scripting
 
         public string description;
 
-        public string Name
-        {
-            get { return mText; }
-        }
-
         public string Tooltip
         {
             get { return mResult.GetTooltip(); }

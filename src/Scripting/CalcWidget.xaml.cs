@@ -165,7 +165,10 @@ namespace WindowsUI.Scripting
                     if (completing)
                         CommitCompletion();
                     else if (mFabric.CloseCalcWidget(true))
-                        mFabric.TabFromParameter(mParameter.GetIScriptStepParameter().GetID(), (Keyboard.Modifiers & ModifierKeys.Shift) == 0);
+                    {
+                        mFabric.TabToParameterWithID(mParameter.GetIScriptStepParameter().GetID());
+                        mFabric.MoveTab((Keyboard.Modifiers & ModifierKeys.Shift) == 0);
+                    }
                     break;
                 case Key.Escape:
                     e.Handled = true;

@@ -328,6 +328,9 @@ namespace WindowsUI.Scripting
             }
             ScrollViewer scrollViewer = Helper.FindVisualChild<ScrollViewer>(fabric);
             ScrollBar scrollBar = scrollViewer == null ? null : scrollViewer.Template.FindName("PART_VerticalScrollBar", scrollViewer) as ScrollBar;
+            // A collapsed Auto scroll bar has no template applied yet, and so no Track.
+            if (scrollBar != null)
+                scrollBar.ApplyTemplate();
             if (mScrollBarAdorner == null && scrollBar != null && scrollBar.Track != null)
             {
                 AdornerLayer trackLayer = AdornerLayer.GetAdornerLayer(scrollBar.Track);
@@ -875,16 +878,6 @@ namespace WindowsUI.Scripting
             return type == ParameterType.kText || type == ParameterType.kVariable || type == ParameterType.kComment;
         }
 
-        private void ActivateParameter(FabricItem item, int index)
-        {
-            Parameter parameter = item.GetParameter(index);
-            if (!parameter.IsHyperlink)
-                return;
-            parameter.ActivateUI();
-            if (IsTypedInCommentBox(parameter))
-                ShowCommentWidget(parameter, false);
-        }
-
         /// <summary>
         /// A click on a value runs Parameter.Activate first; values typed in place then get the
         /// comment box.
@@ -936,7 +929,7 @@ namespace WindowsUI.Scripting
         /// Tab moves through the selected step's values and then to its plus or calc badge; Shift
         /// goes back. Returns false when the step has nothing to tab to.
         /// </summary>
-        private bool MoveTab(bool forward)
+        internal bool MoveTab(bool forward)
         {
             FabricItem item = fabric.SelectedItems.Count == 1 ? SelectedRow() : null;
             if (item == null || IsReadOnly())
@@ -1008,7 +1001,9 @@ namespace WindowsUI.Scripting
                 ActivateBadge(item, null, fromKeyboard);
                 return true;
             }
-            ActivateParameter(item, mTabIndex);
+            Parameter parameter = item.GetParameter(mTabIndex);
+            if (item.ActivateParameter(mTabIndex) && IsTypedInCommentBox(parameter))
+                ShowCommentWidget(parameter, false);
             return true;
         }
 
@@ -1036,30 +1031,8 @@ namespace WindowsUI.Scripting
             {
                 int count = ParameterCount(item);
                 if (count > 0)
-                    LaunchParameterDialog(item.GetParameter(count - 1));
+                    item.GetParameter(count - 1).Activate(null, null);
             }
-        }
-
-        private void LaunchParameterDialog(Parameter parameter)
-        {
-            Script script = parameter.GetStep().GetScript();
-            int id = parameter.GetIScriptStepParameter().GetID();
-            script.SMU_TakeSnapShot();
-            script.SMU_CreateSnapshotDisabler(false);
-            HasDialogUp = true;
-            bool changed = parameter.GetIScriptStepParameter().LaunchDialog(Window.GetWindow(this));
-            HasDialogUp = false;
-            if (changed)
-            {
-                parameter.GetStep().ValueChanged();
-                TabToParameterWithID(id);
-                script.SMU_SetWasCommandModified(true);
-            }
-            else
-            {
-                script.SMU_DeleteLastCommand();
-            }
-            script.SMU_DeleteSnapshotDisabler();
         }
 
         private void Plus_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -1081,22 +1054,6 @@ namespace WindowsUI.Scripting
         private void Plus_MouseLeave(object sender, MouseEventArgs e)
         {
             SetHover(sender, (item, hover) => item.PlusIconHover = hover, false);
-        }
-
-        /// <summary>
-        /// Double clicking a comment step opens its text.
-        /// </summary>
-        private void FabricRow_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            FabricItem item = RowOf(sender);
-            if (item == null || IsReadOnly() || item.Step.GetID() != verbType.vComment)
-                return;
-            int index = FirstTabStop(item);
-            if (index >= 0)
-            {
-                e.Handled = true;
-                ActivateParameter(item, index);
-            }
         }
 
         /// <summary>
@@ -1352,7 +1309,8 @@ namespace WindowsUI.Scripting
             {
                 int id = mCommentParameter.GetIScriptStepParameter().GetID();
                 CloseCommentWidget(e);
-                TabFromParameter(id, (Keyboard.Modifiers & ModifierKeys.Shift) == 0);
+                TabToParameterWithID(id);
+                MoveTab((Keyboard.Modifiers & ModifierKeys.Shift) == 0);
             }
         }
 
@@ -1360,16 +1318,6 @@ namespace WindowsUI.Scripting
         {
             if (commentPopup.IsOpen)
                 CloseCommentWidget(null);
-        }
-
-        /// <summary>
-        /// Used by the calc widget and the comment box: after Tab commits the value, the focus
-        /// frame moves on from that parameter.
-        /// </summary>
-        internal void TabFromParameter(int id, bool forward)
-        {
-            TabToParameterWithID(id);
-            MoveTab(forward);
         }
 
         #endregion
@@ -1381,7 +1329,8 @@ namespace WindowsUI.Scripting
             CloseWidgets();
             mDragStart = e.GetPosition(fabric);
             ListBoxItem container = Helper.FindVisualAncestor<ListBoxItem>(e.OriginalSource as DependencyObject);
-            mMayDrag = container != null && container.IsSelected && !(e.OriginalSource is FrameworkContentElement);
+            Run run = e.OriginalSource as Run;
+            mMayDrag = container != null && container.IsSelected && !(e.OriginalSource is Hyperlink || (run != null && run.Parent is Hyperlink));
         }
 
         private void fabric_PreviewMouseMove(object sender, MouseEventArgs e)

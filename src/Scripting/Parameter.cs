@@ -383,6 +383,9 @@ namespace WindowsUI.Scripting
                 // The calc widget and list widget do their editing after this method returns, so
                 // neither bReturn nor bRevert is set for them here.
                 case ParameterType.kCalc:
+                    // The step's calc badge passes no hyperlink: it opens the calculation's dialog.
+                    if (sender == null)
+                        goto case ParameterType.kDialog;
                     ShowCalcWidget();
                     break;
                 case ParameterType.kPopup:
