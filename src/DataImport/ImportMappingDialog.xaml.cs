@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
@@ -24,13 +25,11 @@ namespace WindowsUI.DataImport
             public string sourceData { get; set; }
             public string sourceField { get; set; }
             public MappingOption mappingState { get; set; }
+            public ImageSource mappingStateIcon { get { return new FieldRepresentation { mappingState = mappingState }.mappingStateIcon; } }
             public Brush mappingStateBrush { get; set; }
             public string targetField { get; set; }
             public uint targetFieldOptions { get; set; }
         }
-
-        private const int IDOK = 1;
-        private const int IDCANCEL = 2;
 
         private IImportMappingManagedModel mModel;
         private ObservableCollection<FieldMapping> mMappings = new ObservableCollection<FieldMapping>();
@@ -282,14 +281,19 @@ namespace WindowsUI.DataImport
 
         private void buttonOK_Click(object sender, RoutedEventArgs e)
         {
-            if (mModel.WindowWillClose(IDOK))
+            if (mModel.WindowWillClose(PopoverCloseReason.IDOK))
                 DialogResult = true;
         }
 
-        private void buttonCancel_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Any close but Import's (Cancel, Esc, the title bar's X, Alt+F4) goes to the model as a
+        /// cancel, which may keep the window open.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
         {
-            if (mModel.WindowWillClose(IDCANCEL))
-                Close();
+            if (DialogResult != true && !mModel.WindowWillClose(PopoverCloseReason.IDCANCEL))
+                e.Cancel = true;
+            base.OnClosing(e);
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -38,6 +39,7 @@ namespace WindowsUI.DataImport
             ObservableCollection<object> fields;
             mModel.GetTargetFields(row, out fields);
             listBoxTargetFields.ItemsSource = fields;
+            listBoxTargetFields.SelectedItem = fields.OfType<FieldRepresentation>().FirstOrDefault(f => f.IsSelected);
         }
 
         private void SelectField()
