@@ -835,6 +835,7 @@ namespace WindowsUI.FieldPicker
                             }
                         }
                         StyleTypeComboBox(item);
+                        Helper.FindVisualChild<FMInlineEditableTextBox>(item).IsEditable = CanRename;
                         item.Selected += new RoutedEventHandler(NewItem_Selected);
                         item.Unselected += new RoutedEventHandler(NewItem_Unselected);
                         item.MouseEnter += new MouseEventHandler(NewItem_MouseEnter);
