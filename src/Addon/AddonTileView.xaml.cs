@@ -1,4 +1,3 @@
-using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Controls;
@@ -25,7 +24,7 @@ namespace WindowsUI.Addon
 		public string Category => Info.mCategory;
 
 		/// <summary>
-		/// The add-on's icon, or null when it has none or its bytes can't be decoded.
+		/// The add-on's icon, or null when it has none.
 		/// </summary>
 		public ImageSource Icon
 		{
@@ -35,20 +34,13 @@ namespace WindowsUI.Addon
 				{
 					return null;
 				}
-				try
-				{
-					BitmapImage bmp = new BitmapImage();
-					bmp.BeginInit();
-					bmp.StreamSource = new MemoryStream(Info.mIcon);
-					bmp.CacheOption = BitmapCacheOption.OnLoad;
-					bmp.DecodePixelWidth = 48;
-					bmp.EndInit();
-					return bmp;
-				}
-				catch (Exception)
-				{
-					return null;
-				}
+				BitmapImage bmp = new BitmapImage();
+				bmp.BeginInit();
+				bmp.StreamSource = new MemoryStream(Info.mIcon);
+				bmp.CacheOption = BitmapCacheOption.OnLoad;
+				bmp.DecodePixelWidth = 48;
+				bmp.EndInit();
+				return bmp;
 			}
 		}
 	}
@@ -86,9 +78,9 @@ namespace WindowsUI.Addon
 			}
 			bool installed = OwnerPane is AddonPane;
 			AddonInfoModel.GetAddonCategories(installed, out string[] categories);
-			foreach (string category in categories ?? new string[0])
+			foreach (string category in categories)
 			{
-				foreach (AddonInfo addon in AddonInfoModel.GetAddonsOfCategory(installed, category) ?? new AddonInfo[0])
+				foreach (AddonInfo addon in AddonInfoModel.GetAddonsOfCategory(installed, category))
 				{
 					if (addon.mCategory == null)
 					{

@@ -34,11 +34,11 @@ namespace WindowsUI.Addon
 			if (Model != null)
 			{
 				Model.GetAddonCategories(true, out string[] categories);
-				foreach (string category in categories ?? new string[0])
+				foreach (string category in categories)
 				{
 					AddonTreeViewItem group = new AddonTreeViewItem(Model, new AddonInfo { mName = category, mCategory = category }, true);
 					group.OwnerTV = this;
-					foreach (AddonInfo addon in Model.GetAddonsOfCategory(true, category) ?? new AddonInfo[0])
+					foreach (AddonInfo addon in Model.GetAddonsOfCategory(true, category))
 					{
 						AddonTreeViewItem item = new AddonTreeViewItem(Model, addon, false);
 						item.OwnerTV = this;

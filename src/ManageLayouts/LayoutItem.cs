@@ -28,11 +28,6 @@ namespace WindowsUI.ManageLayouts
 		public ILayoutNode Node { get; private set; }
 		public string GroupName { get; private set; }
 		public bool IsEnabled { get; private set; }
-
-		public override string ToString()
-		{
-			return GroupName;
-		}
 	}
 
 	/// <summary>
