@@ -100,9 +100,12 @@ namespace WindowsUI
             bool inFirstHalf = false;
             if (container != null)
             {
-                // Rows of a grid view stack downwards; tiles flow across.
+                // The half follows the orientation of the panel the row sits in: rows stacked
+                // downwards split top and bottom, tiles flowing across split left and right.
+                // StackPanel, VirtualizingStackPanel and WrapPanel share StackPanel's property.
                 Point position = e.GetPosition(container);
-                inFirstHalf = list.View is GridView ? position.Y < container.ActualHeight / 2 : position.X < container.ActualWidth / 2;
+                bool stacksDownwards = System.Windows.Media.VisualTreeHelper.GetParent(container).GetValue(StackPanel.OrientationProperty).Equals(System.Windows.Controls.Orientation.Vertical);
+                inFirstHalf = stacksDownwards ? position.Y < container.ActualHeight / 2 : position.X < container.ActualWidth / 2;
                 dropIndex = items.IndexOf(container.DataContext) + (inFirstHalf ? 0 : 1);
             }
 

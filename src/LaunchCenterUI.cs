@@ -1262,9 +1262,9 @@ namespace WindowsUI
             var item = sender as System.Windows.Controls.MenuItem;
             if (item != null)
             {
-                // Show Window is the one fixed item of this menu in LaunchCenter.xaml. Everything
-                // after it was added on an earlier opening and is rebuilt here.
-                while (item.Items.Count >= 2)
+                // The first seven items are the fixed part of the menu. Everything after them was
+                // added on an earlier opening and is rebuilt here.
+                while (item.Items.Count >= 8)
                 {
                     item.Items.RemoveAt(item.Items.Count - 1);
                 }

@@ -106,9 +106,15 @@ namespace WindowsUI
                 if (!mModel.TeamIdxIsValid(selIdx))
                     IDC_SCWF_TEAMS.SelectedIndex = 0;
                 else
+                {
                     foreach (ComboBoxItem teamItem in IDC_SCWF_TEAMS.Items)
+                    {
                         if ((int)teamItem.Tag == selIdx)
+                        {
                             IDC_SCWF_TEAMS.SelectedItem = teamItem;
+                        }
+                    }
+                }
             }
 
             mProcessingTeamsPopup = false;

@@ -530,6 +530,37 @@ namespace WindowsUI
 			}
 		}
 
+		/// <summary>
+		/// Refills hostFilesListViewItems with the files InitalizeHostFiles loaded and binds both
+		/// host views to it. An empty thumbnail path falls back to the bundled default images.
+		/// </summary>
+		private void LoadHostFiles()
+		{
+			String name = String.Empty;
+			String fullPath = String.Empty;
+			String largeThumbnailPath = String.Empty;
+			String smallThumbnailPath = String.Empty;
+			bool favorite = false;
+
+			hostFilesListViewItems.Clear();
+			int count = mModel.GetHostsViewModel().NumberOfHostFiles();
+			for (uint i = 0; i < count; i++)
+			{
+				mModel.GetHostsViewModel().FileInfo(i, ref name, ref fullPath, ref largeThumbnailPath, ref smallThumbnailPath, ref favorite);
+				hostFilesListViewItems.Add(new FileRepresentation
+				{
+					smallThumbnailUri = new Uri(smallThumbnailPath == String.Empty ? "pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb24.png" : smallThumbnailPath, UriKind.Absolute),
+					largeThumbnailUri = new Uri(largeThumbnailPath == String.Empty ? "pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb96.png" : largeThumbnailPath, UriKind.Absolute),
+					displayName = name,
+					fullPath = fullPath,
+					favorite = favorite
+				});
+			}
+
+			HostFilesListView.ItemsSource = hostFilesListViewItems;
+			HostFilesIconView.ItemsSource = hostFilesListViewItems;
+		}
+
 		private void UpdateHostNameTitle(String hostName)
 		{
 			// Label treats a single underscore as an access-key marker. Doubling keeps it literal:
@@ -1142,6 +1173,9 @@ namespace WindowsUI
 						bool isJustDatabase = false;
 						int accountPrivilegeSetID = -1;
 						mModel.GetHostsViewModel().LoadFavoriteHostInfo(index, ref name, ref propellerPath, ref thumbnailPath, ref computerName, ref isJustDatabase, ref accountPrivilegeSetID);
+						mModel.GetHostsViewModel().InitalizeHostFiles(name, propellerPath, thumbnailPath, computerName, isJustDatabase, false, false);
+						LoadHostFiles();
+						UpdateHostNameTitle(name);
 
 						return;
 					}
@@ -1272,8 +1306,8 @@ namespace WindowsUI
 						System.Windows.Controls.MenuItem menuItem = new System.Windows.Controls.MenuItem();
 						if (index <= 9)
 						{
-							// Only the first ten entries get an access key: index 0 to 8 give _1
-							// to _9, and index 9 gives _0.
+							// Only the first ten entries get an access key: index 0 to 9 give _1
+							// to _9, then _0.
 							menuItem.Header = String.Format("_{0} {1}", (index + 1) % 10, pair.Value);
 						}
 						else
