@@ -76,8 +76,8 @@ namespace WindowsUI
 		public ColorPicker(IColorPickerManagedModel model) : base(IDD_COLOR_PICKER, true, false)
 		{
 			InitializeComponent();
-			DataContext = this;
 			mModel = model;
+			DataContext = this;
 			mModel.GetOwnerScreenRect(ref mOwnerScreenRect);
 			mUIMode = (ColorPaletteUIMode)(UInt32)(mModel.GetColorPickerUIMode());
 		}
