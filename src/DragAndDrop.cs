@@ -34,9 +34,9 @@ namespace WindowsUI
         public static bool GetIsEnabled(DependencyObject d) { return (bool)d.GetValue(IsEnabledProperty); }
         public static void SetIsEnabled(DependencyObject d, bool value) { d.SetValue(IsEnabledProperty, value); }
 
-        private static Point sStartPoint;
-        private static object sPressedItem;
-        private static ListView sDragSource;
+        private static Point mStartPoint;
+        private static object mPressedItem;
+        private static ListView mDragSource;
 
         private static void OnIsEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -58,31 +58,31 @@ namespace WindowsUI
         private static void List_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             ListView list = (ListView)sender;
-            sStartPoint = e.GetPosition(list);
+            mStartPoint = e.GetPosition(list);
             ListViewItem container = ItemsControl.ContainerFromElement(list, e.OriginalSource as DependencyObject) as ListViewItem;
-            sPressedItem = container != null ? container.DataContext : null;
+            mPressedItem = container != null ? container.DataContext : null;
         }
 
         private static void List_PreviewMouseMove(object sender, MouseEventArgs e)
         {
             ListView list = (ListView)sender;
-            if (sPressedItem == null || e.LeftButton != MouseButtonState.Pressed)
+            if (mPressedItem == null || e.LeftButton != MouseButtonState.Pressed)
                 return;
-            Vector moved = e.GetPosition(list) - sStartPoint;
+            Vector moved = e.GetPosition(list) - mStartPoint;
             if (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance &&
                 Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
                 return;
 
-            object item = sPressedItem;
-            sPressedItem = null;
+            object item = mPressedItem;
+            mPressedItem = null;
             AllowDragEventArgs allowDrag = new AllowDragEventArgs(AllowDragEvent, item, DragDropEffects.None);
             list.RaiseEvent(allowDrag);
             if (allowDrag.dragDropEffect == DragDropEffects.None)
                 return;
 
-            sDragSource = list;
+            mDragSource = list;
             DragDrop.DoDragDrop(list, new DataObject(DataFormat, item), allowDrag.dragDropEffect);
-            sDragSource = null;
+            mDragSource = null;
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace WindowsUI
         private static AllowDropEventArgs AskDrop(ListView list, DragEventArgs e)
         {
             IList items = list.ItemsSource as IList;
-            if (sDragSource != list || items == null || !e.Data.GetDataPresent(DataFormat))
+            if (mDragSource != list || items == null || !e.Data.GetDataPresent(DataFormat))
                 return null;
 
             ListViewItem container = ItemsControl.ContainerFromElement(list, e.OriginalSource as DependencyObject) as ListViewItem;

@@ -20,8 +20,14 @@ namespace WindowsUI
     /// host's main window owns it, its position is saved under its dialog id, F1 opens its help,
     /// and the host and the modeless model passed in hear of its activation and its close.
     /// </summary>
-    public partial class FMWindow : Window
+    public class FMWindow : Window
     {
+        /// <summary>
+        /// The host's services, shared by every window of the library. Set by the host before it
+        /// creates any window of this library.
+        /// </summary>
+        public static AppServices appKeyGetter;
+
         /// <summary>
         /// False for a window owned by another WPF window rather than by the host's main window.
         /// </summary>

@@ -13,7 +13,7 @@ namespace WindowsUI
     {
         private IWinToastWPFModelWrapper mWinToastModel;
         private const string groupName = "fmp";
-        private static readonly Dictionary<string, OnActivated> sActivationHandlers = new Dictionary<string, OnActivated>();
+        private static readonly Dictionary<string, OnActivated> mActivationHandlers = new Dictionary<string, OnActivated>();
         public WinToast(IWinToastWPFModelWrapper model)
         {
             mWinToastModel = model;
@@ -129,11 +129,11 @@ namespace WindowsUI
                     }
                 };
                 OnActivated earlier;
-                if (sActivationHandlers.TryGetValue(name, out earlier))
+                if (mActivationHandlers.TryGetValue(name, out earlier))
                 {
                     ToastNotificationManagerCompat.OnActivated -= earlier;
                 }
-                sActivationHandlers[name] = handler;
+                mActivationHandlers[name] = handler;
                 ToastNotificationManagerCompat.OnActivated += handler;
             }
             else
