@@ -138,10 +138,12 @@ namespace WindowsUI
 			menuNoneOption.IsChecked = mModel.IsNoneChecked();
 
 			HexPickerSwatch.Tag = new ColorElementTag(0, 0, ColorElementTag.ColorType.ColorTypeSwatch, 0);
+			DragDropManager.SetDropTargetAdvisor(HexPickerSwatch, new ColorDropTargetAdvisor(this));
 
 			Button firstColorMatched = null;
 			if (((uint)mUIMode & (uint)ColorPaletteParts.kColorPaletteThemeColorsGrid) > 0)
 			{
+				DragDropManager.SetDropTargetAdvisor(gridThemeColors, new ColorDropTargetAdvisor(this));
 				foreach (var c in gridThemeColors.Children)
 				{
 					Button b = c as Button;
@@ -160,12 +162,15 @@ namespace WindowsUI
 							firstColorMatched = b;
 						b.Tag = new ColorElementTag(row, col, ColorElementTag.ColorType.ColorTypeTheme, colorARGB);
 						b.Click += ColorElement_Click;
+						b.InputBindings.Add(new MouseBinding(RightClickCommand, new MouseGesture(MouseAction.RightClick)));
+						DragDropManager.SetDragSourceAdvisor(b, new ColorDragSourceAdvisor(this));
 					}
 				}
 			}
 
 			if (((uint)mUIMode & (uint)ColorPaletteParts.kColorPaletteStandardColorsGrid) > 0)
 			{
+				DragDropManager.SetDropTargetAdvisor(gridStandardColors, new ColorDropTargetAdvisor(this));
 				foreach (Button b in gridStandardColors.Children)
 				{
 					int row = Grid.GetRow(b);
@@ -178,6 +183,8 @@ namespace WindowsUI
 						firstColorMatched = b;
 					b.Tag = new ColorElementTag(row, col, ColorElementTag.ColorType.ColorTypeStandard, colorARGB);
 					b.Click += ColorElement_Click;
+					b.InputBindings.Add(new MouseBinding(RightClickCommand, new MouseGesture(MouseAction.RightClick)));
+					DragDropManager.SetDragSourceAdvisor(b, new ColorDragSourceAdvisor(this));
 				}
 			}
 
@@ -1200,6 +1207,100 @@ namespace WindowsUI
 		/// re-evaluate.
 		/// </summary>
 		public bool DragDropHighlightChanged { get { return true; } set { OnPropertyChanged("DragDropHighlightChanged"); } }
+
+		/// <summary>
+		/// Each theme and standard colour button is a drag source. The data is the button and the
+		/// point where it was grabbed.
+		/// </summary>
+		private class ColorDragSourceAdvisor : IDragSourceAdvisor
+		{
+			private readonly ColorPicker mPicker;
+
+			public ColorDragSourceAdvisor(ColorPicker picker) { mPicker = picker; }
+
+			public UIElement SourceUI { get; set; }
+
+			public DragDropEffects SupportedEffects { get { return DragDropEffects.Copy; } }
+
+			public DataObject GetDataObject(UIElement draggedElt, Point offsetPoint)
+			{
+				DataObject data = new DataObject(typeof(Button), draggedElt);
+				data.SetData(typeof(Point), offsetPoint);
+				return data;
+			}
+
+			/// <summary>
+			/// A dragged theme column may have left its preview in the theme grid.
+			/// </summary>
+			public void FinishDrag(UIElement draggedElt, DragDropEffects finalEffects)
+			{
+				if (((ColorElementTag)((Button)draggedElt).Tag).GetElmtType() == ColorElementTag.ColorType.ColorTypeTheme)
+				{
+					mPicker.HighlightDropTargetThemeColumn(-1);
+					mPicker.RefreshThemeColorGrid();
+				}
+			}
+
+			public bool IsDraggable(UIElement dragElt) { return dragElt == SourceUI; }
+		}
+
+		/// <summary>
+		/// The theme grid, the standard grid and HexPickerSwatch take a dragged colour button.
+		/// </summary>
+		private class ColorDropTargetAdvisor : IDropTargetAdvisor
+		{
+			private readonly ColorPicker mPicker;
+
+			public ColorDropTargetAdvisor(ColorPicker picker) { mPicker = picker; }
+
+			public UIElement TargetUI { get; set; }
+
+			public bool IsValidDataObject(IDataObject obj) { return obj.GetDataPresent(typeof(Button)); }
+
+			public void OnDropCompleted(IDataObject obj, Point dropPoint)
+			{
+				mPicker.DragDropHandler((UIElement)obj.GetData(typeof(Button)), ButtonAt(dropPoint));
+			}
+
+			/// <summary>
+			/// A theme column over the theme grid previews its move in the grid itself and returns no
+			/// adorner, so it is asked again at each move; any other drag shows the dragged colour.
+			/// </summary>
+			public UIElement GetVisualFeedback(IDataObject obj, ColorElementTag.ColorType wellType)
+			{
+				Button source = (Button)obj.GetData(typeof(Button));
+				ColorElementTag tagSource = (ColorElementTag)source.Tag;
+				if (wellType == ColorElementTag.ColorType.ColorTypeTheme && tagSource.GetElmtType() == ColorElementTag.ColorType.ColorTypeTheme)
+				{
+					// Mouse.GetPosition is not updated while a drag runs; the cursor position is.
+					Button btnOver = ButtonAt(TargetUI.PointFromScreen(mPicker.GetMousePosition()));
+					if (btnOver != null)
+					{
+						int col = ((ColorElementTag)btnOver.Tag).GetCol();
+						mPicker.UpdateDragDropThemeColors(tagSource.GetCol(), col);
+						mPicker.HighlightDropTargetThemeColumn(col);
+					}
+					return null;
+				}
+				return new Border { Width = 16, Height = 16, Background = source.Background, BorderBrush = System.Windows.Media.Brushes.Gray, BorderThickness = new Thickness(1) };
+			}
+
+			public Point GetOffsetPoint(IDataObject obj) { return (Point)obj.GetData(typeof(Point)); }
+
+			public void OnDragLeave()
+			{
+				if (TargetUI == mPicker.gridThemeColors)
+				{
+					mPicker.HighlightDropTargetThemeColumn(-1);
+					mPicker.RefreshThemeColorGrid();
+				}
+			}
+
+			private Button ButtonAt(Point point)
+			{
+				return Common.Helper.FindVisualAncestor<Button>(TargetUI.InputHitTest(point) as DependencyObject);
+			}
+		}
 
 		#endregion
 

@@ -15,18 +15,18 @@ namespace WindowsUI
     {
         public static bool DragDropEnabled { get; set; } = true;
 
-        private static UIElement sDraggedElt;
-        private static Point sDragStartPoint;
-        private static Point sOffsetPoint;
-        private static bool sIsMouseDown;
-        private static FeedbackAdorner sFeedback;
+        private static UIElement mDraggedElt;
+        private static Point mDragStartPoint;
+        private static Point mOffsetPoint;
+        private static bool mIsMouseDown;
+        private static FeedbackAdorner mFeedback;
 
         /// <summary>
         /// The element the current or last drag started from.
         /// </summary>
         public static UIElement GetOrginalDragSource()
         {
-            return sDraggedElt;
+            return mDraggedElt;
         }
 
         public static readonly DependencyProperty DragSourceAdvisorProperty = DependencyProperty.RegisterAttached(
@@ -95,31 +95,31 @@ namespace WindowsUI
             UIElement element = e.Source as UIElement;
             if (!DragDropEnabled || element == null || !GetDragSourceAdvisor((DependencyObject)sender).IsDraggable(element))
                 return;
-            sDraggedElt = element;
-            sDragStartPoint = e.GetPosition((IInputElement)sender);
-            sOffsetPoint = e.GetPosition(element);
-            sIsMouseDown = true;
+            mDraggedElt = element;
+            mDragStartPoint = e.GetPosition((IInputElement)sender);
+            mOffsetPoint = e.GetPosition(element);
+            mIsMouseDown = true;
         }
 
         private static void DragSource_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (!sIsMouseDown || e.LeftButton != MouseButtonState.Pressed)
+            if (!mIsMouseDown || e.LeftButton != MouseButtonState.Pressed)
                 return;
-            Vector moved = e.GetPosition((IInputElement)sender) - sDragStartPoint;
+            Vector moved = e.GetPosition((IInputElement)sender) - mDragStartPoint;
             if (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance &&
                 Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
                 return;
-            sIsMouseDown = false;
+            mIsMouseDown = false;
             IDragSourceAdvisor advisor = GetDragSourceAdvisor((DependencyObject)sender);
-            DataObject data = advisor.GetDataObject(sDraggedElt, sOffsetPoint);
+            DataObject data = advisor.GetDataObject(mDraggedElt, mOffsetPoint);
             DragDropEffects effects = DragDrop.DoDragDrop((DependencyObject)sender, data, advisor.SupportedEffects);
             RemoveFeedback();
-            advisor.FinishDrag(sDraggedElt, effects);
+            advisor.FinishDrag(mDraggedElt, effects);
         }
 
         private static void DragSource_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            sIsMouseDown = false;
+            mIsMouseDown = false;
         }
 
         private static void DropTarget_PreviewDragOver(object sender, DragEventArgs e)
@@ -133,18 +133,18 @@ namespace WindowsUI
             else
             {
                 e.Effects = e.AllowedEffects;
-                if (sFeedback == null)
+                if (mFeedback == null)
                 {
                     UIElement feedback = advisor.GetVisualFeedback(e.Data, WellTypeAt(e.OriginalSource as DependencyObject));
                     AdornerLayer layer = AdornerLayer.GetAdornerLayer(advisor.TargetUI);
                     if (feedback != null && layer != null)
                     {
-                        sFeedback = new FeedbackAdorner(advisor.TargetUI, feedback, layer);
-                        layer.Add(sFeedback);
+                        mFeedback = new FeedbackAdorner(advisor.TargetUI, feedback, layer);
+                        layer.Add(mFeedback);
                     }
                 }
-                if (sFeedback != null)
-                    sFeedback.MoveTo((Point)(e.GetPosition(advisor.TargetUI) - advisor.GetOffsetPoint(e.Data)));
+                if (mFeedback != null)
+                    mFeedback.MoveTo((Point)(e.GetPosition(advisor.TargetUI) - advisor.GetOffsetPoint(e.Data)));
             }
             e.Handled = true;
         }
@@ -152,6 +152,7 @@ namespace WindowsUI
         private static void DropTarget_PreviewDragLeave(object sender, DragEventArgs e)
         {
             RemoveFeedback();
+            GetDropTargetAdvisor((DependencyObject)sender).OnDragLeave();
             e.Handled = true;
         }
 
@@ -179,10 +180,10 @@ namespace WindowsUI
 
         private static void RemoveFeedback()
         {
-            if (sFeedback != null)
+            if (mFeedback != null)
             {
-                sFeedback.Layer.Remove(sFeedback);
-                sFeedback = null;
+                mFeedback.Layer.Remove(mFeedback);
+                mFeedback = null;
             }
         }
 

@@ -41,6 +41,12 @@ namespace WindowsUI
         /// Returns the offset used to place the visual feedback relative to the mouse.
         /// </summary>
         Point GetOffsetPoint(IDataObject obj);
+
+        /// <summary>
+        /// Called when the drag leaves TargetUI or one of its elements, or is cancelled over it, to
+        /// undo what GetVisualFeedback changed outside the adorner layer.
+        /// </summary>
+        void OnDragLeave();
     }
 
 }
