@@ -22,6 +22,14 @@ namespace WindowsUI
         public event EventHandler SaveExecuted;
         public event EventHandler RevertExecuted;
 
+        /// <summary>
+        /// Enter saves the edit and Escape reverts it; the box's CommandBindings run them.
+        /// </summary>
+        public static readonly RoutedUICommand Save = new RoutedUICommand("Save", "Save", typeof(FMInlineEditableTextBox),
+            new InputGestureCollection { new KeyGesture(Key.Enter) });
+        public static readonly RoutedUICommand Revert = new RoutedUICommand("Revert", "Revert", typeof(FMInlineEditableTextBox),
+            new InputGestureCollection { new KeyGesture(Key.Escape) });
+
         public bool IsEditing
         {
             get { return isEditing; }
