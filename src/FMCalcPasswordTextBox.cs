@@ -40,6 +40,19 @@ namespace WindowsUI
                 SelectAll();
         }
 
+        /// <summary>
+        /// A click that focuses the box keeps the mask selected rather than placing the caret.
+        /// </summary>
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            if (mMaskedCalc != null && !IsKeyboardFocusWithin)
+            {
+                Focus();
+                e.Handled = true;
+            }
+        }
+
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             if (!mSettingMask)
