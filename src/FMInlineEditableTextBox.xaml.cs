@@ -23,12 +23,11 @@ namespace WindowsUI
         public event EventHandler RevertExecuted;
 
         /// <summary>
-        /// Enter saves the edit and Escape reverts it; the box's CommandBindings run them.
+        /// Enter saves the edit and Escape reverts it; the box's own KeyBindings raise them, because
+        /// TextBoxBase's class binding for Enter would come before a command's gesture.
         /// </summary>
-        public static readonly RoutedUICommand Save = new RoutedUICommand("Save", "Save", typeof(FMInlineEditableTextBox),
-            new InputGestureCollection { new KeyGesture(Key.Enter) });
-        public static readonly RoutedUICommand Revert = new RoutedUICommand("Revert", "Revert", typeof(FMInlineEditableTextBox),
-            new InputGestureCollection { new KeyGesture(Key.Escape) });
+        public static readonly RoutedUICommand Save = new RoutedUICommand("Save", "Save", typeof(FMInlineEditableTextBox));
+        public static readonly RoutedUICommand Revert = new RoutedUICommand("Revert", "Revert", typeof(FMInlineEditableTextBox));
 
         public bool IsEditing
         {

@@ -552,6 +552,7 @@ namespace WindowsUI
 					smallThumbnailUri = new Uri(smallThumbnailPath == String.Empty ? "pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb24.png" : smallThumbnailPath, UriKind.Absolute),
 					largeThumbnailUri = new Uri(largeThumbnailPath == String.Empty ? "pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb96.png" : largeThumbnailPath, UriKind.Absolute),
 					displayName = name,
+					displayPath = fullPath,
 					fullPath = fullPath,
 					favorite = favorite
 				});
@@ -559,6 +560,44 @@ namespace WindowsUI
 
 			HostFilesListView.ItemsSource = hostFilesListViewItems;
 			HostFilesIconView.ItemsSource = hostFilesListViewItems;
+		}
+
+		/// <summary>
+		/// Polls the host's answer to InitalizeHostFiles every 200 ms until it is no longer waiting;
+		/// a host that fills the list at once gets it on the first tick.
+		/// </summary>
+		private void StartFileRetrievalTimer()
+		{
+			if (null == mFileRetrievalTimer)
+			{
+				mFileRetrievalTimer = new System.Windows.Threading.DispatcherTimer();
+				mFileRetrievalTimer.Tick += FileRetrievalTimerHandler;
+				mFileRetrievalTimer.Interval = TimeSpan.FromMilliseconds(200);
+			}
+
+			mFileRetrievalTimer.Start();
+		}
+
+		private void FileRetrievalTimerHandler(object sender, EventArgs e)
+		{
+			int err = mModel.GetHostsViewModel().GetLastError();
+			if (err == (int)FileListResultError.kWaitingForHostResponse)
+			{
+				return;
+			}
+
+			mFileRetrievalTimer.Stop();
+			StopProgressTimer();
+			if (err == 0)
+			{
+				this.MessageView.Visibility = Visibility.Collapsed;
+				LoadHostFiles();
+			}
+			else
+			{
+				this.MessageViewText.Text = mModel.GetHostsViewModel().GetLastErrorString();
+				this.MessageView.Visibility = Visibility.Visible;
+			}
 		}
 
 		private void UpdateHostNameTitle(String hostName)
@@ -1174,7 +1213,10 @@ namespace WindowsUI
 						int accountPrivilegeSetID = -1;
 						mModel.GetHostsViewModel().LoadFavoriteHostInfo(index, ref name, ref propellerPath, ref thumbnailPath, ref computerName, ref isJustDatabase, ref accountPrivilegeSetID);
 						mModel.GetHostsViewModel().InitalizeHostFiles(name, propellerPath, thumbnailPath, computerName, isJustDatabase, false, false);
-						LoadHostFiles();
+						hostFilesListViewItems.Clear();
+						this.MessageView.Visibility = Visibility.Collapsed;
+						StartProgressTimer();
+						StartFileRetrievalTimer();
 						UpdateHostNameTitle(name);
 
 						return;
