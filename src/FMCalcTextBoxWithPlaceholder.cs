@@ -7,7 +7,7 @@ namespace WindowsUI
     /// <summary>
     /// A calc text box that shows PlaceholderText, in gray, while it is empty, e.g. the current
     /// window size when no size calculation is given. The placeholder is only drawn: Text stays
-    /// empty and GetCalcString never returns it.
+    /// empty.
     /// </summary>
     public class FMCalcTextBoxWithPlaceholder : FMCalcValidationTextBox
     {
@@ -31,11 +31,6 @@ namespace WindowsUI
         public bool IsPlaceholderActive
         {
             get { return Text.Length == 0 && mPlaceholderText.Length > 0; }
-        }
-
-        public override string GetCalcString()
-        {
-            return IsPlaceholderActive ? "" : Text;
         }
 
         protected override void OnTextChanged(TextChangedEventArgs e)

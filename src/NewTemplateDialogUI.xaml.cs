@@ -12,8 +12,6 @@ namespace WindowsUI
     {
         private const int IDD_NEW_TEMPLATE = 14152;
 
-        private const int IDOK = 1;
-        private const int IDCANCEL = 2;
         private const int IDLOCAL = 3;
 
         private IServerPickerManagedModel mServerPickerModel;
@@ -32,7 +30,7 @@ namespace WindowsUI
             InitializeComponent();
             mServerPickerModel = serverPickerModel;
             mInvalidCharsError = invalidCharsError;
-            dialogResponse = IDCANCEL;
+            dialogResponse = PopoverCloseReason.IDCANCEL;
             this.fileName = fileName;
             serverID = orgID = hostAddress = string.Empty;
 
@@ -110,7 +108,7 @@ namespace WindowsUI
             }
 
             fileName = name;
-            dialogResponse = IDOK;
+            dialogResponse = PopoverCloseReason.IDOK;
             Close();
         }
 

@@ -553,6 +553,7 @@ namespace WindowsUI
 					largeThumbnailUri = new Uri(largeThumbnailPath == String.Empty ? "pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb96.png" : largeThumbnailPath, UriKind.Absolute),
 					displayName = name,
 					displayPath = fullPath,
+					tileViewDisplayPath = fullPath,
 					fullPath = fullPath,
 					favorite = favorite
 				});

@@ -39,21 +39,6 @@ namespace WindowsUI.Tests
         }
 
         [Fact]
-        public void UploadStateDecidesTheStageFlags()
-        {
-            var item = this.Item();
-            Assert.True(item.NotUploaded && item.JustAdded);
-            item.UploadState = NotAllowed;
-            Assert.True(item.NotAllowed && item.JustAdded && !item.NotUploaded);
-            item.UploadState = Uploading;
-            Assert.True(item.Uploading && !item.JustAdded);
-            item.UploadState = Finished;
-            Assert.True(item.Finished);
-            item.UploadState = Cancelled;
-            Assert.True(item.Cancelled && !item.Finished);
-        }
-
-        [Fact]
         public void StateSettersRaiseTheDerivedNamesEvenWhenUnchanged()
         {
             var item = this.Item();

@@ -85,8 +85,7 @@ namespace WindowsUI.Addon
 
 		private void AddonTreeView_ContextMenuOpening(object sender, ContextMenuEventArgs e)
 		{
-			DependencyObject source = e.OriginalSource as DependencyObject;
-			(source as AddonTreeViewItem ?? source.FindVisualParent<AddonTreeViewItem>())?.RefreshContextMenu();
+			Common.Helper.FindVisualAncestor<AddonTreeViewItem>(e.OriginalSource as DependencyObject)?.RefreshContextMenu();
 		}
 	}
 }

@@ -26,7 +26,6 @@ namespace WindowsUI.DataImport
             public string sourceField { get; set; }
             public MappingOption mappingState { get; set; }
             public ImageSource mappingStateIcon { get { return new FieldRepresentation { mappingState = mappingState }.mappingStateIcon; } }
-            public Brush mappingStateBrush { get; set; }
             public string targetField { get; set; }
             public uint targetFieldOptions { get; set; }
         }
@@ -65,7 +64,6 @@ namespace WindowsUI.DataImport
                     sourceData = row < sourceData.Length ? sourceData[row] : "",
                     sourceField = sourceFields[row],
                     mappingState = state,
-                    mappingStateBrush = new SolidColorBrush(GetStateColor(state)),
                     targetField = targetFields[row],
                     targetFieldOptions = (uint)options[row]
                 });
@@ -163,7 +161,6 @@ namespace WindowsUI.DataImport
                     fieldName = mapping.targetField,
                     mappingState = mapping.mappingState,
                     fieldOptions = (int)mapping.targetFieldOptions,
-                    FieldColor = (SolidColorBrush)mapping.mappingStateBrush,
                     IsSelected = mapping.row == row
                 });
             }

@@ -13,7 +13,7 @@ namespace WindowsUI.Scripting
     {
         private void SetShowMenuItemsPref(bool showMenuItems)
         {
-            string keyName = FMWindow.appKeyGetter.GetAppRegistryKey();
+            string keyName = appKeyGetter.GetAppRegistryKey();
             RegistryKey regKey = Registry.CurrentUser.OpenSubKey(keyName + "\\ScriptWorkspace", true);
             if(regKey != null)
             {
@@ -25,7 +25,7 @@ namespace WindowsUI.Scripting
         }
         private bool GetShowMenuItemsPref()
         {
-            string keyName = FMWindow.appKeyGetter.GetAppRegistryKey();
+            string keyName = appKeyGetter.GetAppRegistryKey();
             RegistryKey regKey = Registry.CurrentUser.OpenSubKey(keyName + "\\ScriptWorkspace", true);
             if(regKey != null)
             {

@@ -241,7 +241,7 @@ namespace WindowsUI.Scripting
                 return;
             mActiveIndex = index;
             mWorkspaceModel.SetSelectedScriptView(ActiveTab.ScriptView.GetScriptView());
-            RefreshNames();
+            InvalidateVisual();
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace WindowsUI.Scripting
             if (index == mActiveIndex)
             {
                 mActiveIndex = -1;
-                RefreshNames();
+                InvalidateVisual();
             }
         }
 

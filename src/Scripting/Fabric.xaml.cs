@@ -55,6 +55,7 @@ namespace WindowsUI.Scripting
         // dragging steps to a new place
         private Point mDragStart;
         private bool mMayDrag;
+        private Selection mDragSelection = new Selection();
         private FabricInsertionAdorner mDropAdorner;
 
         public event EventHandler HandleQueuedUpdate;
@@ -183,10 +184,7 @@ namespace WindowsUI.Scripting
         /// </summary>
         public void ClearItems()
         {
-            CloseWidgets();
-            mScriptView = null;
-            mScript = null;
-            ClearRows();
+            SetScriptView(null);
         }
 
         private void ClearRows()
@@ -429,7 +427,7 @@ namespace WindowsUI.Scripting
 
         public void SetFocus()
         {
-            if (commentPopup.IsOpen || mCalcWidget != null || mListWidget != null)
+            if (HasWidgetUp())
                 return;
             ListBoxItem container = fabric.SelectedItem == null ? null : fabric.ItemContainerGenerator.ContainerFromItem(fabric.SelectedItem) as ListBoxItem;
             if (container != null)
@@ -1037,13 +1035,12 @@ namespace WindowsUI.Scripting
 
         private void Plus_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ContentControl badge = sender as ContentControl;
-            FabricItem item = badge.DataContext as FabricItem;
+            FabricItem item = RowOf(sender);
             if (item == null)
                 return;
             e.Handled = true;
             fabric.SelectedItem = item;
-            ActivateBadge(item, badge, false);
+            ActivateBadge(item, (ContentControl)sender, false);
         }
 
         private void Plus_MouseEnter(object sender, MouseEventArgs e)
@@ -1331,6 +1328,11 @@ namespace WindowsUI.Scripting
             ListBoxItem container = Helper.FindVisualAncestor<ListBoxItem>(e.OriginalSource as DependencyObject);
             Run run = e.OriginalSource as Run;
             mMayDrag = container != null && container.IsSelected && !(e.OriginalSource is Hyperlink || (run != null && run.Parent is Hyperlink));
+            // A plain click on a selected row makes the ListBox select that row alone; the drag
+            // puts the whole selection back, so every selected step moves.
+            mDragSelection = new Selection();
+            if (mMayDrag && Keyboard.Modifiers == ModifierKeys.None)
+                SaveSelectionInto(mDragSelection);
         }
 
         private void fabric_PreviewMouseMove(object sender, MouseEventArgs e)
@@ -1344,6 +1346,13 @@ namespace WindowsUI.Scripting
             mMayDrag = false;
             if (!HasSelection() || IsReadOnly() || (mModel != null && !mModel.CanInteract()))
                 return;
+            if (mDragSelection.GetCount() > mScript.Selection.GetCount())
+            {
+                // Put back in place, without scrolling the rows under the mouse.
+                mScript.Selection = mDragSelection;
+                ApplySelectionToRows();
+                RaiseSelectionChanged();
+            }
 
             ScrollViewer scrollViewer = Helper.FindVisualChild<ScrollViewer>(fabric);
             mDropAdorner = new FabricInsertionAdorner(fabric, scrollViewer == null ? Visibility.Collapsed : scrollViewer.ComputedVerticalScrollBarVisibility);

@@ -32,7 +32,6 @@ namespace WindowsUI.Scripting
         public Selection Selection
         {
             get { return mSelection; }
-            set { mSelection = value; }
         }
 
         public double VerticalOffset { get; set; }

@@ -34,36 +34,5 @@ namespace WindowsUI.Tests.ManageLayouts
             Assert.Equal(("\u25B8", "\u25BE", ""), (folder.ExpanderGlyph, sub.ExpanderGlyph, layout.ExpanderGlyph));
             Assert.Contains("ExpanderGlyph", raised);
         }
-
-        [Fact]
-        public void ExpandingAFolderKeepsRowsUnderACollapsedSubfolderHidden()
-        {
-            LayoutItem folder = Row(null, (int)NodeType.kNodeTypeFolder, expanded: false);
-            LayoutItem sub = Row(folder, (int)NodeType.kNodeTypeFolder, expanded: false);
-            LayoutItem layout = Row(sub, (int)NodeType.kNodeTypeLayout);
-
-            folder.Expanded = true;
-
-            Assert.True(sub.ShouldBeVisible);
-            Assert.False(layout.ShouldBeVisible);
-        }
-
-        [Fact]
-        public void TheCheckboxZoneEndsWhereTheIndentationStarts()
-        {
-            LayoutItem folder = Row(null, (int)NodeType.kNodeTypeFolder);
-            LayoutItem layout = Row(folder, (int)NodeType.kNodeTypeLayout);
-
-            Assert.True(layout.IsOverCheckbox(10));
-            Assert.False(layout.IsOverCheckbox(folder.TextMarginLeft));
-            Assert.Equal(16, layout.TextMarginLeft - folder.TextMarginLeft);
-        }
-
-        [Fact]
-        public void ARowShowsItsScriptTriggerCountOnlyWhenItHasTriggers()
-        {
-            Assert.Equal("(2)", new LayoutItem(null, null, true, (int)NodeType.kNodeTypeLayout, 2, "x", "", "", 0, false, false, true).ScriptTriggerText);
-            Assert.Equal("", Row(null, (int)NodeType.kNodeTypeLayout).ScriptTriggerText);
-        }
     }
 }

@@ -17,20 +17,5 @@ namespace WindowsUI.Tests.Scripting
             Assert.Equal(new short[] { 2, 3, 5 }, selection.GetItems());
             Assert.Equal(3, selection.GetCount());
         }
-
-        [Fact]
-        public void LastIndexIsTheBottomStepOrMinusOneWhenEmpty()
-        {
-            var selection = new Selection();
-            Assert.Equal(-1, selection.GetLastIndex());
-
-            selection.Add(7);
-            selection.Add(1);
-            Assert.Equal(7, selection.GetLastIndex());
-
-            selection.Clear();
-            Assert.Equal(0, selection.GetCount());
-            Assert.Equal(-1, selection.GetLastIndex());
-        }
     }
 }

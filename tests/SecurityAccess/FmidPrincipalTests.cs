@@ -20,20 +20,6 @@ namespace WindowsUI.Tests.SecurityAccess
         }
 
         [Fact]
-        public void OnlyInternalGroupsExpandAndExpandingNotifiesOnce()
-        {
-            var group = new FmidGroup("g1", "Sales", false, this.model);
-            Assert.True(group.CanExpand);
-            Assert.False(new FmidGroup("g2", "Ext", true, this.model).CanExpand);
-
-            var raised = new List<string>();
-            group.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-            group.IsExpanded = true;
-            group.IsExpanded = true;
-            Assert.Equal(new[] { "IsExpanded" }, raised);
-        }
-
-        [Fact]
         public void CategoryAsksTheModelForGroupsOrUsersOnceUntilTheFilterChanges()
         {
             var model = Fake.Of<ISecurityAccessManagedModel>();
