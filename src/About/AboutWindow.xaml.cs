@@ -68,7 +68,11 @@ namespace WindowsUI.About
         {
             // Copies ClipboardText, which the model can make different from the MainText on
             // screen.
-            Clipboard.SetData(DataFormats.UnicodeText, this.ClipboardText);
+            string clipboardText = this.ClipboardText;
+            if (clipboardText != null)
+            {
+                Clipboard.SetData(DataFormats.UnicodeText, clipboardText);
+            }
         }
 
         #endregion
