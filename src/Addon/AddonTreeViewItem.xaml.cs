@@ -203,7 +203,15 @@ namespace WindowsUI.Addon
             {
                 // The stored bytes are decoded with System.Drawing and re-encoded as PNG, so any
                 // format GDI+ reads can be shown by WPF.
-                var icon = System.Drawing.Image.FromStream(new MemoryStream(mAddon.mIcon));
+                System.Drawing.Image icon = null;
+                try
+                {
+                    icon = System.Drawing.Image.FromStream(new MemoryStream(mAddon.mIcon));
+                }
+                catch (ArgumentException)
+                {
+                    icon = null;
+                }
                 BitmapImage bmp = new BitmapImage();
                 if (null != icon)
                 {
@@ -472,10 +480,11 @@ namespace WindowsUI.Addon
                     {
                         // The width comes first and then the height. Buffer.BlockCopy copies them
                         // as raw 4-byte floats in machine byte order, giving 8 bytes.
-                        float[] size = { this.dragWidth, this.dragHeight};
+                        AddonTreeViewItem source = DraggedItem;
+                        float[] size = { source.dragWidth, source.dragHeight};
 
                         string xmlOutput = "";
-                        mModel.GenerateDragDropXML(AddonID, 0, 0, out xmlOutput);
+                        source.mModel.GenerateDragDropXML(source.AddonID, 0, 0, out xmlOutput);
 
                         Byte[] addonIdData = System.Text.Encoding.UTF8.GetBytes(xmlOutput);
                         // Each payload is written with the length prefix from the model in front
@@ -505,7 +514,7 @@ namespace WindowsUI.Addon
                                 dataObj.SetData("Mac-AOID", aoidStream, false);
                                 dataObj.SetData("Mac-XMLD", sizeStream, false);
 
-                                DragDrop.DoDragDrop(this, dataObj, DragDropEffects.Copy);
+                                DragDrop.DoDragDrop(source, dataObj, DragDropEffects.Copy);
                             }
                         }
                         // The insertion marker is cleared after every drag, whether or not the
