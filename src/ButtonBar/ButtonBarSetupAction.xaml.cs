@@ -119,14 +119,14 @@ namespace WindowsUI.ButtonBar
 
     /// <summary>
     /// Expects two bools. The panel is shown only when the first is true and the second false, for
-    /// example (true, false) shows it. Any other count of values collapses it.
+    /// example (true, false) shows it. Any other count of values, or a value that is no bool, collapses it.
     /// </summary>
     public class GeneralScriptPanelVisibilityConverter : IMultiValueConverter
     {
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // A non-bool value at either position throws on the cast.
-            if (value.Length == 2)
+            // A value is UnsetValue, not a bool, while the ancestor DataContext binding is unresolved.
+            if (value.Length == 2 && value[0] is bool && value[1] is bool)
             {
                 return (bool)value[0] && !(bool)value[1] ? Visibility.Visible : Visibility.Collapsed;
             }
@@ -147,7 +147,7 @@ namespace WindowsUI.ButtonBar
     {
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (value.Length == 2)
+            if (value.Length == 2 && value[0] is bool && value[1] is bool)
             {
                 return (bool)value[0] && (bool)value[1] ? Visibility.Visible : Visibility.Collapsed;
             }

@@ -22,10 +22,10 @@ namespace WindowsUI.ButtonBar
         {
             if (values.Length == 3)
             {
-                // The third value must be an int[]; anything else throws on the cast.
-                int[] targetGlyphCoordinates = (int[])values[2];
+                // A value is UnsetValue while its binding is unresolved or the item is disconnected.
+                int[] targetGlyphCoordinates = values[2] as int[];
 
-                if (targetGlyphCoordinates.Length == 2 && (int)values[0] == targetGlyphCoordinates[0] && (int)values[1] == targetGlyphCoordinates[1])
+                if (targetGlyphCoordinates != null && targetGlyphCoordinates.Length == 2 && values[0] is int && values[1] is int && (int)values[0] == targetGlyphCoordinates[0] && (int)values[1] == targetGlyphCoordinates[1])
                 {
                     return new SolidColorBrush(System.Windows.Media.Color.FromRgb(84, 140, 219));
                 }
