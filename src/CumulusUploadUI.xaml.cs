@@ -443,6 +443,8 @@ namespace WindowsUI
         {
             // gets the list view item
             ListViewItem row = (ListViewItem)filesList.ItemContainerGenerator.ContainerFromItem(obj);
+            if (row == null)
+                return;
             CheckBox filenameCheckBox = FindByName("uploadCheck", row) as CheckBox;
             Label preUploadStatus = FindByName("preUploadStatus", row) as Label;
             Label postUploadStatus = FindByName("postUploadStatus", row) as Label;
