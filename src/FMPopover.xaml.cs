@@ -180,7 +180,10 @@ namespace WindowsUI
                 {
                     mContentTypeId = Type.GetType(mContentClassName);
                     object[] args = { model };
-                    content = Activator.CreateInstance(mContentTypeId, args) as UIElement;
+                    if (mContentTypeId != null)
+                    {
+                        content = Activator.CreateInstance(mContentTypeId, args) as UIElement;
+                    }
                 }
             }
 
@@ -433,6 +436,10 @@ namespace WindowsUI
             {
                 mClosingWindow = true;
                 Close();
+            }
+            else
+            {
+                mClosingWindow = false;
             }
 
         }
