@@ -1297,17 +1297,21 @@ namespace WindowsUI.FieldPicker
             if (retVal)
             {
                 Fields.SelectedItems.Clear();
-                // If a rename was in progress, its held-back refresh runs now, before the new row
-                // is appended. The append to the rebuilt list would otherwise be lost.
+                // If a rename was in progress, its held-back refresh runs now. That refresh may
+                // already list the new field, and then its row is reused.
                 if (delayUpdate)
                 {
                     delayUpdate = false;
                     NotifyWindowChange(); // Now we are done.
                 }
-                newField = new FieldRow(managedModel, fieldName, type);
-                // The row is added locally rather than through a full refresh. Selection and
+                newField = TableFields.FirstOrDefault(f => f.fieldName == fieldName);
+                // Otherwise the row is added locally rather than through a full refresh. Selection and
                 // inline editing are applied later, once its container exists.
-                TableFields.Add(newField);
+                if (newField == null)
+                {
+                    newField = new FieldRow(managedModel, fieldName, type);
+                    TableFields.Add(newField);
+                }
                 Fields.ScrollIntoView(newField);
                 SetDefaultTextVisible(true);
 
