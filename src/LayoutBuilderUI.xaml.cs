@@ -211,8 +211,12 @@ namespace WindowsUI
                     // The boxes are parsed again here because the lost-focus handlers only store
                     // the sizes after an edit. Values filled in from the model and never touched
                     // are still written back on OK.
-                    modelWrapper.SetCustomHeight(Int16.Parse(customHeightTextBox.Text));
-                    modelWrapper.SetCustomWidth(Int16.Parse(customWidthTextBox.Text));
+                    // Without validation a box may hold text that is no number; it is not stored.
+                    Int16 width, height;
+                    if (Int16.TryParse(customHeightTextBox.Text, out height))
+                        modelWrapper.SetCustomHeight(height);
+                    if (Int16.TryParse(customWidthTextBox.Text, out width))
+                        modelWrapper.SetCustomWidth(width);
                 }
                 eventHandler.OnOK();
             }
@@ -546,15 +550,18 @@ namespace WindowsUI
 
         private void UpdatePortraitLandscapeButtons()
         {
-            // Both boxes must pass before Int16.Parse runs. The orientation buttons follow the
-            // shape of the custom size: width 800 and height 600 gives landscape, while 600 by 800
-            // or equal sides such as 500 by 500 give portrait.
+            // Both boxes must pass and parse before the sizes are compared. The orientation
+            // buttons follow the shape of the custom size: width 800 and height 600 gives landscape,
+            // while 600 by 800 or equal sides such as 500 by 500 give portrait.
+            Int16 width, height;
             if (
                 this.ValidateHeightOrWidth(customWidthTextBox.Text) &&
-                this.ValidateHeightOrWidth(customHeightTextBox.Text)
+                this.ValidateHeightOrWidth(customHeightTextBox.Text) &&
+                Int16.TryParse(customWidthTextBox.Text, out width) &&
+                Int16.TryParse(customHeightTextBox.Text, out height)
                 )
             {
-                if (Int16.Parse(customWidthTextBox.Text) > Int16.Parse(customHeightTextBox.Text))
+                if (width > height)
                 {
                     LandscapeButton.IsChecked = true;
                     PortraitButton.IsChecked = false;
@@ -578,17 +585,19 @@ namespace WindowsUI
             // The value is only validated and stored after a user edit. Once any edit has set the
             // flag, it stays set until Cancel, so leaving either box after that runs validation
             // again.
-            if (this.mCustomWidthHeightChanged && this.ValidateWidth())
+            Int16 width;
+            if (this.mCustomWidthHeightChanged && this.ValidateWidth() && Int16.TryParse(customWidthTextBox.Text, out width))
             {
-                modelWrapper.SetCustomWidth(Int16.Parse(customWidthTextBox.Text));
+                modelWrapper.SetCustomWidth(width);
             }
         }
 
         private void customHeightTextBox_LostFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            if (this.mCustomWidthHeightChanged && this.ValidateHeight())
+            Int16 height;
+            if (this.mCustomWidthHeightChanged && this.ValidateHeight() && Int16.TryParse(customHeightTextBox.Text, out height))
             {
-                modelWrapper.SetCustomHeight(Int16.Parse(customHeightTextBox.Text));
+                modelWrapper.SetCustomHeight(height);
             }
         }
 
