@@ -500,6 +500,10 @@ namespace WindowsUI.LayoutObjectTree
     /// <param name="proposedSelection">The selection list of tree view items.</param>
     private void UpdateModelSelection(List<LOTTreeViewItem> proposedSelection)
     {
+      if (this.mModel == null)
+      {
+        return;
+      }
       this.CommitRenameIfPending();
       UInt64[] itemKeys = new UInt64[proposedSelection.Count];
       for (Int32 i = 0; i < proposedSelection.Count; i++)
