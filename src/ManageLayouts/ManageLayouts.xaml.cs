@@ -1282,6 +1282,7 @@ namespace WindowsUI.ManageLayouts
 				// inside the list, we are hovering over blank space, so
 				// paste the item at the end of the list.
 				targetItem = null;
+				DesignateDropTarget(null, Items.Count);
 			}
 
 			if (targetItem != null)
@@ -1575,6 +1576,7 @@ namespace WindowsUI.ManageLayouts
 					UpdateMenu();
 					break;
 			}
+			LayoutList.SelectionChanged -= LayoutList_SelectionChanged;
 			LayoutList.SelectionChanged += LayoutList_SelectionChanged;
 		}
 		private void UpdateAll()
