@@ -174,32 +174,32 @@ namespace WindowsUI
 			string window_name, height, width, top, left;
 			window_name = tboxWndName.Text;
 
-			// ret comes from the name alone, and the later calls' results are not read. Once the
-			// name is accepted, all five strings are stored and the dialog closes.
+			// ret holds the result of each store in turn, and a failed store skips the rest. Once
+			// all five strings are accepted, the dialog closes.
 			bool ret = modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndName, ref window_name);
 			if (ret)
 			{			
 				// While the placeholder shows, its text is not the user's value, so an empty
 				// string is stored instead.
 				height = tboxWndHeight.IsPlaceholderActive ? "" : tboxWndHeight.Text;
-				modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndHeight, ref height);
+				ret = modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndHeight, ref height);
 			}			
 			if (ret)
 			{			
 				width = tboxWndWidth.IsPlaceholderActive ? "" : tboxWndWidth.Text;
-				modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndWidth, ref width);			
+				ret = modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndWidth, ref width);			
 			}
 			if (ret)
 			{			
 				// Top and left use FMCalcValidationTextBox, which has no placeholder, so Text is
 				// stored as is.
 				top = tboxWndTop.Text;
-				modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndTop, ref top);			
+				ret = modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndTop, ref top);			
 			}
 			if (ret)
 			{			
 				left = tboxWndLeft.Text;
-				modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndLeft, ref left);
+				ret = modelWrapper.SetCalcString((int)CalcStorageIndex.kCalcPosWndLeft, ref left);
 			}	
 
 			if (ret)
