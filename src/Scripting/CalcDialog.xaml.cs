@@ -2032,6 +2032,7 @@ namespace WindowsUI.Scripting
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            SystemParameters.StaticPropertyChanged -= SystemParameters_StaticPropertyChanged;
             // Layout saved as four values. [0] is the fields column width. [1] is 1 if the
             // function panel is shown, else 0. [2] is the result row height, or 0 without a result
             // pane. [3] is the help row height. At startup, -1 means no saved value.

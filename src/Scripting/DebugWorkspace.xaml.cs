@@ -368,6 +368,7 @@ namespace WindowsUI.Scripting
             // The timer is stopped so a pending delayed rebuild cannot touch the window or model
             // after closing.
             mRebuildAllDisplayTimer.Stop();
+            SystemParameters.StaticPropertyChanged -= new PropertyChangedEventHandler(SystemParameters_StaticPropertyChanged);
             mModel.CloseDebuggerWindow();
         }
         #endregion
