@@ -189,7 +189,7 @@ namespace WindowsUI.Scripting
         {
             // Collapse all needs no selection, only the middle pane and access to the active
             // script.
-            if (mActivePanel == Panel.Middle && tabBarControl.ActiveTab.ScriptView.GetScript().HasAccess())
+            if (mActivePanel == Panel.Middle && tabBarControl.ActiveTab != null && tabBarControl.ActiveTab.ScriptView.GetScript().HasAccess())
                 e.CanExecute = true;
         }
 
@@ -201,7 +201,7 @@ namespace WindowsUI.Scripting
 
         private void ExpandAllSteps_CanExecuted(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (mActivePanel == Panel.Middle && tabBarControl.ActiveTab.ScriptView.GetScript().HasAccess())
+            if (mActivePanel == Panel.Middle && tabBarControl.ActiveTab != null && tabBarControl.ActiveTab.ScriptView.GetScript().HasAccess())
                 e.CanExecute = true;
         }
 
