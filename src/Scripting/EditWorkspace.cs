@@ -583,7 +583,9 @@ namespace WindowsUI.Scripting
             System.Windows.Point mousePos = e.GetPosition(scriptsTree);
             System.Windows.Vector diff = mDragStartPoint - mousePos;
 
-            if (mAllowDrag && mMouseDown && e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
+            if (mAllowDrag && mMouseDown && e.LeftButton == System.Windows.Input.MouseButtonState.Pressed &&
+                (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance ||
+                 Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance))
             {
                 // Reordering is allowed only with an empty filter; a filtered list does not show
                 // the real order.
