@@ -564,7 +564,7 @@ namespace WindowsUI.Scripting
                         }
                         if (tabBarControl.ActiveTab != null)
                         {
-                            if (view != null)
+                            if (view != null && view.GetKey() == tabBarControl.ActiveTab.ScriptView.Key)
                             {
                                 // The tab label is refreshed from the script's current name.
                                 tabBarControl.ActiveTab.ScriptView.TabName = view.GetScript().GetName();
