@@ -9,12 +9,12 @@ namespace WindowsUI.Scripting
         private static Image mEmpty;
 
         /// <summary>
-        /// The name is ignored; every call returns the same cached 16 by 16 triangle image.
+        /// The name is ignored; every call returns a new 16 by 16 triangle image sharing a cached source.
         /// </summary>
         public static System.Windows.Controls.Image GetImage(string name)
         {
-            // The image is built lazily on the first call and shared afterwards, and a WPF element
-            // can have only one visual parent at a time.
+            // The image is built lazily on the first call and its source shared afterwards; a WPF element
+            // can have only one visual parent at a time, so each call returns a new element.
             if (mEmpty == null)
             {
                 mEmpty = new Image();
@@ -23,7 +23,7 @@ namespace WindowsUI.Scripting
                 mEmpty.Source = new BitmapImage(
                     new Uri("/WindowsUI;component/Scripting/Icons/TriangleRightWin.png", UriKind.Relative));
             }
-            return mEmpty;
+            return new Image { Width = mEmpty.Width, Height = mEmpty.Height, Source = mEmpty.Source };
         }
     }
 }
