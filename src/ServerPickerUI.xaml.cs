@@ -146,7 +146,7 @@ namespace WindowsUI
 
         /// <summary>
         /// Counts bonjour hosts added through the callback, so each callback reads the next child
-        /// index; LoadHosts resets it to 0 on every rebuild.
+        /// index; LoadHosts sets it to the loaded bonjour child count on every rebuild.
         /// </summary>
         private uint mBonjourAddIndex = 0;
         #endregion
@@ -235,6 +235,8 @@ namespace WindowsUI
                     mSignInCategory = category;
                 }
                 uint numberOfChildren = ServerPickerController.GetCountOfChildrenForKey(key);
+                if (category == mBonjourCategory)
+                    mBonjourAddIndex = numberOfChildren;
 
                 // Account for Host Categories being added to the UI. 
                 HostsSearchField.ResultCount = HostsSearchField.ResultCount + (int)numberOfChildren;
