@@ -862,7 +862,7 @@ namespace WindowsUI.Scripting
             }
             catch (Exception except)
             {
-                // NOTE: IN-63491 and IN-63493 - When choosing to open the scripts and set focus on the problem step and the script doesn't have a problem, it causes a crash.
+                // NOTE: When choosing to open the scripts and set focus on the problem step and the script doesn't have a problem, it causes a crash.
                 Strings.Log(except.Message);
             }
         }

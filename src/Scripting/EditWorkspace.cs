@@ -301,7 +301,7 @@ namespace WindowsUI.Scripting
                     scriptsTree.UnselectAll();
                     selectedListBoxItem.IsSelected = true;
                 }
-                if (scriptsTree.SelectedItems.Count == 1)       // right-click only works on script steps issue_0001569
+                if (scriptsTree.SelectedItems.Count == 1)       // right-click only works on script steps
                 {
                     ScriptItem scriptItem = selectedListBoxItem.Content as ScriptItem;
                     if (scriptItem != null && scriptItem.ScriptNode.HasEditAccess() && scriptItem.Type == ScriptItemType.Script)
@@ -515,7 +515,7 @@ namespace WindowsUI.Scripting
 							// Pressing an already selected item in a multi-selection keeps the
 							// selection, so that several items can be dragged. The release handler
 							// narrows it to that item if no drag happened.
-							if (listItem.IsSelected && scriptsTree.SelectedItems.Count > 1)   // issue_0001569
+							if (listItem.IsSelected && scriptsTree.SelectedItems.Count > 1)
                             {
                                 e.Handled = true;
                                 mTickCount = 0;
@@ -893,7 +893,7 @@ namespace WindowsUI.Scripting
                 // bottom quarter below, and the middle half drops into the folder as a new child.
                 // Example: for a 20 px row, Y < 5 is above, Y > 15 is below, and 5 to 15 is into.
                 // Other rows split at the half.
-                if (scriptItem.ScriptNode.GetType() == (int)ScriptItemType.Folder)   //issue_0001607
+                if (scriptItem.ScriptNode.GetType() == (int)ScriptItemType.Folder)
                 {
                     if (dragItemPoint.Y < height / 4)
                     {

@@ -486,7 +486,6 @@ namespace WindowsUI.Scripting
 
 				// to avoid an endless loop and waiting for the scriptList to render, we'll sync the scriptListAndTabs again
 				// since the control might not be fully processed until this method completes
-				// this will fix defect 2312
 				if (scriptsTree.SelectedItems.Count == 1 && foundIndex == scriptsTree.SelectedIndex)
 				{
 					SyncScriptListAndTabs();
