@@ -67,16 +67,16 @@ namespace WindowsUI.Scripting
             LinearGradientBrush inactiveHeaderBackground = new LinearGradientBrush();
             inactiveHeaderBackground.StartPoint = new System.Windows.Point(0.5, 0);
             inactiveHeaderBackground.EndPoint = new System.Windows.Point(0.5, 1);
-            inactiveHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)209, (byte)209, (byte)209), 0));
-            inactiveHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)151, (byte)151, (byte)151), 1));
+            inactiveHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(209, 209, 209), 0));
+            inactiveHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(151, 151, 151), 1));
 
             // Restore the highlight if we are switching away
             LinearGradientBrush fullyActiveBackground = new LinearGradientBrush();
             fullyActiveBackground.StartPoint = new System.Windows.Point(0.5, 0);
             fullyActiveBackground.EndPoint = new System.Windows.Point(0.5, 1);
             fullyActiveBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 0));
-            fullyActiveBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)241, (byte)241, (byte)241), 1));
-            SolidColorBrush inactiveLibraryTextBrush = new SolidColorBrush(System.Windows.Media.Color.FromRgb((byte)241, (byte)241, (byte)241));
+            fullyActiveBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(241, 241, 241), 1));
+            SolidColorBrush inactiveLibraryTextBrush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(241, 241, 241));
             // The old panel's header is reset first, so only the new panel's header shows as
             // active.
             if (this.mActivePanel == Panel.Left)
@@ -93,7 +93,7 @@ namespace WindowsUI.Scripting
             activeHeaderBackground.StartPoint = new System.Windows.Point(0.5, 0);
             activeHeaderBackground.EndPoint = new System.Windows.Point(0.5, 1);
             activeHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 0));
-            activeHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb((byte)224, (byte)224, (byte)224), 1));
+            activeHeaderBackground.GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromRgb(224, 224, 224), 1));
 
             // Get the text focused and highlighted immediately
             // It is important to this ordering (and the order above)
@@ -268,11 +268,11 @@ namespace WindowsUI.Scripting
                     foreach (ScriptItem item in this.scriptsTree.Items)
                     {
                         if (item.Type == ScriptItemType.Folder)
-                            folderScriptItems.Add(item as ScriptItem);
+                            folderScriptItems.Add(item);
                     }
                 }
                 else
-                    folderScriptItems.Add(scriptItem as ScriptItem);
+                    folderScriptItems.Add(scriptItem);
 
                 // isExpanded is read from the clicked folder once, before the loop, so every
                 // folder in the list gets the same action.
@@ -850,7 +850,7 @@ namespace WindowsUI.Scripting
                 foreach (ScriptItem item in scriptsTree.SelectedItems)
                 {
                     if (item.Type == ScriptItemType.Script)
-                        scriptList.Add(item as ScriptItem);
+                        scriptList.Add(item);
                 }
                 foreach (ScriptItem item in scriptList)
                 {

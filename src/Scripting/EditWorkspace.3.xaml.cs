@@ -678,7 +678,7 @@ namespace WindowsUI.Scripting
             UpdateMenuItems(cm);
             cm.StaysOpen = false;
 
-            this.OpenContextMenu(cm as ContextMenu);
+            this.OpenContextMenu(cm);
 
             return cm;
         }

@@ -91,7 +91,7 @@ namespace WindowsUI.Scripting
             {
                 // The view is read before DeleteTab, because ActiveTab changes once the tab is
                 // removed.
-                IScriptView scriptView = (IScriptView)tabBarControl.ActiveTab.ScriptView.GetScriptView();
+                IScriptView scriptView = tabBarControl.ActiveTab.ScriptView.GetScriptView();
 
                 // IsClosing is set before the tab is deleted, so it already holds while DeleteTab
                 // runs.

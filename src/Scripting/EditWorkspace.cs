@@ -147,7 +147,7 @@ namespace WindowsUI.Scripting
 
         public void FocusTab()
         {
-            FMScriptTab tab = (FMScriptTab)tabBarControl.ActiveTab;
+            FMScriptTab tab = tabBarControl.ActiveTab;
             if (tab != null)
             {
                 // Marks the active tab and redraws the tab bar so the change shows.

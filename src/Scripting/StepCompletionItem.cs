@@ -63,7 +63,7 @@ namespace WindowsUI.Scripting
                 int counter = 0;
                 foreach (ITextRun t in runList)
                 {
-                    int length = (int)t.GetLength();
+                    int length = t.GetLength();
                     String text = mName.Substring(counter, length);
                     counter += length;
                     System.Windows.Documents.Run run = new Run(text);

@@ -90,8 +90,8 @@ namespace WindowsUI.Scripting
 
             // The usable size is reduced by the border thickness so the stroke stays inside the
             // window edges.
-            double width = (double)this.Width - borderThickness;
-            double height = (double)this.ActualHeight - borderThickness;
+            double width = this.Width - borderThickness;
+            double height = this.ActualHeight - borderThickness;
 
             PolyLineSegment polySegment = new PolyLineSegment();
             // Points run clockwise from the left side of the notch base, up to an apex 2 units
