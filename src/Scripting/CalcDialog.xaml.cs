@@ -26,7 +26,7 @@ namespace WindowsUI.Scripting
         private const double kMaxCompletionToolTipDescriptionWidth = 200;
         private const double functionTreeScrollBarExtraPadding = 3;
         private const double functionTreeIndentToIconOffset = 5;
-        private const int FMTextLimit = 30000;
+        private const int FMTextLimit = (int)MaxCalcText.kMaxCalcTextEditBoxLimit;
 
         private ICalcModel mModel;
         private MenuItem mCurrentLeftMenu;

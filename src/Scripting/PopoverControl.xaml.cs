@@ -88,9 +88,9 @@ namespace WindowsUI.Scripting
         {
             Resize();
             list.Width = Width - 7;
-            // The 12 is kTailSize. When opening down, the list sits below the tail at 12 + 3. When
+            // When opening down, the list sits below the tail at kTailSize + 3. When
             // opening up, the tail is under the box and the list starts at 3.
-            list.Height= Height- (12 + 6);
+            list.Height= Height- (kTailSize + 6);
             Thickness m = list.Margin;
             if (mOpenUp)
             {
@@ -98,7 +98,7 @@ namespace WindowsUI.Scripting
             }
             else
             {
-                m.Top = 12 + 3;
+                m.Top = kTailSize + 3;
             }
             list.Margin = m;
             int currIndex = list.SelectedIndex;
