@@ -705,7 +705,6 @@ namespace WindowsUI.Scripting
             {
                 mCurrentRightMenu.IsChecked = false;
                 mCurrentRightMenu = mnu;
-                FunctionFilter findType = (FunctionFilter)int.Parse(mCurrentRightMenu.Tag.ToString());
                 RebuildFunctionList();
                 if (functionTree.Items.Count > 0)
                     functionTree.ScrollIntoView(functionTree.Items[0]);

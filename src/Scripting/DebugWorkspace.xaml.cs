@@ -547,8 +547,7 @@ namespace WindowsUI.Scripting
 
         private void UpdatePauseOnError()
         {
-            bool pauseOnError = mModel.GetPauseOnError();
-            checkboxPauseOnError.IsChecked = pauseOnError;
+            checkboxPauseOnError.IsChecked = mModel.GetPauseOnError();
         }
 
         private void checkboxPauseOnError_Click(object sender, RoutedEventArgs e)

@@ -408,8 +408,7 @@ namespace WindowsUI.Scripting
                 }
                 if (ct.Type == ScriptItemType.Folder && node.IsExpanded())
                 {
-                    IScriptNode[] childNodeList = node.GetAllChildren();
-                    index = this.AddFolderChildren(ct, childNodeList, selectedItems);
+                    index = this.AddFolderChildren(ct, node.GetAllChildren(), selectedItems);
                 }
             }
             // Returns the index of the last row inserted; if nodeList is empty this is the
@@ -752,8 +751,7 @@ namespace WindowsUI.Scripting
         {
             if (isv != null)
             {
-                FMScriptTab mt = new FMScriptTab(new ScriptView(isv, this));
-                this.tabBarControl.AddTab(mt, true);
+                this.tabBarControl.AddTab(new FMScriptTab(new ScriptView(isv, this)), true);
             }
         }
 
@@ -813,8 +811,7 @@ namespace WindowsUI.Scripting
                         // is added for it, so it is shown in only one place.
                         if (this.mWorkspaceModel.IsInWindow(isv, true))
                             this.mScriptingModel.CloseWindow(isv);
-                        FMScriptTab mt = new FMScriptTab(sv);
-                        this.tabBarControl.AddTab(mt, activate);
+                        this.tabBarControl.AddTab(new FMScriptTab(sv), activate);
                         success = true;
                     }
                     else

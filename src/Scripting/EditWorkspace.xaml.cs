@@ -673,8 +673,7 @@ namespace WindowsUI.Scripting
                             FMTab tab = tabBarControl.FindTab(viewToLoad.Key);
                             if (tab == null)
                             {
-                                FMScriptTab newTab = new FMScriptTab(viewToLoad);
-                                tabBarControl.AddTab(newTab, true);
+                                tabBarControl.AddTab(new FMScriptTab(viewToLoad), true);
                             }
                             else
                             {

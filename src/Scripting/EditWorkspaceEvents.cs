@@ -178,8 +178,7 @@ namespace WindowsUI.Scripting
 			foreach (IWindow window in mScriptingModel.GetWindows())
 			{
 				MenuItem item = new MenuItem();
-				string title = window.GetName();
-				item.Header = title;
+				item.Header = window.GetName();
 				item.Tag = window;
 				item.Click += new RoutedEventHandler(mainMenuWindow_ItemClicked);
 				item.IsChecked = window.IsActive();
@@ -405,12 +404,9 @@ namespace WindowsUI.Scripting
 			// Make sure that the list box has actually repainted
 			if (scriptsTree.SelectedItems.Count > 0)
 			{
-				int idx = scriptsTree.SelectedIndex;
-				object o = scriptsTree.Items.GetItemAt(idx);
-				scriptsTree.ScrollIntoView(o);
+				scriptsTree.ScrollIntoView(scriptsTree.Items.GetItemAt(scriptsTree.SelectedIndex));
 
-				ListBoxItem i = (ListBoxItem)scriptsTree.ItemContainerGenerator.ContainerFromItem(scriptsTree.SelectedItem);
-				Keyboard.Focus(i);
+				Keyboard.Focus((ListBoxItem)scriptsTree.ItemContainerGenerator.ContainerFromItem(scriptsTree.SelectedItem));
 			}
 
 		}
@@ -711,8 +707,7 @@ namespace WindowsUI.Scripting
 								if ((scriptsTree.Items[idx] as ScriptItem).Indent < item.Indent)
 								{
 									scriptsTree.SelectedIndex = idx;
-									ListBoxItem i = (ListBoxItem)scriptsTree.ItemContainerGenerator.ContainerFromItem(scriptsTree.SelectedItem);
-									Keyboard.Focus(i);
+									Keyboard.Focus((ListBoxItem)scriptsTree.ItemContainerGenerator.ContainerFromItem(scriptsTree.SelectedItem));
 									break;
 								}
 							}

@@ -1019,8 +1019,7 @@ namespace WindowsUI.Scripting
                     return;
                 if (badge == null)
                 {
-                    ListBoxItem container = fabric.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-                    badge = container;
+                    badge = fabric.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 }
                 if (badge != null)
                     mHost.ShowPopover(badge, item.Step, item, fromKeyboard);

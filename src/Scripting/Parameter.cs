@@ -140,8 +140,7 @@ namespace WindowsUI.Scripting
                     {
                         // A required but unspecified parameter gets a light red background;
                         // SaveUIElementProperties keeps it so the popup can restore it.
-                        SolidColorBrush brush = new SolidColorBrush(Color.FromRgb(255, 228, 226));
-                        mUIElement.Background = brush;
+                        mUIElement.Background = new SolidColorBrush(Color.FromRgb(255, 228, 226));
                     }
                     mInlineParam.AddHandler(Hyperlink.ClickEvent, new RoutedEventHandler(Activate));
                 }
@@ -260,8 +259,7 @@ namespace WindowsUI.Scripting
 
             // Create the calcwidget object from parameter
             CalcWidget calcWidget = new CalcWidget(this);
-            var mainWindow = System.Windows.Window.GetWindow(GetFabric());
-            calcWidget.Owner = mainWindow;
+            calcWidget.Owner = System.Windows.Window.GetWindow(GetFabric());
 
             Fabric fabric = GetFabric();
             // Get the fabric and fabric item and make sure they are in view
@@ -392,8 +390,7 @@ namespace WindowsUI.Scripting
                     if (mParameter.StartEditing())
                     {
                         ListWidget listWidget = new ListWidget(this);
-                        var window = System.Windows.Window.GetWindow(GetFabric());
-                        listWidget.Owner = window;
+                        listWidget.Owner = System.Windows.Window.GetWindow(GetFabric());
                         // The sender is assumed to be the hyperlink; ActivateUI passes
                         // mInlineParam for this reason.
                         Hyperlink hyperLink = sender as Hyperlink;
@@ -403,8 +400,7 @@ namespace WindowsUI.Scripting
                         var frameworkElement = FindAncestor(hyperLink);
                         if (frameworkElement != null)
                         {
-                            var contentStartPoint = frameworkElement.PointToScreen(rect.Location);
-                            System.Windows.Point screenHyperLinkPoint = contentStartPoint;
+                            System.Windows.Point screenHyperLinkPoint = frameworkElement.PointToScreen(rect.Location);
                             screenHyperLinkPoint = Helper.AdjustForDPI(screenHyperLinkPoint, System.Windows.Window.GetWindow(mStep.GetScript().GetFabric()));
                             // One pixel back and up lays the list over the value text.
                             listWidget.Left = screenHyperLinkPoint.X - 1;
