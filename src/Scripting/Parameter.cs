@@ -286,16 +286,16 @@ namespace WindowsUI.Scripting
 
             calcWidget.Left = screenTopLeft.X - calcWidget.textBox.Margin.Left;
 
-            double offsetWhatever = FabricItem.RightSquareBraceWidth +
+            double reservedRightWidth = FabricItem.RightSquareBraceWidth +
                 FabricItem.SpaceWidth + fabricItem.PlusIcon.Width + FabricItem.FabricPaddingRight;
             double totalAvaliableCalcSpace = screenTopRight.X - screenTopLeft.X;
 
             // When the room to the right is no larger than the brace, space, plus icon and
             // padding, the widget is not shown and CalcWidgetShown stays false.
-            if (totalAvaliableCalcSpace > offsetWhatever)
+            if (totalAvaliableCalcSpace > reservedRightWidth)
             {
                 // Tada.  Width of calcWidget is calculated here.
-                calcWidget.Width = totalAvaliableCalcSpace - offsetWhatever + calcWidget.HorizontalOverhead();
+                calcWidget.Width = totalAvaliableCalcSpace - reservedRightWidth + calcWidget.HorizontalOverhead();
                 // The inline element takes the widget width less its overhead, so the text under
                 // the widget covers the same span.
                 UIElement.Width = calcWidget.Width - calcWidget.HorizontalOverhead();

@@ -63,20 +63,20 @@ namespace WindowsUI.Scripting
             {
                 lineSpacing = 32;
             }
-            double h = 0;
+            double height = 0;
             foreach (IScriptStepParameter param in mStep.GetOptionalParameters())
             {
                 if (param.GetParameterType() == ParameterType.kSeparator)
                 {
-                    h += kSeparatorSpacing;
+                    height += kSeparatorSpacing;
                 }
                 else
                 {
-                    h += lineSpacing;
+                    height += lineSpacing;
                 }
             }
-            h += 20;
-            Height = h;
+            height += 20;
+            Height = height;
             UpdateLayout();
         }
 
@@ -102,13 +102,13 @@ namespace WindowsUI.Scripting
             }
             list.Margin = m;
             int currIndex = list.SelectedIndex;
-            var lst = new System.Collections.Generic.List<object>();
+            var rows = new System.Collections.Generic.List<object>();
             IScriptStepParameter[] parameters = mStep.GetOptionalParameters();
             // With no optional settings there is nothing to show. mCanClose is forced on because
             // this can run inside a dialog or list choice that has cleared it.
             if (parameters.Length == 0)
             {
-                list.ItemsSource = lst;
+                list.ItemsSource = rows;
                 mCanClose = true;
                 Close();
                 return;
@@ -117,17 +117,17 @@ namespace WindowsUI.Scripting
             {
                 if (param.GetParameterType() == ParameterType.kSeparator)
                 {
-                    lst.Add(new Separator());
+                    rows.Add(new Separator());
                 }
                 else
                 {
-                    lst.Add(new PopoverItem(param, mStep));
+                    rows.Add(new PopoverItem(param, mStep));
                 }
             }
             // Rebinding regenerates the combo boxes and can fire SelectionChanged. The flag makes
             // that handler ignore it, so no drop-down opens during the rebuild.
             mProcessSelectionChange = false;
-            list.ItemsSource = lst;
+            list.ItemsSource = rows;
             mProcessSelectionChange = true;
             // Items are new objects, so the same position is reselected, not the same item.
             list.SelectedIndex = currIndex;
@@ -198,9 +198,9 @@ namespace WindowsUI.Scripting
             guidelines.GuidelinesX.Add(0.5 + 500);
             guidelines.GuidelinesY.Add(0.5 + 500);
             dc.PushGuidelineSet(guidelines);
-            Pen LtLt_Gray_border = new Pen();
-            LtLt_Gray_border.Brush = Brushes.LightGray;
-            LtLt_Gray_border.Thickness = 1;
+            Pen borderPen = new Pen();
+            borderPen.Brush = Brushes.LightGray;
+            borderPen.Thickness = 1;
             PathGeometry pathGeometry = new PathGeometry();
             PathFigure pathFigure = new PathFigure();
             double left   = 1;
@@ -240,7 +240,7 @@ namespace WindowsUI.Scripting
             pathFigure.Segments.Add(new ArcSegment(new Point(4, top),           new Size(4, 4), 90, false, SweepDirection.Clockwise, true));
             pathGeometry.Figures.Add(pathFigure);
             SolidColorBrush backgroundFill = new SolidColorBrush(Color.FromRgb(241, 241, 241));
-            dc.DrawGeometry(backgroundFill, LtLt_Gray_border, pathGeometry);
+            dc.DrawGeometry(backgroundFill, borderPen, pathGeometry);
         }
 
         /// <summary>
@@ -249,15 +249,15 @@ namespace WindowsUI.Scripting
         /// </summary>
         private PopoverItem GetPopoverItem(UIElement source)
         {
-            DependencyObject test = (DependencyObject)source;
-            while (test != null && !(test is ListBoxItem))
+            DependencyObject element = (DependencyObject)source;
+            while (element != null && !(element is ListBoxItem))
             {
-                test = System.Windows.Media.VisualTreeHelper.GetParent(test);
+                element = System.Windows.Media.VisualTreeHelper.GetParent(element);
             }
             PopoverItem pi = null;
-            if (test != null)
+            if (element != null)
             {
-                pi = ((ListBoxItem)test).Content as PopoverItem;
+                pi = ((ListBoxItem)element).Content as PopoverItem;
             }
             return pi;
         }
@@ -302,12 +302,12 @@ namespace WindowsUI.Scripting
         {
             mCanClose = false;
             mFabric.HasDialogUp = true;
-            bool rc1 = pi.GetParameter().LaunchDialog(Window.GetWindow(this));
+            bool dialogChanged = pi.GetParameter().LaunchDialog(Window.GetWindow(this));
             // Read before HasDialogUp is cleared. Notifications queued while the dialog was up
             // count as a change even when the dialog reports none.
-            bool rc2 = mFabric.HasQueuedNotifications;
+            bool hadQueuedNotifications = mFabric.HasQueuedNotifications;
             mFabric.HasDialogUp = false;
-            ReflectChange(rc1 || rc2);
+            ReflectChange(dialogChanged || hadQueuedNotifications);
             mCanClose = true;
         }
         
