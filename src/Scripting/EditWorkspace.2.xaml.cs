@@ -168,26 +168,26 @@ namespace WindowsUI.Scripting
                 this.ShowHideScriptManagementUI(nodeList);
                 this.scriptsTree.Items.Clear();
                 List<ScriptItem> selectedItems = new List<ScriptItem>();
-                int ii = 0;
+                int siblingIndex = 0;
                 foreach (IScriptNode node in nodeList)
                 {
-                    // Top-level rows get indent 0 and no parent; ii is the row's position among
-                    // its siblings.
-                    ScriptItem ct = new ScriptItem(this, node, null, ii, 0);
-                    ct.ShowCheckboxes = this.mShowMenuItems;
-                    ct.SetItemWidth(this.scriptsTree.ActualWidth);
-                    ii++;
-                    this.scriptsTree.Items.Add(ct);
+                    // Top-level rows get indent 0 and no parent; siblingIndex is the row's
+                    // position among its siblings.
+                    ScriptItem item = new ScriptItem(this, node, null, siblingIndex, 0);
+                    item.ShowCheckboxes = this.mShowMenuItems;
+                    item.SetItemWidth(this.scriptsTree.ActualWidth);
+                    siblingIndex++;
+                    this.scriptsTree.Items.Add(item);
                     if (node.IsSelected())
                     {
                         RefreshNodeInRenameScript(node);
-                        selectedItems.Add(ct);
+                        selectedItems.Add(item);
                     }
                     // Expanded folders are filled in right away, recursively, so the tree comes
                     // back in the same open state as before.
-                    if (ct.Type == ScriptItemType.Folder && ct.Expanded)
+                    if (item.Type == ScriptItemType.Folder && item.Expanded)
                     {
-                        this.AddFolderChildren(ct, node.GetAllChildren(), selectedItems);
+                        this.AddFolderChildren(item, node.GetAllChildren(), selectedItems);
                     }
                 }
                 this.HandleLeftPanelResize();
@@ -374,15 +374,15 @@ namespace WindowsUI.Scripting
                 compatibility = this.tabBarControl.ActiveTab.ScriptView.GetCompatibility();
             double itemWidth = this.GetRightPanelItemWidth();
             // Steps are inserted one after another, starting right after the category row.
-            int ii = this.libraryTree.Items.IndexOf(parent);
+            int insertIndex = this.libraryTree.Items.IndexOf(parent);
             foreach (ISearchResult node in nodeList)
             {
-                ii++;
+                insertIndex++;
                 ScriptStepItem st = new ScriptStepItem(node.GetReferencedObjectAsIScriptStep(), this.mIsHighContrast);
                 st.Description = node.GetDescription();
                 st.SetItemWidth(itemWidth);
                 st.Recolor(compatibility);
-                this.libraryTree.Items.Insert(ii, st);
+                this.libraryTree.Items.Insert(insertIndex, st);
             }
         }
 
@@ -392,23 +392,23 @@ namespace WindowsUI.Scripting
             // and return the index of their last inserted row, so the next sibling goes in after
             // the whole subtree rather than inside it.
             int index = this.scriptsTree.Items.IndexOf(parent);
-            int ii = 0;
+            int siblingIndex = 0;
             foreach (IScriptNode node in nodeList)
             {
-                ScriptItem ct = new ScriptItem(this, node, parent, ii, parent.Indent + 1);
-                ct.ShowCheckboxes = this.mShowMenuItems;
-                ct.SetItemWidth(this.scriptsTree.ActualWidth);
-                ii++;
+                ScriptItem item = new ScriptItem(this, node, parent, siblingIndex, parent.Indent + 1);
+                item.ShowCheckboxes = this.mShowMenuItems;
+                item.SetItemWidth(this.scriptsTree.ActualWidth);
+                siblingIndex++;
                 index++;
-                this.scriptsTree.Items.Insert(index, ct);
+                this.scriptsTree.Items.Insert(index, item);
                 if (node.IsSelected() && selectedItems != null)
                 {
-                    selectedItems.Add(ct);
+                    selectedItems.Add(item);
                     RefreshNodeInRenameScript(node);
                 }
-                if (ct.Type == ScriptItemType.Folder && node.IsExpanded())
+                if (item.Type == ScriptItemType.Folder && node.IsExpanded())
                 {
-                    index = this.AddFolderChildren(ct, node.GetAllChildren(), selectedItems);
+                    index = this.AddFolderChildren(item, node.GetAllChildren(), selectedItems);
                 }
             }
             // Returns the index of the last row inserted; if nodeList is empty this is the
@@ -424,11 +424,11 @@ namespace WindowsUI.Scripting
             // emptied first so their grandchildren don't stop the loop early.
             while (this.scriptsTree.Items.Count > index + 1)
             {
-                var temp = this.scriptsTree.Items[index + 1] as ScriptItem;
-                if (temp.GetParent() != parent)
+                var child = this.scriptsTree.Items[index + 1] as ScriptItem;
+                if (child.GetParent() != parent)
                     break;
-                if (temp.Type == ScriptItemType.Folder && temp.Expanded)
-                    this.RemoveFolderChildren(temp);
+                if (child.Type == ScriptItemType.Folder && child.Expanded)
+                    this.RemoveFolderChildren(child);
                 this.scriptsTree.Items.RemoveAt(index + 1);
             }
         }
@@ -456,11 +456,11 @@ namespace WindowsUI.Scripting
                 if (favoriteSteps.Length > 0)
                 {
                     bool expand = this.mExpandedNodes.Contains(this.mScriptingModel.GetFavoritesCategory());
-                    ScriptStepItem cateogireItem = new ScriptStepItem(this.mScriptingModel.GetFavoritesCategory(), expand, this.mIsHighContrast, true);
-                    cateogireItem.SetItemWidth(itemWidth);
+                    ScriptStepItem favoritesItem = new ScriptStepItem(this.mScriptingModel.GetFavoritesCategory(), expand, this.mIsHighContrast, true);
+                    favoritesItem.SetItemWidth(itemWidth);
                     // Favourites always go in at index 0, which AddFavoriteChildren relies on when
                     // it starts inserting at 1.
-                    this.libraryTree.Items.Insert(0, cateogireItem);
+                    this.libraryTree.Items.Insert(0, favoritesItem);
                     if (expand)
                         this.AddFavoriteChildren(favoriteSteps);
                 }

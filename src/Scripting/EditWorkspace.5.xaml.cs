@@ -210,8 +210,8 @@ namespace WindowsUI.Scripting
             // The tab is captured before the dialog opens and is re-activated only when the dialog
             // reports a change that needs it.
             FMTab preActiveTab = tabBarControl.ActiveTab;
-            bool bTrackThumbnail = mScriptingModel.OpenScriptingPreferencesDialog();
-            if (bTrackThumbnail && preActiveTab != null)
+            bool preferencesChanged = mScriptingModel.OpenScriptingPreferencesDialog();
+            if (preferencesChanged && preActiveTab != null)
             {
                 // Force re-activate the tab to take effect of new Preferences
                 tabBarControl.ActivateTab(preActiveTab.Index);
@@ -333,16 +333,16 @@ namespace WindowsUI.Scripting
                     // This is called before the menu for the selected item is built.
                     OnContextualMenuDisplay();
 
-                    ListBoxItem tree = libraryTree.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                    ListBoxItem row = libraryTree.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                     if (item.Type == ScriptStepItemType.ScriptStep)
                     {
                         menu = (ContextMenu)Resources["ScriptStepContextMenu"];
                         menu.StaysOpen = false;
-                        menu.PlacementTarget = tree;
+                        menu.PlacementTarget = row;
                         menu.Placement = PlacementMode.Relative;
                         // The menu opens just below the selected row instead of at the mouse
                         // position.
-                        menu.VerticalOffset = tree.ActualHeight;
+                        menu.VerticalOffset = row.ActualHeight;
                         menu.HorizontalOffset = 100; // Total guess
 
                         OpenContextMenu(menu);
@@ -352,9 +352,9 @@ namespace WindowsUI.Scripting
                     {
                         menu = (ContextMenu)Resources["CategoryContextMenu"];
                         menu.StaysOpen = false;
-                        menu.PlacementTarget = tree;
+                        menu.PlacementTarget = row;
                         menu.Placement = PlacementMode.Relative;
-                        menu.VerticalOffset = tree.ActualHeight;
+                        menu.VerticalOffset = row.ActualHeight;
                         menu.HorizontalOffset = 100; // Total guess
 
                         OpenContextMenu(menu);
@@ -677,20 +677,20 @@ namespace WindowsUI.Scripting
                 editScriptGrid.ColumnDefinitions[1].MinWidth = 4;        // Show the right panel now
                 editScriptGrid.ColumnDefinitions[1].Width = gap;         // Show the right panel now
 
-                GridLength minWidth = new GridLength(mRightPanelDefaultWidth, GridUnitType.Pixel);// Width to exisiting spliter of middle and right pane
+                GridLength width = new GridLength(mRightPanelDefaultWidth, GridUnitType.Pixel);// Width to exisiting spliter of middle and right pane
                 editScriptGrid.ColumnDefinitions[2].MinWidth = mRightPanelDefaultWidth;        // Show the right panel now
-                editScriptGrid.ColumnDefinitions[2].Width = minWidth;         // Show the right panel now
+                editScriptGrid.ColumnDefinitions[2].Width = width;         // Show the right panel now
             }
             else
             {
                 // MinWidth is zeroed along with Width; a column's MinWidth overrides a smaller
                 // Width, so leaving it set would keep the column from collapsing.
-                GridLength minWidth = new GridLength(0, GridUnitType.Pixel); // Width to exisiting spliter of middle and right pane
+                GridLength width = new GridLength(0, GridUnitType.Pixel); // Width to exisiting spliter of middle and right pane
                 editScriptGrid.ColumnDefinitions[1].MinWidth = 0;            // Hide the right panel now
-                editScriptGrid.ColumnDefinitions[1].Width = minWidth;        // Hide the right panel now
+                editScriptGrid.ColumnDefinitions[1].Width = width;        // Hide the right panel now
                 
                 editScriptGrid.ColumnDefinitions[2].MinWidth = 0;            // Reset right pane to zero for hidden
-                editScriptGrid.ColumnDefinitions[2].Width = minWidth;        // Reset right pane to zero for hidden
+                editScriptGrid.ColumnDefinitions[2].Width = width;        // Reset right pane to zero for hidden
             }
             // The flag is set before UpdateRightPanelButton and UpdateConstraints because both
             // read it.
