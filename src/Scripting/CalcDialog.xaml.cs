@@ -948,9 +948,9 @@ namespace WindowsUI.Scripting
         private void UpdateResult(bool startup = false)
         {
             string retStr;
-            bool isBeta = this.AutoEval.IsChecked.Value == false; // Alt evaluation mode.
+            bool isManualEvaluation = this.AutoEval.IsChecked.Value == false; // Manual evaluation mode.
             // Apply state to non-display formatted text; also force a new private ExpressionContext.
-            bool forceReevaluation = !startup & isBeta; // Set when beta and manual intervention, including Alt-P.
+            bool forceReevaluation = !startup & isManualEvaluation; // Set when manual evaluation and manual intervention, including Alt-P.
 
             // selection.start
             int startPosIn = textBox.CaretIndex;
@@ -968,7 +968,7 @@ namespace WindowsUI.Scripting
             Result.Text = retStr;
 
             // Don't hunt and scroll for errors paying no attention.
-            if (err.OK() == false && (isBeta || startup))
+            if (err.OK() == false && (isManualEvaluation || startup))
             {
                 AdjustSelection(startPosIn, errLen, envnString);
             }
@@ -1256,23 +1256,23 @@ namespace WindowsUI.Scripting
             // Testing condition for vertical height change. Special cases (similar below):
             // 1. Context list is tall; 2. Many lines of calc completion description. 3. Lines are
             // long.
-            bool dupOvershoot = false;
+            bool descriptionTruncated = false;
             if (mCalcCompletionAboveLine == true && ((calcEditorHeight - (completionUIMargin.Bottom + calcCompletionHeight)) < 0))
             {
                 // The overshoot is negative here, so adding it shrinks the description by exactly
                 // the amount that would spill past the top of the client area.
                 calcCompletionDescription.Height = calcCompletionDescription.ActualHeight + (calcEditorHeight - (completionUIMargin.Bottom + calcCompletionHeight));
-                dupOvershoot = true;
+                descriptionTruncated = true;
             }
             else if ((mCalcCompletionAboveLine == false) && ((completionUIMargin.Top + calcCompletionHeight) > clientArea.ActualHeight))
             {
                 // Same as above for the downward case. The description is cut by the amount that
                 // would pass the bottom edge.
                 calcCompletionDescription.Height = calcCompletionDescription.ActualHeight + (calcEditorHeight - (completionUIMargin.Top + calcCompletionHeight));
-                dupOvershoot = true;
+                descriptionTruncated = true;
             }
             // Show all the description as a tip if truncated.
-            if (dupOvershoot == true)
+            if (descriptionTruncated == true)
             {
                 // The cut-off description is shown in full as a wrapped tooltip, 200 wide.
                 TextBlock toolTipText = new TextBlock();

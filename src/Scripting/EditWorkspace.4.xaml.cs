@@ -18,15 +18,15 @@ namespace WindowsUI.Scripting
     {
         void OpenProblemScriptsInTabs()
         {
-            IScriptNode[] missingScriptItems = mWorkspaceModel.GetProblemScriptNodes();
-            if (missingScriptItems.Count() > 0)
+            IScriptNode[] problemScriptNodes = mWorkspaceModel.GetProblemScriptNodes();
+            if (problemScriptNodes.Count() > 0)
             {
                 // Special tab mode is switched on only for a single selection, and off again after
                 // the tabs open. A multi-selection opens the tabs in normal mode.
                 if (scriptsTree.SelectedItems.Count == 1)
                     tabBarControl.IsSpecialTabMode = true;
 
-                OpenScriptNodesInNewTabs(missingScriptItems, true);
+                OpenScriptNodesInNewTabs(problemScriptNodes, true);
 
                 if (scriptsTree.SelectedItems.Count == 1)
                     tabBarControl.IsSpecialTabMode = false;
@@ -675,9 +675,9 @@ namespace WindowsUI.Scripting
 
             // With one script selected, problem scripts only decide whether the preview tab shows.
             // With several selected, every problem script opens in its own tab.
-            IScriptNode[] missingScriptItems = mWorkspaceModel.GetProblemScriptNodes();
+            IScriptNode[] problemScriptNodes = mWorkspaceModel.GetProblemScriptNodes();
             if (scriptsTree.SelectedItems.Count == 1)
-                ShowPreviewTab(missingScriptItems.Count() > 0);
+                ShowPreviewTab(problemScriptNodes.Count() > 0);
             else
                 OpenProblemScriptsInTabs();
 

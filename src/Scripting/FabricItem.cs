@@ -254,12 +254,12 @@ namespace WindowsUI.Scripting
                     {
                         if (mStep.GetID() == verbType.vComment)
                         {
-                            IScriptStepParameter[] v = mStep.GetVisibleParameters();
+                            IScriptStepParameter[] visibleParameters = mStep.GetVisibleParameters();
 
                             // If a comment has zero non-whitespace characters,
                             // keep the plus signal on, since it's still usable.
                             // Must update calcfabric if this type doesn't apply. 
-                            if (v.Length != 0 && v[0].GetValue().Length > 0) // only do first parameter
+                            if (visibleParameters.Length != 0 && visibleParameters[0].GetValue().Length > 0) // only do first parameter
                             {
                                 // Also set when the comment's first visible parameter holds only
                                 // whitespace, since only Length is tested. An empty first

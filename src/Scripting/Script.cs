@@ -123,9 +123,9 @@ namespace WindowsUI.Scripting
             // so ContainerFromIndex returns null for the rest and they are skipped.
             fabric.UpdateLayout();
 
-            for (int index2 = 0; index2 < fabric.Items.Count; ++index2)
+            for (int rowIndex = 0; rowIndex < fabric.Items.Count; ++rowIndex)
             {
-                ListBoxItem item = fabric.ItemContainerGenerator.ContainerFromIndex(index2) as ListBoxItem;
+                ListBoxItem item = fabric.ItemContainerGenerator.ContainerFromIndex(rowIndex) as ListBoxItem;
                 if (item != null)
                 {
                     FabricItem fabricItem = item.Content as FabricItem;
