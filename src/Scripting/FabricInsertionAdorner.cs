@@ -18,8 +18,8 @@ namespace WindowsUI.Scripting
 			Folder
 		}
 
-		private Point mP;
-		private Rect mR;
+		private Point mInsertionPoint;
+		private Rect mFolderRect;
 		private FabricInsertionAdorner.FabricDragFeedbackType mFeedbackType;
 		private UIElement mAadornedElement;
 		private Visibility mScrollBarVisibility;
@@ -35,14 +35,14 @@ namespace WindowsUI.Scripting
 
 		public void DrawFeedback(Point p)
 		{
-			this.mP = p;
+			this.mInsertionPoint = p;
 			this.mFeedbackType = FabricInsertionAdorner.FabricDragFeedbackType.InsertionPosition;
 			base.InvalidateVisual();
 		}
 
 		public void DrawFolderFeedback(Rect r)
 		{
-			this.mR = r;
+			this.mFolderRect = r;
 			this.mFeedbackType = FabricInsertionAdorner.FabricDragFeedbackType.Folder;
 			base.InvalidateVisual();
 		}
@@ -64,10 +64,10 @@ namespace WindowsUI.Scripting
 						{
 							width -= SystemParameters.VerticalScrollBarWidth;
 						}
-						double num = 3.0;
+						double dotRadius = 3.0;
 						Pen pen = new Pen(Brushes.Blue, 1.0);
-						dc.DrawEllipse(Brushes.Blue, pen, new Point(this.mP.X, this.mP.Y), num, num);
-						dc.DrawLine(new Pen(Brushes.Blue, 1.0), new Point(this.mP.X, this.mP.Y), new Point(width, this.mP.Y));
+						dc.DrawEllipse(Brushes.Blue, pen, new Point(this.mInsertionPoint.X, this.mInsertionPoint.Y), dotRadius, dotRadius);
+						dc.DrawLine(new Pen(Brushes.Blue, 1.0), new Point(this.mInsertionPoint.X, this.mInsertionPoint.Y), new Point(width, this.mInsertionPoint.Y));
 					}
 					break;
 				case FabricDragFeedbackType.Folder:
@@ -75,7 +75,7 @@ namespace WindowsUI.Scripting
 						// Alpha 127 gives a half-transparent blue so the folder row stays
 						// readable.
 						SolidColorBrush brush = new System.Windows.Media.SolidColorBrush(Color.FromArgb(127, 0, 0, 255));
-						dc.DrawRectangle(brush, null, this.mR);
+						dc.DrawRectangle(brush, null, this.mFolderRect);
 					}
 					break;
 			}

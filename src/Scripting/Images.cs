@@ -6,7 +6,7 @@ namespace WindowsUI.Scripting
 {
     public class Images
     {
-        private static Image mEmpty;
+        private static Image mTriangleImage;
 
         /// <summary>
         /// The name is ignored; every call returns a new 16 by 16 triangle image sharing a cached source.
@@ -15,15 +15,15 @@ namespace WindowsUI.Scripting
         {
             // The image is built lazily on the first call and its source shared afterwards; a WPF element
             // can have only one visual parent at a time, so each call returns a new element.
-            if (mEmpty == null)
+            if (mTriangleImage == null)
             {
-                mEmpty = new Image();
-                mEmpty.Width = 16;
-                mEmpty.Height = 16;
-                mEmpty.Source = new BitmapImage(
+                mTriangleImage = new Image();
+                mTriangleImage.Width = 16;
+                mTriangleImage.Height = 16;
+                mTriangleImage.Source = new BitmapImage(
                     new Uri("/WindowsUI;component/Scripting/Icons/TriangleRightWin.png", UriKind.Relative));
             }
-            return new Image { Width = mEmpty.Width, Height = mEmpty.Height, Source = mEmpty.Source };
+            return new Image { Width = mTriangleImage.Width, Height = mTriangleImage.Height, Source = mTriangleImage.Source };
         }
     }
 }

@@ -13,8 +13,8 @@ namespace WindowsUI.Scripting
     {
         enum FeedbackType { None, InsertionPosition, Folder };
 
-        Point mP;
-        Rect mR;
+        Point mInsertionPoint;
+        Rect mFolderRect;
         FeedbackType mFeedbackType = FeedbackType.None;
         UIElement mAadornedElement = null;
         Visibility mScrollBarVisibility = Visibility.Hidden;
@@ -39,7 +39,7 @@ namespace WindowsUI.Scripting
         // draw insertion position
         // feedback type
         {
-            mP = p;
+            mInsertionPoint = p;
             mFeedbackType = FeedbackType.InsertionPosition;
             InvalidateVisual();
         }
@@ -48,7 +48,7 @@ namespace WindowsUI.Scripting
         // draw folder highlight
         // feedback type
         {
-            mR = r;
+            mFolderRect = r;
             mFeedbackType = FeedbackType.Folder;
             InvalidateVisual();
         }
@@ -69,15 +69,15 @@ namespace WindowsUI.Scripting
                         width -= SystemParameters.VerticalScrollBarWidth;
                     }
                     double midW = 3;
-                    dc.DrawEllipse(Brushes.Blue, new Pen(Brushes.Blue, 1), new Point(mP.X, mP.Y), midW, midW);
-                    dc.DrawLine(new Pen(Brushes.Blue, 1), new Point(mP.X, mP.Y), new Point(width, mP.Y));
+                    dc.DrawEllipse(Brushes.Blue, new Pen(Brushes.Blue, 1), new Point(mInsertionPoint.X, mInsertionPoint.Y), midW, midW);
+                    dc.DrawLine(new Pen(Brushes.Blue, 1), new Point(mInsertionPoint.X, mInsertionPoint.Y), new Point(width, mInsertionPoint.Y));
                     break;
 
                 case FeedbackType.Folder:
                     // Alpha 0x7F is about half opacity, so the folder row stays readable under the
                     // blue tint.
                     SolidColorBrush brush = new SolidColorBrush(Color.FromArgb(0x7F, 0x0, 0x0, 0xFF));
-                    dc.DrawRectangle(brush, null, mR);
+                    dc.DrawRectangle(brush, null, mFolderRect);
                     break;
             }
         }

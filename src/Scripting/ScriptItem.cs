@@ -21,7 +21,7 @@ namespace WindowsUI.Scripting
         private bool mIsDirty;
         private Image mIsDirtyIcon;
         private bool mIsExpanded;
-        private Image mImage;
+        private Image mTriangleIcon;
         private readonly ScriptItem mParent;
         private int mIndex;
         private double mItemWidth;
@@ -54,9 +54,9 @@ namespace WindowsUI.Scripting
             this.UpdateCheckboxTooltip();
 
             mScriptNode = node;
-            mImage = new Image();
-            mImage.Width = 10;
-            mImage.Height = 10;
+            mTriangleIcon = new Image();
+            mTriangleIcon.Width = 10;
+            mTriangleIcon.Height = 10;
 
             mFullAccessIcon = new Image();
             mFullAccessIcon.Width = 16;
@@ -342,11 +342,11 @@ namespace WindowsUI.Scripting
         {
             if (mIsExpanded)
             {
-                mImage.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/TriangleDownWin.png", UriKind.Relative));
+                mTriangleIcon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/TriangleDownWin.png", UriKind.Relative));
             }
             else
             {
-                mImage.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/TriangleRightWin.png", UriKind.Relative));
+                mTriangleIcon.Source = new BitmapImage(new Uri(@"/WindowsUI;component/Scripting/Icons/TriangleRightWin.png", UriKind.Relative));
             }
         }
 
@@ -602,7 +602,7 @@ namespace WindowsUI.Scripting
         {
             get 
             { 
-                return mImage; 
+                return mTriangleIcon; 
             }
         }
 

@@ -57,37 +57,37 @@ namespace WindowsUI.Scripting
                 short[] indices = this.mIndices;
                 for (int i = 0; i < indices.Length; i++)
                 {
-                    short num2 = indices[i];
+                    short stepIndex = indices[i];
                     // Example: index 25 of 100 steps on a 400-pixel track gives a tick at y = 100.
-                    double num3 = ((double)num2) / stepCount;
-                    double num4 = num3 * mAdornedElement.ActualHeight;
-                    Rect r = new Rect(2.0, System.Math.Floor(num4), mAdornedElement.ActualWidth - 4.0, 1.0);
-                    bool flag = true;
+                    double fraction = ((double)stepIndex) / stepCount;
+                    double y = fraction * mAdornedElement.ActualHeight;
+                    Rect r = new Rect(2.0, System.Math.Floor(y), mAdornedElement.ActualWidth - 4.0, 1.0);
+                    bool drawTick = true;
                     if (!mOverlappingRect.IsEmpty)
                     {
                         // The overlapping rect is in screen coordinates, so the tick is moved to
                         // screen space before the test.
                         Point p = PointToScreen(new Point());
-                        Rect rect2 = r;
-                        rect2.X += p.X;
-                        rect2.Y += p.Y;
-                        if (rect2.IntersectsWith(mOverlappingRect))
+                        Rect screenRect = r;
+                        screenRect.X += p.X;
+                        screenRect.Y += p.Y;
+                        if (screenRect.IntersectsWith(mOverlappingRect))
                         {
                             // A tick fully covered on its right side is hidden. Otherwise it is
                             // clipped to start where the overlap ends.
-                            if (mOverlappingRect.Right >= rect2.Right)
+                            if (mOverlappingRect.Right >= screenRect.Right)
                             {
-                                flag = false;
+                                drawTick = false;
                             }
                             else
                             {
-                                double offsetX = mOverlappingRect.Right - rect2.Left;
+                                double offsetX = mOverlappingRect.Right - screenRect.Left;
                                 r.X += offsetX;
                                 r.Width -= offsetX;
                             }
                         }
                     }
-                    if (flag)
+                    if (drawTick)
                     {
                         dc.DrawRectangle(brush, null, r);
                     }

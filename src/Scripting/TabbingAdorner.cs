@@ -13,19 +13,19 @@ namespace WindowsUI.Scripting
 	{
 		private class Feedback
 		{
-			private Rect mR;
+			private Rect mRect;
 			private Color mColor;
 
 			public Feedback(Rect rect, Color color)
 			{
-				mR = rect;
+				mRect = rect;
 				mColor = color;
 			}
 
 			public void Draw(DrawingContext dc)
 			{
 				var stroke = new Pen(new SolidColorBrush(mColor), 1);
-				dc.DrawRectangle(null, stroke, mR);
+				dc.DrawRectangle(null, stroke, mRect);
 			}
 		}
 
