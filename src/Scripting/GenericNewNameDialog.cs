@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace WindowsUI.Scripting
 {
     /// <summary>
-    /// Interaction logic for SaveAsScript.xaml
+    /// Interaction logic for GenericNewNameDialog.xaml
     /// </summary>
     public partial class GenericNewNameDialog : FMWindow, INotifyPropertyChanged
     {
