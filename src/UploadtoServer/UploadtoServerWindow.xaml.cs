@@ -427,7 +427,7 @@ namespace WindowsUI.UploadtoServer
             }, (int index, int mode, double progress) => {
                 var item = (IUploadingItem)FilesListView.Items.GetItemAt(index);
                 // Progress
-                if (mode == 1)
+                if (mode == (int)Mode.kUploading)
                 {
                     item.StatusTabIndex = 1;
                     // progress is a 0..1 fraction; the bar's range is 0..100, e.g. 0.42 becomes
@@ -441,12 +441,12 @@ namespace WindowsUI.UploadtoServer
                     item.NotifyPropertyChanged("CanToggleUpload");
 
                 }
-                else if (mode == 3 || mode == 2)
+                else if (mode == (int)Mode.kOpening || mode == (int)Mode.kProcessing)
                 {
                     item.NotifyPropertyChanged("Message");
                 }
                 // Done
-                else if (mode == 5)
+                else if (mode == (int)Mode.kDone)
                 {
                     item.StatusTabIndex = 2;
                     item.IsFinished = true;
@@ -457,7 +457,7 @@ namespace WindowsUI.UploadtoServer
                     item.NotifyPropertyChanged("CanToggleUpload");
                 }
                 // Error
-                else if (mode == 6)
+                else if (mode == (int)Mode.kFailed)
                 {
                     item.StatusTabIndex = 0;
                     item.IsFinished = true;
@@ -468,7 +468,7 @@ namespace WindowsUI.UploadtoServer
                     item.NotifyPropertyChanged("ValidationMessage");
                     item.NotifyPropertyChanged("CanToggleUpload");
                 }
-                else if (mode == 4)
+                else if (mode == (int)Mode.kCancelled)
                 {
                     item.StatusTabIndex = 0;
                     item.IsFinished = true;
@@ -598,14 +598,14 @@ namespace WindowsUI.UploadtoServer
             }
 
 
-            int nIndex = mModel.GetSSLState();
-            if (nIndex == 1)
+            int sslState = mModel.GetSSLState();
+            if (sslState == (int)SSLState.kVerifiedSSL)
             {
                 ShowSecurityAlertTextAndButton(true);
                 SecurityIconButton.Background = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/WindowsUI;Component/CommonIcons/ssl_lock_circular.png")));
                 SecurityIconButton.Tag = new Uri("pack://application:,,,/WindowsUI;Component/CommonIcons/ssl_lock_circular_pressed.png");
             }
-            else if (nIndex == 2)
+            else if (sslState == (int)SSLState.kUnverifiedSSL)
             {
                 ShowSecurityAlertTextAndButton(true);
                 SecurityIconButton.Background = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/WindowsUI;Component/CommonIcons/ssl_unlock_circular.png")));
