@@ -73,7 +73,7 @@ namespace WindowsUI.Addon
         {
             // Close id 1 is the confirm path; every other id hands the original choice back to the
             // owner, and closing is never refused.
-            if (id == 1)
+            if (id == (int)PopoverCloseCode.kCloseUseEnter)
             {
                 ApplySettings(true);
             }

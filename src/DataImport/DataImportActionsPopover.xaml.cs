@@ -102,7 +102,7 @@ namespace WindowsUI.DataImport
         /// </summary>
         public override bool WillClosePopover(int id)
         {
-            if (id == 1 )
+            if (id == (int)PopoverCloseCode.kCloseUseEnter)
                 ApplySettings(true);
             else
                 RestoreSettings();
