@@ -331,18 +331,16 @@ namespace WindowsUI.FieldPicker
             // editor does not begin a drag.
             if (e.LeftButton == MouseButtonState.Pressed && !IsRenaming)
             {
-                // The names are swapped: selectedFieldNames holds the FieldRow objects and
-                // selectedFieldRows holds the name strings. Both are filled in list order, which
-                // gives ascending row positions.
-                List<FieldRow> selectedFieldNames = new List<FieldRow>();
-                List<string> selectedFieldRows = new List<string>();
+                // Both are filled in list order, which gives ascending row positions.
+                List<FieldRow> selectedFieldRows = new List<FieldRow>();
+                List<string> selectedFieldNames = new List<string>();
 
                 foreach (FieldRow item in Fields.Items)
                 {
                     if (managedModel.KeyInSelected(item.fieldName))
                     {
-                        selectedFieldNames.Add(item);
-                        selectedFieldRows.Add(item.fieldName);
+                        selectedFieldRows.Add(item);
+                        selectedFieldNames.Add(item.fieldName);
                     }
                 }
 
@@ -354,7 +352,7 @@ namespace WindowsUI.FieldPicker
                     return;
                 }
                 // if an unselected field was clicked on, do not allow drag and drop
-                if (selectedFieldNames.Count == 1 && index != Fields.SelectedIndex)
+                if (selectedFieldRows.Count == 1 && index != Fields.SelectedIndex)
                 {
                     return;
                 }
@@ -364,7 +362,7 @@ namespace WindowsUI.FieldPicker
                 isClickDelayed = false;
 
                 // give a little preview on what we are trying to move.
-                string[] fieldNameArray = selectedFieldRows.ToArray();
+                string[] fieldNameArray = selectedFieldNames.ToArray();
                 string dragDropXmlString;
                 // fieldNameArray is an out parameter here, so the array built from the selected
                 // names on the previous line is replaced by whatever the model returns.
@@ -380,12 +378,12 @@ namespace WindowsUI.FieldPicker
                     dragDropStream.Write(sizeHeader, 0, sizeHeader.Length);
                     dragDropStream.Write(dragDropData, 0, dragDropData.Length);
 
-                    float[] flArray = new float[2] { managedModel.DragImageWidth(), managedModel.DragImageHeight() };
+                    float[] dragImageSize = new float[2] { managedModel.DragImageWidth(), managedModel.DragImageHeight() };
                     // Two floats give 8 bytes. BlockCopy copies them in the machine's native byte
                     // order, width first and then height.
-                    var byteArray = new byte[flArray.Length * 4];
+                    var byteArray = new byte[dragImageSize.Length * 4];
                     var imgSizeHeader = managedModel.GetSizeHeader(byteArray.Length);
-                    Buffer.BlockCopy(flArray, 0, byteArray, 0, byteArray.Length);
+                    Buffer.BlockCopy(dragImageSize, 0, byteArray, 0, byteArray.Length);
 
                     using (System.IO.MemoryStream imgSizeStream = new System.IO.MemoryStream())
                     {
@@ -398,7 +396,7 @@ namespace WindowsUI.FieldPicker
                         // The FieldRow list is stored under its own runtime type, List<FieldRow>.
                         // Fields_Drop reads it back by that same type when the drop happens inside
                         // this list.
-                        data.SetData(selectedFieldNames.GetType(), selectedFieldNames);
+                        data.SetData(selectedFieldRows.GetType(), selectedFieldRows);
         
                         // remove ListView mousemove handler until we are finished.
                         Fields.MouseMove -= new MouseEventHandler(Fields_MouseMove);
@@ -1008,9 +1006,9 @@ namespace WindowsUI.FieldPicker
             {
                 // The swallowed press is replayed to the editor as a MouseDown once the button is
                 // released without a drag. That restores click-to-edit on the name text.
-                MouseButtonEventArgs newUpEvent = new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, MouseButton.Left, e.StylusDevice);
-                newUpEvent.RoutedEvent = UIElement.MouseDownEvent;
-                trigger.RaiseEvent(newUpEvent);
+                MouseButtonEventArgs replayedDownEvent = new MouseButtonEventArgs(e.MouseDevice, e.Timestamp, MouseButton.Left, e.StylusDevice);
+                replayedDownEvent.RoutedEvent = UIElement.MouseDownEvent;
+                trigger.RaiseEvent(replayedDownEvent);
                 isClickDelayed = false;
                 e.Handled = true;
             }
