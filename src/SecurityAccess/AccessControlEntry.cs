@@ -551,14 +551,14 @@ namespace WindowsUI.SecurityAccess
             var wasGroup = IsGroup;
             IsGroup = isGroup;
 
-            var didNameFailed = SetName(accountName);
+            var nameSet = SetName(accountName);
 
-            if (!didNameFailed)
+            if (!nameSet)
             {
                 IsGroup = wasGroup;
             }
 
-            return didNameFailed;
+            return nameSet;
         }
 
         SynchronizationContext SynchronizationContext { get; set; }

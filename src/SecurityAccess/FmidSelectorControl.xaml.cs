@@ -181,7 +181,7 @@ namespace WindowsUI.SecurityAccess
             FmidTreeView.ItemContainerGenerator.StatusChanged += this.CategoryItemContainerGenerator_StatusChanged;
 
             FmidSecurityPrincipal currentSelection = this.FmidSelectorModel?.PreviousSelection;
-            bool needToExpandCategory = false; // don't expand more than one category!
+            bool hasExpandedCategory = false; // don't expand more than one category!
             // When the entry's display name parses as an email address, it is taken as a user, so
             // user categories are preferred over group categories for default expansion.
             bool isPossibleEmailAddress = this.IsPossibleEmailAddress(this.FmidSelectorModel?.AccessControlEntry?.DisplayName);
@@ -199,10 +199,10 @@ namespace WindowsUI.SecurityAccess
                     // preferred kind is expanded. Reading Members here queries the model for each
                     // category.
                     if ((currentSelection != null && isGroup == currentSelection is FmidGroup && isExternal == currentSelection.IsExternalIdp) ||
-                        (currentSelection == null && !needToExpandCategory && category.Members.Count > 0 && isGroup != isPossibleEmailAddress))
+                        (currentSelection == null && !hasExpandedCategory && category.Members.Count > 0 && isGroup != isPossibleEmailAddress))
                     {
                         category.IsExpanded = true;
-                        needToExpandCategory = true;
+                        hasExpandedCategory = true;
                         this.CategoryContainingSelection = category;
                     }
                 }
