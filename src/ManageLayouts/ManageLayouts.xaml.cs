@@ -98,7 +98,7 @@ namespace WindowsUI.ManageLayouts
 		/// <summary>
 		/// Used during initialization
 		/// </summary>
-		private void ManageLayouts_Initialized(object sender, EventArgs e)
+		private void ManageLayouts_Loaded(object sender, EventArgs e)
 		{
 			Update(UpdateOptions.All);
 
@@ -482,15 +482,15 @@ namespace WindowsUI.ManageLayouts
 		}
 		private void NewItem_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
-			// Cache the first selected item number. This allows us to get the new item to appear in the
+			// Cache the row after the selection. This allows us to get the new item to appear in the
 			// previous location even when we drop the Search field at the same time.
-			int firstSelectedItem = -1;
+			int rowAfterSelection = -1;
 			if (LayoutList.SelectedItems.Count > 0)
 			{
 				// This is the row just after the last selected item. The new layout is expected to
 				// appear there, and the row is taken before the search is cleared changes what is
 				// shown.
-				firstSelectedItem = LayoutList.Items.IndexOf(LayoutList.SelectedItems[LayoutList.SelectedItems.Count - 1] as LayoutItem) + 1; // Get last selected item location
+				rowAfterSelection = LayoutList.Items.IndexOf(LayoutList.SelectedItems[LayoutList.SelectedItems.Count - 1] as LayoutItem) + 1; // Get last selected item location
 			}
 
 			// A mixed menu state among the selected items defaults the new entry to being in the
@@ -499,13 +499,13 @@ namespace WindowsUI.ManageLayouts
 			if (mManageLayoutsModel.NewItem(kNewItemLayout, inMenu))
 			{
 				// Select item
-				if (firstSelectedItem == -1)
+				if (rowAfterSelection == -1)
 				{
 					LayoutList.SelectedIndex = Items.Count - 1;
 				}
-				else if (firstSelectedItem < Items.Count)
+				else if (rowAfterSelection < Items.Count)
 				{
-					LayoutList.SelectedIndex = firstSelectedItem;
+					LayoutList.SelectedIndex = rowAfterSelection;
 				}
 
 				Update(UpdateOptions.All);
@@ -1078,7 +1078,7 @@ namespace WindowsUI.ManageLayouts
 
 			// Scrolls 3 pixels per event in the outer half of the 10-pixel edge zone and 1 pixel
 			// in the inner half.
-			double distanceUntilScrollzone = 1.0;
+			double stepSingle = 1.0;
 
 			if (verticalPosition < scrollZone)     // Are we within the scroll zone of the listview?
 			{
@@ -1089,7 +1089,7 @@ namespace WindowsUI.ManageLayouts
 				}
 				else
 				{
-					scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset - distanceUntilScrollzone);
+					scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset - stepSingle);
 				}
 			}
 			else if (verticalPosition > LayoutList.ActualHeight - scrollZone)
@@ -1103,7 +1103,7 @@ namespace WindowsUI.ManageLayouts
 				else
 				{
 					//  Scroll by a single pixels
-					scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + distanceUntilScrollzone);
+					scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + stepSingle);
 				}
 			}
 		}
@@ -1422,7 +1422,7 @@ namespace WindowsUI.ManageLayouts
 				e.Effects = DragDropEffects.None;
 			}
 		}
-		private void scriptsTree_DragEnter(object sender, DragEventArgs e)
+		private void List_DragEnter(object sender, DragEventArgs e)
 		{
 			if (!IsDropAllowed(e.Data) || insertionAdorner == null)
 			{
