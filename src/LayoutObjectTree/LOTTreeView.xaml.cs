@@ -1560,14 +1560,14 @@ namespace WindowsUI.LayoutObjectTree
     /// <param name="e">Information about the hover event.</param>
     private void TreeView_ValidateDrag(object sender, DragEventArgs e)
     {
-      LOTTreeViewItem lastTreeItem = this.GetFirstOrLastItem(e);
-      if (lastTreeItem == null)
+      LOTTreeViewItem edgeItem = this.GetFirstOrLastItem(e);
+      if (edgeItem == null)
       {
         e.Effects = DragDropEffects.None;
         e.Handled = true;
         return;
       }
-      this.PrepareDrop(lastTreeItem, false, e);
+      this.PrepareDrop(edgeItem, false, e);
     }
 
     /// <summary>
@@ -1590,14 +1590,14 @@ namespace WindowsUI.LayoutObjectTree
     private void TreeView_Drop(object sender, DragEventArgs e)
     {
       this.EndDrag();
-      LOTTreeViewItem lastTreeItem = this.GetFirstOrLastItem(e);
-      if (lastTreeItem == null)
+      LOTTreeViewItem edgeItem = this.GetFirstOrLastItem(e);
+      if (edgeItem == null)
       {
         e.Effects = DragDropEffects.None;
         e.Handled = true;
         return;
       }
-      this.PrepareDrop(lastTreeItem, true, e);
+      this.PrepareDrop(edgeItem, true, e);
     }
 
     /// <summary>

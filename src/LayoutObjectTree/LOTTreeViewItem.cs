@@ -457,7 +457,7 @@ namespace WindowsUI.LayoutObjectTree
 			bool canExecuteSetScriptTrigger = mModel.CanExecuteSetScriptTrigger();
 			// The add-on entry and its separator appear only when the model says an add-on can be
 			// created.
-			bool isAddonObject = mModel.CanExecuteCreateAddon();
+			bool canExecuteCreateAddon = mModel.CanExecuteCreateAddon();
 
 			// The formatting separator is shown whenever at least one of the two items below it is
 			// shown.
@@ -465,8 +465,8 @@ namespace WindowsUI.LayoutObjectTree
 			contextMenuItemConditionalFormatting.Visibility = LOTUtilities.ConvertBoolToVisibility(canExecuteConditionalFormatting);
 			contextMenuItemSetScriptTrigger.Visibility = LOTUtilities.ConvertBoolToVisibility(canExecuteSetScriptTrigger);
 
-			contextMenuAddonSeparator.Visibility = LOTUtilities.ConvertBoolToVisibility(isAddonObject);
-			contextMenuItemCreateAddon.Visibility = LOTUtilities.ConvertBoolToVisibility(isAddonObject);
+			contextMenuAddonSeparator.Visibility = LOTUtilities.ConvertBoolToVisibility(canExecuteCreateAddon);
+			contextMenuItemCreateAddon.Visibility = LOTUtilities.ConvertBoolToVisibility(canExecuteCreateAddon);
 		}
 
 		private void contextMenuItemHideOthers_Click(object sender, RoutedEventArgs e)
