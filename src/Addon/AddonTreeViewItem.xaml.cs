@@ -283,13 +283,13 @@ namespace WindowsUI.Addon
                             // break leaves only the inner loop, so a matching row under each
                             // top-level row is selected.
                             mOwnerTV.RebuildTree();
-                            foreach (AddonTreeViewItem vTab in mOwnerTV.Items)
+                            foreach (AddonTreeViewItem groupItem in mOwnerTV.Items)
                             {
-                                foreach (AddonTreeViewItem htab in vTab.Items)
+                                foreach (AddonTreeViewItem addonItem in groupItem.Items)
                                 {
-                                    if (htab.DisplayName == HeaderText)
+                                    if (addonItem.DisplayName == HeaderText)
                                     {
-                                        htab.IsSelected = true;
+                                        addonItem.IsSelected = true;
                                         break;
                                     }
                                 }
