@@ -11,8 +11,8 @@ namespace WindowsUI.CustomFunctions
     /// </summary>
     public class ListViewInsertionAdorner : Adorner
     {
-        private Point mP;
-        private Rect mR;
+        private Point mInsertionPoint;
+        private Rect mFolderRect;
         private FeedbackType mFeedbackType;
         private UIElement mAadornedElement;
         private Visibility mScrollBarVisibility;
@@ -41,14 +41,14 @@ namespace WindowsUI.CustomFunctions
 
         public void DrawFeedback(Point p)
         {
-            mP = p;
+            mInsertionPoint = p;
             mFeedbackType = FeedbackType.InsertionPosition;
             this.InvalidateVisual();
         }
 
         public void DrawFolderFeedback(Rect r)
         {
-            mR = r;
+            mFolderRect = r;
             mFeedbackType = FeedbackType.Folder;
             this.InvalidateVisual();
         }
@@ -66,19 +66,19 @@ namespace WindowsUI.CustomFunctions
                     if (mScrollBarVisibility == Visibility.Visible) width -= SystemParameters.VerticalScrollBarWidth;
                     double d = 3.0;
                     // Strict bounds: with a height of 200, Y of 0 or 200 draws nothing.
-                    if (mP.Y < lv.ActualHeight && mP.Y > 0)
+                    if (mInsertionPoint.Y < lv.ActualHeight && mInsertionPoint.Y > 0)
                     {
-                        dc.DrawEllipse(Brushes.Blue, new Pen(Brushes.Blue, 1.0), new Point(mP.X, mP.Y), d, d);
-                        dc.DrawLine(new Pen(Brushes.Blue, 1.0), new Point(mP.X, mP.Y), new Point(width, mP.Y));
+                        dc.DrawEllipse(Brushes.Blue, new Pen(Brushes.Blue, 1.0), new Point(mInsertionPoint.X, mInsertionPoint.Y), d, d);
+                        dc.DrawLine(new Pen(Brushes.Blue, 1.0), new Point(mInsertionPoint.X, mInsertionPoint.Y), new Point(width, mInsertionPoint.Y));
                     }
                     break;
                 case FeedbackType.Folder:
                     // Alpha 127 of 255 gives about half-opaque blue.
                     var semiTransparentBrush = new SolidColorBrush(Color.FromArgb(127, 0, 0, 255));
                     // Only a box lying wholly inside the list's height is drawn.
-                    if (mR.Y + mR.Height < lv.ActualHeight && mR.Y > 0)
+                    if (mFolderRect.Y + mFolderRect.Height < lv.ActualHeight && mFolderRect.Y > 0)
                     {
-                        dc.DrawRectangle(semiTransparentBrush, null, mR);
+                        dc.DrawRectangle(semiTransparentBrush, null, mFolderRect);
                     }
                     break;
                 default:
