@@ -186,14 +186,14 @@ namespace WindowsUI.AppleSignIn
 
             string tbName = textBox.Name.ToString();
             // "passcodeTextBox3" gives the prefix "passcodeTextBox" and index 3.
-            string parentName = tbName.Substring(0, tbName.Length - 1);
+            string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
             int.TryParse(indexStr, out Index);
 
             for (; Index <= NUMBER_OF_PASSCODE; Index++)
             {
-                tbName = parentName + Index.ToString();
+                tbName = namePrefix + Index.ToString();
                 textBox = FindName(tbName) as TextBox;
                 textBox.Text = text.Substring(0, 1);
                 textBox.Focus();
@@ -210,7 +210,7 @@ namespace WindowsUI.AppleSignIn
             TextBox tb = sender as TextBox;
 
             string tbName = tb.Name.ToString();
-            string parentName = tbName.Substring(0, tbName.Length - 1);
+            string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
             int.TryParse(indexStr, out Index);
@@ -218,7 +218,7 @@ namespace WindowsUI.AppleSignIn
             // For box 6 this names "passcodeTextBox7", which does not exist. That is why the index
             // check below comes first.
             int nextIndex = Index + 1;
-            string nstr = parentName + nextIndex.ToString();
+            string nstr = namePrefix + nextIndex.ToString();
 
             if (Index < NUMBER_OF_PASSCODE)
             {
@@ -274,15 +274,15 @@ namespace WindowsUI.AppleSignIn
         {
             TextBox tb = sender as TextBox;
             string tbName = tb.Name.ToString();
-            string parentName = tbName.Substring(0, tbName.Length - 1);
+            string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
             int.TryParse(indexStr, out Index);
 
             int previousIndex = Index - 1;
             int nextIndex = Index + 1;
-            string prevstr = parentName + previousIndex.ToString();
-            string nextstr = parentName + nextIndex.ToString();
+            string prevstr = namePrefix + previousIndex.ToString();
+            string nextstr = namePrefix + nextIndex.ToString();
             TextBox ptb = FindName(prevstr) as TextBox;
 
             // Box 1 has no previous box, so only the arrow keys are handled there. Backspace in
