@@ -122,14 +122,14 @@ namespace WindowsUI.ButtonBar {
         /// </summary>
         private static FrameworkElement GetVisualRootFromChild(Visual child) {
             Visual curr = child;
-            FrameworkElement tmp = null;
+            FrameworkElement root = null;
 
             while (curr != null) {
-                tmp = curr as FrameworkElement;
+                root = curr as FrameworkElement;
                 curr = VisualTreeHelper.GetParent(curr) as Visual;
             }
 
-            return tmp;
+            return root;
         }
     }
 }
