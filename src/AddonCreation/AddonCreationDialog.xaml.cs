@@ -56,16 +56,16 @@ namespace WindowsUI.AddonCreation
         private string[] ExtractOptimized()
         {
             List<string> keys = new List<string>(mOptimizedMap.Keys);
-            List<string> tempArrList = new List<string>();
+            List<string> checkedDevices = new List<string>();
 
             foreach (var key in keys)
             {
                 if (mOptimizedMap[key])
                 {
-                    tempArrList.Add(key);
+                    checkedDevices.Add(key);
                 }
             }
-            return tempArrList.ToArray();
+            return checkedDevices.ToArray();
         }
 
         /// <summary>
@@ -78,11 +78,11 @@ namespace WindowsUI.AddonCreation
             DescPlaceholder.Text = string.IsNullOrEmpty(DescField.Text) ? descPlaceholderString : string.Empty;
             CatPlaceholder.Text = string.IsNullOrEmpty(CatField.Text) ? catPlaceholderString : string.Empty;
 
-            ButtonIsEnabled();
+            UpdateCreateButtonEnabled();
             e.Handled = true;
         }
 
-        private void ButtonIsEnabled()
+        private void UpdateCreateButtonEnabled()
         {
             // Create stays disabled until title, description and category are non-empty and at
             // least one device is checked; features may be empty.
@@ -127,21 +127,21 @@ namespace WindowsUI.AddonCreation
         private void DesktopCheckBox_CheckedChanged(object sender, RoutedEventArgs e)
         {
             mOptimizedMap[kDesktopString] = !mOptimizedMap[kDesktopString];
-            ButtonIsEnabled();
+            UpdateCreateButtonEnabled();
             e.Handled = true;
         }
 
         private void TabletCheckBox_CheckedChanged(object sender, RoutedEventArgs e)
         {
             mOptimizedMap[kTabletString] = !mOptimizedMap[kTabletString];
-            ButtonIsEnabled();
+            UpdateCreateButtonEnabled();
             e.Handled = true;
         }
 
         private void MobileCheckBox_CheckedChanged(object sender, RoutedEventArgs e)
         {
             mOptimizedMap[kMobileString] = !mOptimizedMap[kMobileString];
-            ButtonIsEnabled();
+            UpdateCreateButtonEnabled();
             e.Handled = true;
         }
 
