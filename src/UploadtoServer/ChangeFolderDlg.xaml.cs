@@ -219,12 +219,12 @@ namespace WindowsUI.UploadtoServer
         {
             mSelectedFoder = e.NewValue as IHostFolder;
             NotifyPropertyChanged("AllowCreateSubfolder");
-            TreeViewItem line = folderTreeView.ItemContainerGenerator.ContainerFromItem(mSelectedFoder) as TreeViewItem;
+            TreeViewItem selectedItem = folderTreeView.ItemContainerGenerator.ContainerFromItem(mSelectedFoder) as TreeViewItem;
 
             // If anything is selected then make sure we scroll it into view.
-            if(line != null)
+            if(selectedItem != null)
             {
-                line.BringIntoView();
+                selectedItem.BringIntoView();
             }
         }
 
