@@ -1173,7 +1173,7 @@ namespace WindowsUI.FieldPicker
             FieldRow fieldRow = s.DataContext as FieldRow;
             if (fieldRow == null) return;
             ListViewItem currentItem = Fields.ItemContainerGenerator.ContainerFromItem(fieldRow) as ListViewItem;
-            FMInlineEditableTextBox fieldINETB = Helper.FindVisualChild<FMInlineEditableTextBox>((ListViewItem)currentItem);
+            FMInlineEditableTextBox fieldINETB = Helper.FindVisualChild<FMInlineEditableTextBox>(currentItem);
             fieldINETB.IsEditing = true;
         }
 
@@ -1250,7 +1250,7 @@ namespace WindowsUI.FieldPicker
 
         private void StyleTypeComboBox(ListViewItem item)
         {
-            ToggleButton typeCombo = Helper.FindVisualChild<ToggleButton>((ListViewItem)item);
+            ToggleButton typeCombo = Helper.FindVisualChild<ToggleButton>(item);
             if (typeCombo == null) return;
             // The type selector is shown only on a selected or hovered row.
             if (item.IsSelected || item.IsMouseOver)
@@ -1291,8 +1291,7 @@ namespace WindowsUI.FieldPicker
             Search.Text = string.Empty;
             string fieldName;
             string type;
-            bool retVal = managedModel.CreateField(out fieldName, out type);
-            if (retVal)
+            if (managedModel.CreateField(out fieldName, out type))
             {
                 Fields.SelectedItems.Clear();
                 // If a rename was in progress, its held-back refresh runs now. That refresh may
@@ -1366,8 +1365,7 @@ namespace WindowsUI.FieldPicker
 
         private void RefreshFieldPlacement()
         {
-            FieldPlacement newValue = (FieldPlacement)managedModel.GetFieldPlacement();
-            FieldControlPlacement = newValue;
+            FieldControlPlacement = (FieldPlacement)managedModel.GetFieldPlacement();
         }
 
         private void CommitFieldPlacement(FieldPlacement fieldPlacement)
@@ -1405,8 +1403,7 @@ namespace WindowsUI.FieldPicker
 
         private void RefreshLabelPlacement()
         {
-            LabelPlacement newValue = (LabelPlacement)managedModel.GetLabelPlacement();
-            FieldLabelPlacement = newValue;
+            FieldLabelPlacement = (LabelPlacement)managedModel.GetLabelPlacement();
         }
 
         // Commit the new label placement to the model
