@@ -333,7 +333,7 @@ namespace WindowsUI.LayoutObjectTree
 			{
 				if (DraggedItem != null)
 				{
-					Point pt = e.GetPosition(this as IInputElement);
+					Point pt = e.GetPosition(this);
 					if (this.SelectionVisualState != SelectionState.Editing)
 					{
 						//Check if the mouse has moved a sufficient distance to begin a drag...
