@@ -43,7 +43,7 @@ namespace WindowsUI.AppleSignIn
             get { return this.mModel?.GetLastErrorLabelString(); }
         }
 
-        public AppleSignInPasscodeWindow() : this(null as IAppleSignInPasscodeManagedModel)
+        public AppleSignInPasscodeWindow() : this(null)
         {}
 
         public AppleSignInPasscodeWindow(IAppleSignInPasscodeManagedModel model)
@@ -132,11 +132,9 @@ namespace WindowsUI.AppleSignIn
 
         private void OnOKButton_Click(object sender, RoutedEventArgs e)
         {
-            string passcode = this.PasscodeString;
-            this.mModel.SetPasscode(passcode);
+            this.mModel.SetPasscode(this.PasscodeString);
 
-            string email = this.EmailTextBox.Text;
-            this.mModel.SetEmail(email);
+            this.mModel.SetEmail(this.EmailTextBox.Text);
 
             this.DialogResult = true;
             this.Close();
@@ -184,7 +182,7 @@ namespace WindowsUI.AppleSignIn
         {
             string text = textBox.Text;
 
-            string tbName = textBox.Name.ToString();
+            string tbName = textBox.Name;
             // "passcodeTextBox3" gives the prefix "passcodeTextBox" and index 3.
             string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
@@ -209,7 +207,7 @@ namespace WindowsUI.AppleSignIn
         {
             TextBox tb = sender as TextBox;
 
-            string tbName = tb.Name.ToString();
+            string tbName = tb.Name;
             string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
@@ -273,7 +271,7 @@ namespace WindowsUI.AppleSignIn
         private void PasscodeTextBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             TextBox tb = sender as TextBox;
-            string tbName = tb.Name.ToString();
+            string tbName = tb.Name;
             string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
