@@ -112,7 +112,6 @@ namespace WindowsUI.Addon
 
         private void UpdateControls()
         {
-            AddonDetailsPopoverModel model = mModel;
         }
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
