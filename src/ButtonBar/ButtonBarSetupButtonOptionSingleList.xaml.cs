@@ -222,8 +222,7 @@ namespace WindowsUI.ButtonBar
             // The order must match the converter: section, index, then the item's own path.
             multiBinding.Bindings.Add(idxBinding);
 
-            IsGlyphSelectedToColourConverter converter = new IsGlyphSelectedToColourConverter();
-            multiBinding.Converter = converter;
+            multiBinding.Converter = new IsGlyphSelectedToColourConverter();
 
             FrameworkElementFactory borderFactory = new FrameworkElementFactory(typeof(System.Windows.Controls.Border));
 
