@@ -137,8 +137,7 @@ namespace WindowsUI.SecurityAccess
                 }
 
                 // Gives -1 when the current set is not in the list.
-                var index = PrivilegeSetList.FindIndex(ps => this.PrivilegeSet == ps);
-                return index;
+                return PrivilegeSetList.FindIndex(ps => this.PrivilegeSet == ps);
             }
             set
             {

@@ -70,8 +70,7 @@ namespace WindowsUI.SecurityAccess
             // lookups depend on this.
             if (obj is FmidSecurityPrincipal other)
             {
-                bool equal = this.Identifier == other.Identifier;
-                return equal;
+                return this.Identifier == other.Identifier;
             }
 
             return false;
