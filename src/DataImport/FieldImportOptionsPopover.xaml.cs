@@ -214,8 +214,7 @@ namespace WindowsUI.DataImport
         {
             if (e.Key == Key.Return || e.Key == Key.Space)
             {
-                IInputElement e2 = Keyboard.FocusedElement;
-                MappingOption state = StackPanel2State(e2 as Control);
+                MappingOption state = StackPanel2State(Keyboard.FocusedElement as Control);
                 MappingStateSelected(state);
                 e.Handled = true;
             }
