@@ -43,7 +43,7 @@ namespace WindowsUI.AppleSignIn
             get { return this.mModel?.GetLastErrorLabelString(); }
         }
 
-        public AppleSignInPasscodeWindow() : this(null as IAppleSignInPasscodeManagedModel)
+        public AppleSignInPasscodeWindow() : this(null)
         {}
 
         public AppleSignInPasscodeWindow(IAppleSignInPasscodeManagedModel model)
@@ -132,11 +132,9 @@ namespace WindowsUI.AppleSignIn
 
         private void OnOKButton_Click(object sender, RoutedEventArgs e)
         {
-            string passcode = this.PasscodeString;
-            this.mModel.SetPasscode(passcode);
+            this.mModel.SetPasscode(this.PasscodeString);
 
-            string email = this.EmailTextBox.Text;
-            this.mModel.SetEmail(email);
+            this.mModel.SetEmail(this.EmailTextBox.Text);
 
             this.DialogResult = true;
             this.Close();
@@ -184,16 +182,16 @@ namespace WindowsUI.AppleSignIn
         {
             string text = textBox.Text;
 
-            string tbName = textBox.Name.ToString();
+            string tbName = textBox.Name;
             // "passcodeTextBox3" gives the prefix "passcodeTextBox" and index 3.
-            string parentName = tbName.Substring(0, tbName.Length - 1);
+            string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
             int.TryParse(indexStr, out Index);
 
             for (; Index <= NUMBER_OF_PASSCODE; Index++)
             {
-                tbName = parentName + Index.ToString();
+                tbName = namePrefix + Index.ToString();
                 textBox = FindName(tbName) as TextBox;
                 textBox.Text = text.Substring(0, 1);
                 textBox.Focus();
@@ -209,8 +207,8 @@ namespace WindowsUI.AppleSignIn
         {
             TextBox tb = sender as TextBox;
 
-            string tbName = tb.Name.ToString();
-            string parentName = tbName.Substring(0, tbName.Length - 1);
+            string tbName = tb.Name;
+            string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
             int.TryParse(indexStr, out Index);
@@ -218,7 +216,7 @@ namespace WindowsUI.AppleSignIn
             // For box 6 this names "passcodeTextBox7", which does not exist. That is why the index
             // check below comes first.
             int nextIndex = Index + 1;
-            string nstr = parentName + nextIndex.ToString();
+            string nstr = namePrefix + nextIndex.ToString();
 
             if (Index < NUMBER_OF_PASSCODE)
             {
@@ -273,16 +271,16 @@ namespace WindowsUI.AppleSignIn
         private void PasscodeTextBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             TextBox tb = sender as TextBox;
-            string tbName = tb.Name.ToString();
-            string parentName = tbName.Substring(0, tbName.Length - 1);
+            string tbName = tb.Name;
+            string namePrefix = tbName.Substring(0, tbName.Length - 1);
             string indexStr = tbName.Substring(tbName.Length - 1, 1);
             int Index = 0;
             int.TryParse(indexStr, out Index);
 
             int previousIndex = Index - 1;
             int nextIndex = Index + 1;
-            string prevstr = parentName + previousIndex.ToString();
-            string nextstr = parentName + nextIndex.ToString();
+            string prevstr = namePrefix + previousIndex.ToString();
+            string nextstr = namePrefix + nextIndex.ToString();
             TextBox ptb = FindName(prevstr) as TextBox;
 
             // Box 1 has no previous box, so only the arrow keys are handled there. Backspace in

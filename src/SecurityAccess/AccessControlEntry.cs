@@ -137,8 +137,7 @@ namespace WindowsUI.SecurityAccess
                 }
 
                 // Gives -1 when the current set is not in the list.
-                var index = PrivilegeSetList.FindIndex(ps => this.PrivilegeSet == ps);
-                return index;
+                return PrivilegeSetList.FindIndex(ps => this.PrivilegeSet == ps);
             }
             set
             {
@@ -551,14 +550,14 @@ namespace WindowsUI.SecurityAccess
             var wasGroup = IsGroup;
             IsGroup = isGroup;
 
-            var didNameFailed = SetName(accountName);
+            var nameSet = SetName(accountName);
 
-            if (!didNameFailed)
+            if (!nameSet)
             {
                 IsGroup = wasGroup;
             }
 
-            return didNameFailed;
+            return nameSet;
         }
 
         SynchronizationContext SynchronizationContext { get; set; }
