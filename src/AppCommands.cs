@@ -8,7 +8,7 @@ namespace WindowsUI
         public enum AppMenuCommands : uint
         {
             /// <summary>
-            /// The Window menu's Minimize Window item (CommandParameter 50279 in 1.xaml).
+            /// The Window menu's Minimize Window item (CommandParameter 50279 in SolutionLaunchCenterUI.xaml).
             /// </summary>
             kCMD_MINIMIZE_TO_TRAY = (uint)FMMenuCmd.ID_FM_MINIMIZE_WINDOW
         }

@@ -15,7 +15,7 @@ namespace WindowsUI
         }
 
         /// <summary>
-        /// The File menu's Close item (CommandParameter 57602 in 1.xaml).
+        /// The File menu's Close item (CommandParameter 57602 in SolutionLaunchCenterUI.xaml).
         /// </summary>
         public enum Host_CmdIDRange : uint
         {
@@ -36,7 +36,7 @@ namespace WindowsUI
         }
 
         /// <summary>
-        /// The tab indexes of TabNavigation in 1.xaml.
+        /// The tab indexes of TabNavigation in SolutionLaunchCenterUI.xaml.
         /// </summary>
         public enum Panes
         {
