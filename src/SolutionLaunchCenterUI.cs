@@ -124,7 +124,7 @@ namespace WindowsUI
 			mModel = model;
 
 			// Set Dialog title
-			this.Title += " - " + mModel.FMCommandName(1);
+			this.Title += " - " + mModel.FMCommandName((uint)FMMenuCmd.ID_SLC_GET_PRODUCT_NAME);
 			hostListViewItems = new ObservableCollection<HostRepresentation>();
 
 			listViewItems = new ObservableCollection<FileRepresentation>();
@@ -1066,7 +1066,7 @@ namespace WindowsUI
 		{
 			get
 			{
-				if (!mModel.IsFMCommandVisible(49287)) /* CMD_RUNTIME_XDBCSHARING */
+				if (!mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_FM_SHARING_XDBC)) /* CMD_RUNTIME_XDBCSHARING */
 				{
 					return Visibility.Collapsed;
 				}
@@ -1081,7 +1081,7 @@ namespace WindowsUI
 		{
 			get
 			{
-				if (!mModel.IsFMCommandVisible(49293)) //CMD_RUNTIME_BROWSER_SETTINGS
+				if (!mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_FM_BROWSER_SETTINGS)) //CMD_RUNTIME_BROWSER_SETTINGS
 				{
 					return Visibility.Collapsed;
 				}
@@ -1096,7 +1096,7 @@ namespace WindowsUI
 		{
 			get
 			{
-				if (!mModel.IsFMCommandVisible(2)) //CMD_PROVO_TOGGLE_DEVELOPER_MODE
+				if (!mModel.IsFMCommandVisible((uint)FMMenuCmd.ID_SLC_DEVELOPER_MODE)) //CMD_PROVO_TOGGLE_DEVELOPER_MODE
 				{
 					return Visibility.Collapsed;
 				}
@@ -1205,7 +1205,7 @@ namespace WindowsUI
 						// 1.
 						index = index - localCount;
 						// Index 1 is the Hosts tab in the TabControl's declared order.
-						TabNavigation.SelectedIndex = 1;
+						TabNavigation.SelectedIndex = (int)FPConstants.Panes.kTabIndex_Hosts;
 						String name = String.Empty;        // hostname
 						String computerName = String.Empty; // computer name
 						String propellerPath = String.Empty;
@@ -1252,7 +1252,7 @@ namespace WindowsUI
 		{
 			get
 			{
-				return mModel.IsFMCommandEnabled(49289);   // CMD_RUNTIME_CHECK_FOR_UPDATES
+				return mModel.IsFMCommandEnabled((uint)FMMenuCmd.ID_FM_DOWNLOADS_UPDATES);   // CMD_RUNTIME_CHECK_FOR_UPDATES
 			}
 		}
 
@@ -1260,12 +1260,12 @@ namespace WindowsUI
 		{
 			get
 			{
-				return mModel.IsFMCommandChecked(49260);   // CMD_RUNTIME_SCRIPT_DEBUGGER
+				return mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_DESIGN_DEBUG_SCRIPTS);   // CMD_RUNTIME_SCRIPT_DEBUGGER
 			}
 
 			set
 			{
-				mModel.ExecuteFMCommand(49260, IntPtr.Zero);   // CMD_RUNTIME_SCRIPT_DEBUGGER
+				mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_DESIGN_DEBUG_SCRIPTS, IntPtr.Zero);   // CMD_RUNTIME_SCRIPT_DEBUGGER
 			}
 		}
 
@@ -1273,12 +1273,12 @@ namespace WindowsUI
 		{
 			get
 			{
-				return mModel.IsFMCommandChecked(49297);   // CMD_RUNTIME_DATA_VIEWER
+				return mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_FM_DATA_VIEWER);   // CMD_RUNTIME_DATA_VIEWER
 			}
 
 			set
 			{
-				mModel.ExecuteFMCommand(49297, IntPtr.Zero);   // CMD_RUNTIME_DATA_VIEWER
+				mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_FM_DATA_VIEWER, IntPtr.Zero);   // CMD_RUNTIME_DATA_VIEWER
 			}
 		}
 
@@ -1286,12 +1286,12 @@ namespace WindowsUI
 		{
 			get
 			{
-				return mModel.IsFMCommandChecked(49308);   // CMD_RUNTIME_PAUSE_ON_ERROR
+				return mModel.IsFMCommandChecked((uint)FMMenuCmd.ID_DEBUG_PAUSE_ON_ERROR);   // CMD_RUNTIME_PAUSE_ON_ERROR
 			}
 
 			set
 			{
-				mModel.ExecuteFMCommand(49308, IntPtr.Zero);   // CMD_RUNTIME_PAUSE_ON_ERROR
+				mModel.ExecuteFMCommand((uint)FMMenuCmd.ID_DEBUG_PAUSE_ON_ERROR, IntPtr.Zero);   // CMD_RUNTIME_PAUSE_ON_ERROR
 			}
 		}
 
@@ -1299,7 +1299,7 @@ namespace WindowsUI
 		{
 			get
 			{
-				return mModel.FMCommandName(49318)   // CMD_TOGGLE_SCRIPT_TRIGGERS
+				return mModel.FMCommandName((uint)FMMenuCmd.ID_DEBUG_TOGGLE_TRIGGERS)   // CMD_TOGGLE_SCRIPT_TRIGGERS
 					.Replace("&", "_");
 			}
 		}
