@@ -218,9 +218,9 @@ namespace WindowsUI
 			PopoverArrowConverter converter = this.Resources["DynamicArrowConverter"] as PopoverArrowConverter;
 			if (mInitialized)
 			{
-				// Direction 2 means the popover sits above its owner. When the size changes, the
+				// A downward arrow means the popover sits above its owner. When the size changes, the
 				// bottom is re-anchored to the owner's top, overlapping it by 5 units.
-				if (converter.ArrowDirection == 2)
+				if (converter.ArrowDirection == (int)PopoverDirection.kPopoverArrowDown)
 					Top = (mOwnerScreenRect.Top * dpiFactor) - this.ActualHeight + 5;
 			}
 		}
@@ -357,9 +357,9 @@ namespace WindowsUI
 			// If the adjusted top ends above the owner's bottom, the popover was pushed upward.
 			// The arrow then points down, from below the popover.
 			if (mOwnerScreenRect.Bottom > tempTop)
-				converter.ArrowDirection = 2;
+				converter.ArrowDirection = (int)PopoverDirection.kPopoverArrowDown;
 			else
-				converter.ArrowDirection = 1;
+				converter.ArrowDirection = (int)PopoverDirection.kPopoverArrowUp;
 			
 			double minX = (mOwnerScreenRect.Left > tempLeft) ? mOwnerScreenRect.Left : tempLeft;
 			double maxX = ((mOwnerScreenRect.Right > (tempLeft + WidthInDevicePixels)) ? (tempLeft + WidthInDevicePixels) : mOwnerScreenRect.Right);
