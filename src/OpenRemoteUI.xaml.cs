@@ -95,9 +95,9 @@ namespace WindowsUI
             CollectionViewSource.GetDefaultView(HostFilesListView.ItemsSource).Filter = FilesFilterFunction;
             DetailView.SelectedIndex = (int)DetailViews.kNoView;
 
-			// Slot 0 holds the view mode: 1 means tiles, and any other value falls back to the
+			// The kTileView slot holds the view mode: 1 means tiles, and any other value falls back to the
 			// list. The Switch methods write this slot back.
-			if (mModel.GetRegistryHelperManagedModel().ReadPersistentInformation(0, 1) == 1)
+			if (mModel.GetRegistryHelperManagedModel().ReadPersistentInformation((int)PersistentState.kTileView, 1) == 1)
             {
                 SwitchToTileView();
             }
@@ -626,7 +626,7 @@ namespace WindowsUI
             DetailView.SelectedIndex = (int)DetailViews.kTileView;
 
             // save last viewMode state to registry.
-			mModel.GetRegistryHelperManagedModel().WriterPersistentInformation(0, 1);
+			mModel.GetRegistryHelperManagedModel().WriterPersistentInformation((int)PersistentState.kTileView, 1);
         }
 
         private void SwitchToListView()
@@ -637,7 +637,7 @@ namespace WindowsUI
             DetailView.SelectedIndex = (int)DetailViews.kListView;
 
             // save last viewMode state to registry.
-			mModel.GetRegistryHelperManagedModel().WriterPersistentInformation(0, 0);
+			mModel.GetRegistryHelperManagedModel().WriterPersistentInformation((int)PersistentState.kTileView, 0);
         }
 
         /// <summary>
