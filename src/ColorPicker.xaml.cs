@@ -317,7 +317,7 @@ namespace WindowsUI
 			double HeightInDevicePixels = (ActualHeight / dpiFactor);
 
 			// bounds of current screen
-			Rect rectScreenBounds = WpfScreen.GetScreenFrom(this as Window).WorkingArea;
+			Rect rectScreenBounds = WpfScreen.GetScreenFrom(this).WorkingArea;
 
 			// special popover rect
 			Rect rectPopOver = new Rect(new Point(Left, Top), new Point(Left + WidthInDevicePixels, Top + HeightInDevicePixels));
@@ -566,7 +566,7 @@ namespace WindowsUI
 		private void NoneOptionClicked(object sender, RoutedEventArgs e)
 		{
 			MenuItem mi = sender as MenuItem;
-			mModel.SetNoneChecked((bool)(mi.IsChecked));
+			mModel.SetNoneChecked(mi.IsChecked);
 			CloseColorPickerWindow(null, null);
 		}
 
@@ -1043,7 +1043,7 @@ namespace WindowsUI
 					int startY = drawingPoint.Y - (mCaptureHeight >> 1);
 					System.Drawing.Size blockSize = new System.Drawing.Size(mCaptureWidth, mCaptureHeight);
 
-					WpfScreen windowScreen = WpfScreen.GetScreenFrom(this as Window);
+					WpfScreen windowScreen = WpfScreen.GetScreenFrom(this);
 					WpfScreen currentScreen = WpfScreen.GetScreenFrom(new System.Windows.Point(drawingPoint.X, drawingPoint.Y));
 
 					double scaleFactor = DPIFactor(this);
