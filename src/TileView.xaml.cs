@@ -207,8 +207,7 @@ namespace WindowsUI
 					CustomAppDescription.Text = customApp.appDescription;
 					if (customApp.previewImageUri != null)
 					{
-						System.Windows.Media.ImageSource ret = (System.Windows.Media.ImageSource)new System.Windows.Media.Imaging.BitmapImage(customApp.previewImageUri);
-						CustomAppImage.Source = ret;
+						CustomAppImage.Source = new System.Windows.Media.Imaging.BitmapImage(customApp.previewImageUri);
 					}
 					if ((customApp.appKind == DynamicTemplateKind.kDynamicTemplateKindAddOnTemplate) || (customApp.appKind == DynamicTemplateKind.kDynamicTemplateKindBasicTemplate))
 					{
@@ -616,7 +615,7 @@ namespace WindowsUI
             var visible = CloudStateViews.IsVisible;
             // The list tab is shown only when the control becomes visible after loading has
             // finished; in every other case, hiding included, it switches to the loading tab.
-            if ((bool)e.NewValue && ((bool)isCustomAppsFinishedLoading))
+            if ((bool)e.NewValue && isCustomAppsFinishedLoading)
             {
                 this.CloudStateViews.SelectedIndex = 0; // available
             }
