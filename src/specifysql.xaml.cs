@@ -53,15 +53,15 @@ namespace WindowsUI
             // A non-empty data source name is shown in quotes, for example MyDSN becomes "MyDSN";
             // an empty name stays empty.
             this.IDC_SPECIFY_SQL_DSN_STATIC.Text = (DSN.Length > 0) ? "\"" + DSN + "\"" : DSN;
-            this.IDC_SPECIFY_SQL_CALC_RADIO.IsChecked = (Boolean)(useCalc == (int)ODBCProfile.kODBCCalculation);
-            this.IDC_SPECIFY_SQL_TEXT_RADIO.IsChecked = (Boolean)(useCalc == (int)ODBCProfile.kODBCQuery);
+            this.IDC_SPECIFY_SQL_CALC_RADIO.IsChecked = (useCalc == (int)ODBCProfile.kODBCCalculation);
+            this.IDC_SPECIFY_SQL_TEXT_RADIO.IsChecked = (useCalc == (int)ODBCProfile.kODBCQuery);
             // Only the field for the stored mode gets the stored string, so the other field starts
             // empty rather than showing text that belongs to the other mode.
             this.IDC_SPECIFY_SQL_CALC_STATIC.Text = (useCalc == (int)ODBCProfile.kODBCCalculation) ? textOrCalc : "";
-            this.IDC_SPECIFY_SQL_CALC_STATIC.IsEnabled = (Boolean)(useCalc == (int)ODBCProfile.kODBCCalculation);
-            this.IDC_SPECIFY_SQL_CALC_SPECIFY_BUTTON.IsEnabled = (Boolean)(useCalc == (int)ODBCProfile.kODBCCalculation);
+            this.IDC_SPECIFY_SQL_CALC_STATIC.IsEnabled = (useCalc == (int)ODBCProfile.kODBCCalculation);
+            this.IDC_SPECIFY_SQL_CALC_SPECIFY_BUTTON.IsEnabled = (useCalc == (int)ODBCProfile.kODBCCalculation);
             this.IDC_SPECIFY_SQL_TEXT_EDIT.Text = (useCalc == (int)ODBCProfile.kODBCQuery) ? textOrCalc : "";
-            this.IDC_SPECIFY_SQL_TEXT_EDIT.IsEnabled = (Boolean)(useCalc == (int)ODBCProfile.kODBCQuery);
+            this.IDC_SPECIFY_SQL_TEXT_EDIT.IsEnabled = (useCalc == (int)ODBCProfile.kODBCQuery);
 
             // Focus goes to the text box only in text mode, because in calculation mode it is
             // disabled.
