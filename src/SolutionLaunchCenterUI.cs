@@ -1147,7 +1147,7 @@ namespace WindowsUI
 			{
 				// Show the earlier window
 				uint offset = 0;
-				uint cmdRef = (uint)(cmd - ((uint)FPConstants.DocManagement_CmdIDRange.CMD_OPEN_DOC_WND));
+				uint cmdRef = cmd - ((uint)FPConstants.DocManagement_CmdIDRange.CMD_OPEN_DOC_WND);
 				// The offset is a position in mOtherWindows' enumeration. It matches the index the
 				// Window submenu gave each entry when it built CMD_OPEN_DOC_WND + index from the
 				// same dictionary. If nothing matches, wnd stays zero and the command is still
