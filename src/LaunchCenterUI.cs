@@ -406,8 +406,7 @@ namespace WindowsUI
                 {
                     Teams.Visibility = System.Windows.Visibility.Hidden;
                     CloudFilesView.SelectedIndex = (int)CloudFileViews.kErrorView;
-                    string ErrorMessage = this.FindResource("ConnectionFailedError").ToString();
-                    ErrorString.Content = ErrorMessage;
+                    ErrorString.Content = this.FindResource("ConnectionFailedError").ToString();
                     return;
                 }
 
@@ -415,8 +414,7 @@ namespace WindowsUI
                 {
                     Teams.Visibility = System.Windows.Visibility.Hidden;
                     CloudFilesView.SelectedIndex = (int)CloudFileViews.kErrorView;
-                    string NoTeamsMessage = this.FindResource("NoOrganizationsError").ToString();
-                    ErrorString.Content = NoTeamsMessage;
+                    ErrorString.Content = this.FindResource("NoOrganizationsError").ToString();
                     return;
                 }
 
@@ -1087,7 +1085,6 @@ namespace WindowsUI
                     {
                         mModel.GetFavoriteHostsModelWrapper().GetHostInfoByIndex(index, ref name, ref address);
                         System.Windows.Controls.MenuItem child = new System.Windows.Controls.MenuItem();
-                        uint ui = index;
                         string shortcut = string.Empty;
                         if (index <= 9)
                             shortcut = string.Format(System.Globalization.CultureInfo.InvariantCulture, "_{0} ", ((index + 1) % 10));
@@ -1097,7 +1094,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // The offset is capped at LAST - FIRST, so hosts beyond the range all
                         // share the last command ID.
-                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_FAVORITE_HOST + (ui <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)ui : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
+                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_FAVORITE_HOST + (index <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)index : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
                         item.Items.Add(child);
                     }
                 }
@@ -1779,8 +1776,7 @@ namespace WindowsUI
                 if (numberOfFiles == 0)
                 {
                     CloudFilesView.SelectedIndex = (int)CloudFileViews.kErrorView;
-                    string NoOrganizationsMsg = this.FindResource("NoFilesError").ToString();
-                    ErrorString.Content = NoOrganizationsMsg;
+                    ErrorString.Content = this.FindResource("NoFilesError").ToString();
                 }
                 else
                 {

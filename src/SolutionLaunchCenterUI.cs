@@ -257,8 +257,7 @@ namespace WindowsUI
 		private void ProgressTimerHandler(object sender, EventArgs e)
 		{
 			this.progressIndicator.Visibility = Visibility.Visible;
-			String waitMessage = Strings.GetLocalizedDBString(DBStringIDs.kWaitingForResponseStrID);
-			this.MessageViewText.Text = waitMessage;
+			this.MessageViewText.Text = Strings.GetLocalizedDBString(DBStringIDs.kWaitingForResponseStrID);
 			this.MessageView.Visibility = Visibility.Visible;
 
 			// this this to stop the timer as many times as you like - okay if you
@@ -268,8 +267,7 @@ namespace WindowsUI
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
-			Uri LaunchCenterIconLocSmall = new Uri("pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb24.png", UriKind.Absolute);
-			this.Icon = new BitmapImage(LaunchCenterIconLocSmall);
+			this.Icon = new BitmapImage(new Uri("pack://application:,,,/WindowsUI;Component/SolutionLaunchCenter/defaultThumb24.png", UriKind.Absolute));
 			this.Icon = null;
 		}
 
@@ -605,8 +603,7 @@ namespace WindowsUI
 		{
 			// Label treats a single underscore as an access-key marker. Doubling keeps it literal:
 			// "a_b" becomes "a__b" and shows as "a_b".
-			String tempHostName = hostName.Replace("_", "__");
-			this.HostName.Content = tempHostName;
+			this.HostName.Content = hostName.Replace("_", "__");
 		}
 
 
