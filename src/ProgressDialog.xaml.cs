@@ -82,8 +82,7 @@ namespace WindowsUI {
             // update the progress
             if (!pbProgress.IsIndeterminate)
             {
-                int val = mModel.GetCurrentProgress();
-                pbProgress.Value = val;
+                pbProgress.Value = mModel.GetCurrentProgress();
             }
         }
 

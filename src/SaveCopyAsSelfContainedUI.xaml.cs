@@ -28,8 +28,7 @@ namespace WindowsUI
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // A TextBlock shows underscores as they are, so the text is not escaped for access keys.
-            string text = m_Model.GetDialogText();
-            IDC_SELFCONTAINEDCOPYERROR_TEXT_STATIC.Text = text;
+            IDC_SELFCONTAINEDCOPYERROR_TEXT_STATIC.Text = m_Model.GetDialogText();
 
             this.IDOK.Focus();
         }

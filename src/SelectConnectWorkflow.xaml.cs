@@ -36,8 +36,7 @@ namespace WindowsUI
 
         private void Update_fromModel_DialogPreamble()
         {
-            string val = mModel.GetDialogPreamble();
-            IDC_SCWF_PREABLE.Text = val;
+            IDC_SCWF_PREABLE.Text = mModel.GetDialogPreamble();
         }
 
         private bool mProcessingTeamsPopup = false;

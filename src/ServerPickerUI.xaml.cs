@@ -186,8 +186,7 @@ namespace WindowsUI
             // exactly one category is added per pass.
             for (int i = 0; i < childCount; i++)
             {
-                uint index = (uint)i;
-                string key = ServerPickerController.KeyForChildAtIndexForKey(index, lastSelectedHostFullKeyPath);
+                string key = ServerPickerController.KeyForChildAtIndexForKey((uint)i, lastSelectedHostFullKeyPath);
                 // The category and its hosts carry their team's ID; the category's expanded state
                 // is stored under it.
                 orgId = ServerPickerController.GetOrgID(key);
