@@ -28,14 +28,14 @@ namespace WindowsUI
 
             // Filtering happens before input is applied; typed text is checked first against the
             // allow list, then against the deny list.
-            PreviewTextInput += new TextCompositionEventHandler(VersionNumberTextBox_PreviewTextInput);
+            PreviewTextInput += new TextCompositionEventHandler(FMFilteredTextBox_PreviewTextInput);
 
             InvalidCharacter = false;
             // Default deny list of characters typically not allowed in file names; callers may
             // replace it.
             InvalidCharacters = @"""/^*?<>|:\";
         }
-        void VersionNumberTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        void FMFilteredTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             if (!string.IsNullOrEmpty(ValidCharacters))
             {
