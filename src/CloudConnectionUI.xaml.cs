@@ -98,7 +98,7 @@ namespace WindowsUI
             this.Cursor = Cursors.Arrow;
         }
 
-        private void clickme(object sender, RoutedEventArgs e)
+        private void ForgotPassword_Click(object sender, RoutedEventArgs e)
         {
             string name = tbName.Text;
             // The reset dialog returns the name through the ref parameter; the name box changes
