@@ -217,58 +217,58 @@ namespace WindowsUI
         {
             if (ValidateGeneralTab() && ValidateInputFieldsTab())
             {
-                string tboxStr = tbTitle.Text;
-                string tempCalcStr = tbMessage.Text;
-                string tempCalcStr2 = tbButtonLabel1.Text;
-                string tempCalcStr3 = tbButtonLabel2.Text;
-                string tempCalcStr4 = tbButtonLabel3.Text;
+                string titleCalc = tbTitle.Text;
+                string messageCalc = tbMessage.Text;
+                string button1Calc = tbButtonLabel1.Text;
+                string button2Calc = tbButtonLabel2.Text;
+                string button3Calc = tbButtonLabel3.Text;
 
 
                 // The save runs in two && chains, so the first setter that returns false stops
                 // every later write and the dialog stays open; writes made before that point have
                 // already reached the model.
-                if (modelWrapper.SetCalcString((int)CalcDiskPosition.kTitleCalculationPos, ref tboxStr) &&
-                    modelWrapper.SetCalcString((int)CalcDiskPosition.kMessageCalculationPos, ref tempCalcStr) &&
-                    modelWrapper.SetCalcString((int)CalcDiskPosition.kButton1CalculationPos, ref tempCalcStr2) &&
-                    modelWrapper.SetCalcString((int)CalcDiskPosition.kButton2CalculationPos, ref tempCalcStr3) &&
-                    modelWrapper.SetCalcString((int)CalcDiskPosition.kButton3CalculationPos, ref tempCalcStr4) &&
+                if (modelWrapper.SetCalcString((int)CalcDiskPosition.kTitleCalculationPos, ref titleCalc) &&
+                    modelWrapper.SetCalcString((int)CalcDiskPosition.kMessageCalculationPos, ref messageCalc) &&
+                    modelWrapper.SetCalcString((int)CalcDiskPosition.kButton1CalculationPos, ref button1Calc) &&
+                    modelWrapper.SetCalcString((int)CalcDiskPosition.kButton2CalculationPos, ref button2Calc) &&
+                    modelWrapper.SetCalcString((int)CalcDiskPosition.kButton3CalculationPos, ref button3Calc) &&
                     modelWrapper.SetCommitState(1, cbCommitData1.IsChecked == true) &&
                     modelWrapper.SetCommitState(2, cbCommitData2.IsChecked == true) &&
                     modelWrapper.SetCommitState(3, cbCommitData3.IsChecked == true))
                 {
                     // A box still showing its placeholder is saved as an empty calc string,
                     // matching what ValidateTextBox checked.
-                    string finalPlaceholderString = tboxWndHeight.IsPlaceholderActive ? "" : tboxWndHeight.Text;
-                    string finalPlaceholderString2 = tboxWndWidth.IsPlaceholderActive ? "" : tboxWndWidth.Text;
-                    string finalPlaceholderString3 = tboxWndTop.IsPlaceholderActive ? "" : tboxWndTop.Text;
-                    string finalPlaceholderString4 = tboxWndLeft.IsPlaceholderActive ? "" : tboxWndLeft.Text;
-                    string pwString1 = tbInputFieldLabel1.Text;
-                    string pwString2 = tbInputFieldLabel2.Text;
-                    string pwString3 = tbInputFieldLabel3.Text;
+                    string heightCalc = tboxWndHeight.IsPlaceholderActive ? "" : tboxWndHeight.Text;
+                    string widthCalc = tboxWndWidth.IsPlaceholderActive ? "" : tboxWndWidth.Text;
+                    string topCalc = tboxWndTop.IsPlaceholderActive ? "" : tboxWndTop.Text;
+                    string leftCalc = tboxWndLeft.IsPlaceholderActive ? "" : tboxWndLeft.Text;
+                    string inputField1Calc = tbInputFieldLabel1.Text;
+                    string inputField2Calc = tbInputFieldLabel2.Text;
+                    string inputField3Calc = tbInputFieldLabel3.Text;
 
                     if (modelWrapper.SetCalcString((int)CalcDiskPosition.kCalcPosWndHeight,
-                            ref finalPlaceholderString) &&
+                            ref heightCalc) &&
                         modelWrapper.SetCalcString((int)CalcDiskPosition.kCalcPosWndWidth,
-                            ref finalPlaceholderString2) &&
+                            ref widthCalc) &&
                         modelWrapper.SetCalcString((int)CalcDiskPosition.kCalcPosWndTop,
-                            ref finalPlaceholderString3) &&
+                            ref topCalc) &&
                         modelWrapper.SetCalcString((int)CalcDiskPosition.kCalcPosWndLeft,
-                            ref finalPlaceholderString4) &&
+                            ref leftCalc) &&
                         modelWrapper.SetShowInputField(1, cbShowInputField1.IsChecked == true) &&
                         modelWrapper.SetInputField(1, cbShowInputField1.IsChecked == true) &&
                         modelWrapper.SetUsePasswordChar(1,
                             cbShowInputField1.IsChecked == true && cbPassword1.IsChecked == true) &&
-                        modelWrapper.SetCalcString((int)CalcDiskPosition.kInput1CalculationPos, ref pwString1) &&
+                        modelWrapper.SetCalcString((int)CalcDiskPosition.kInput1CalculationPos, ref inputField1Calc) &&
                         modelWrapper.SetShowInputField(2, cbShowInputField2.IsChecked == true) &&
                         modelWrapper.SetInputField(2, cbShowInputField2.IsChecked == true) &&
                         modelWrapper.SetUsePasswordChar(2,
                             cbShowInputField2.IsChecked == true && cbPassword2.IsChecked == true) &&
-                        modelWrapper.SetCalcString((int)CalcDiskPosition.kInput2CalculationPos, ref pwString2) &&
+                        modelWrapper.SetCalcString((int)CalcDiskPosition.kInput2CalculationPos, ref inputField2Calc) &&
                         modelWrapper.SetShowInputField(3, cbShowInputField3.IsChecked == true) &&
                         modelWrapper.SetInputField(3, cbShowInputField3.IsChecked == true) &&
                         modelWrapper.SetUsePasswordChar(3,
                             cbShowInputField3.IsChecked == true && cbPassword3.IsChecked == true) &&
-                        modelWrapper.SetCalcString((int)CalcDiskPosition.kInput3CalculationPos, ref pwString3))
+                        modelWrapper.SetCalcString((int)CalcDiskPosition.kInput3CalculationPos, ref inputField3Calc))
                     {
                         DialogResult = true;
                         Close();
