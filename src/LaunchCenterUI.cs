@@ -1015,14 +1015,14 @@ namespace WindowsUI
             }
             else
             {
-                uint ssApps = mModel.GetAppsManagedModel().CountOfApps();
+                uint appCount = mModel.GetAppsManagedModel().CountOfApps();
                 // cmdIndex is unsigned, so a command below ID_FAVORITE_FILE wraps to a
                 // very large value and fails the range check.
                 uint cmdIndex = cmdID - (uint)FMMenuCmd.ID_FAVORITE_FILE;
-                if (cmdIndex >= 0 && cmdIndex <= ssApps)
+                if (cmdIndex >= 0 && cmdIndex <= appCount)
                 {
                     // A cmdIndex equal to the app count is consumed here without opening anything.
-                    if (cmdIndex < ssApps)
+                    if (cmdIndex < appCount)
                     {
                         string name, displayName, image96Path, image32Path, location, displayPath;
                         string[] fullPath = { "" };
@@ -1811,11 +1811,11 @@ namespace WindowsUI
                 return mModel.GetSignInManagedModel().GetUserNotificationCount();
             });
 
-            System.Action<System.UInt64> resultHandler = new System.Action<System.UInt64>((System.UInt64 temp) =>
+            System.Action<System.UInt64> resultHandler = new System.Action<System.UInt64>((System.UInt64 count) =>
             {
                 // The badge is only ever switched to the notification image here.
                 // CleanupAfterSignOut resets it to the plain profile image.
-                if (temp > 0)
+                if (count > 0)
                 {
                     NotificationImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/WindowsUI;Component/LaunchCenter/NotificationsProfile.png", UriKind.Absolute)); ;
                 }
@@ -1832,9 +1832,9 @@ namespace WindowsUI
                 return mModel?.GetSignInManagedModel().GetFMIDUserName();
             });
 
-            System.Action<string> resultHandler = new System.Action<string>((string temp) =>
+            System.Action<string> resultHandler = new System.Action<string>((string fmidUserName) =>
             {
-                this.userID.Text = temp;
+                this.userID.Text = fmidUserName;
             });
 
             await this.Dispatcher.BeginInvoke(resultHandler, UserIdName);
