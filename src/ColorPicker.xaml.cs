@@ -490,17 +490,17 @@ namespace WindowsUI
 		{
 			if (btn != null)
 			{
-				Grid hoverVisualGrid = null, tmp = null;
+				Grid hoverVisualGrid = null, innermostGrid = null;
 				DependencyObject parent = btn;
 				// Descends to the innermost Grid of the button template, which holds the check
 				// mark.
 				while ((hoverVisualGrid = FMUtils.FindVisualChild<Grid>(parent)) != null)
 				{
-					tmp = hoverVisualGrid;
-					parent = tmp;
+					innermostGrid = hoverVisualGrid;
+					parent = innermostGrid;
 				}
 
-				if (tmp != null)
+				if (innermostGrid != null)
 				{
 					Color clr = (btn.Background as SolidColorBrush).Color;
 					// Forces alpha opaque so the check mark is visible even on the transparent
@@ -508,11 +508,11 @@ namespace WindowsUI
 					System.Drawing.Color c = System.Drawing.Color.FromArgb(clr.A > 0 ? clr.A : 0xff, clr.R, clr.G, clr.B);
 					// XOR flips RGB and keeps alpha. 0xFF336699 becomes 0xFFCC9966.
 					int invertedColor = c.ToArgb() ^ 0xffffff;
-					foreach (Path p in FMUtils.FindVisualChildren<Path>(tmp))
+					foreach (Path p in FMUtils.FindVisualChildren<Path>(innermostGrid))
 					{
 						p.Fill = GetBrush(invertedColor);
 					}
-					tmp.Visibility = show ? Visibility.Visible : Visibility.Hidden;
+					innermostGrid.Visibility = show ? Visibility.Visible : Visibility.Hidden;
 				}
 			}
 		}
