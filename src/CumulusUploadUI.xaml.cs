@@ -23,7 +23,7 @@ namespace WindowsUI
 
 		private ObservableCollection<UploadingFileItem> files = new ObservableCollection<UploadingFileItem>() { };
 		private ObservableCollection<string> workgroups = new ObservableCollection<string>() { };
-		private TextBlock txtblo = new TextBlock();
+		private TextBlock userNameBlock = new TextBlock();
 		/// <summary>
 		/// A Windows Forms timer raises Tick on the UI thread here, so the handlers can touch WPF
 		/// controls directly.
@@ -56,11 +56,11 @@ namespace WindowsUI
         	fullyCancelled = false;
             oldFileSelectionIndex = -1;
             mModel.GetUser(out userName);
-            txtblo.Text = userName;
+            userNameBlock.Text = userName;
             // Passing the name as a TextBlock rather than a string lets a long name be cut off
             // with an ellipsis.
-            txtblo.TextTrimming = TextTrimming.CharacterEllipsis;
-            userIDLabel.Content = txtblo;
+            userNameBlock.TextTrimming = TextTrimming.CharacterEllipsis;
+            userIDLabel.Content = userNameBlock;
 
             Login();
             LoadFilesIntoList();
