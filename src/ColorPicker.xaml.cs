@@ -218,9 +218,9 @@ namespace WindowsUI
 			PopoverArrowConverter converter = this.Resources["DynamicArrowConverter"] as PopoverArrowConverter;
 			if (mInitialized)
 			{
-				// Direction 2 means the popover sits above its owner. When the size changes, the
+				// A downward arrow means the popover sits above its owner. When the size changes, the
 				// bottom is re-anchored to the owner's top, overlapping it by 5 units.
-				if (converter.ArrowDirection == 2)
+				if (converter.ArrowDirection == (int)PopoverDirection.kPopoverArrowDown)
 					Top = (mOwnerScreenRect.Top * dpiFactor) - this.ActualHeight + 5;
 			}
 		}
@@ -317,7 +317,7 @@ namespace WindowsUI
 			double HeightInDevicePixels = (ActualHeight / dpiFactor);
 
 			// bounds of current screen
-			Rect rectScreenBounds = WpfScreen.GetScreenFrom(this as Window).WorkingArea;
+			Rect rectScreenBounds = WpfScreen.GetScreenFrom(this).WorkingArea;
 
 			// special popover rect
 			Rect rectPopOver = new Rect(new Point(Left, Top), new Point(Left + WidthInDevicePixels, Top + HeightInDevicePixels));
@@ -357,9 +357,9 @@ namespace WindowsUI
 			// If the adjusted top ends above the owner's bottom, the popover was pushed upward.
 			// The arrow then points down, from below the popover.
 			if (mOwnerScreenRect.Bottom > tempTop)
-				converter.ArrowDirection = 2;
+				converter.ArrowDirection = (int)PopoverDirection.kPopoverArrowDown;
 			else
-				converter.ArrowDirection = 1;
+				converter.ArrowDirection = (int)PopoverDirection.kPopoverArrowUp;
 			
 			double minX = (mOwnerScreenRect.Left > tempLeft) ? mOwnerScreenRect.Left : tempLeft;
 			double maxX = ((mOwnerScreenRect.Right > (tempLeft + WidthInDevicePixels)) ? (tempLeft + WidthInDevicePixels) : mOwnerScreenRect.Right);
@@ -490,17 +490,17 @@ namespace WindowsUI
 		{
 			if (btn != null)
 			{
-				Grid hoverVisualGrid = null, tmp = null;
+				Grid hoverVisualGrid = null, innermostGrid = null;
 				DependencyObject parent = btn;
 				// Descends to the innermost Grid of the button template, which holds the check
 				// mark.
 				while ((hoverVisualGrid = FMUtils.FindVisualChild<Grid>(parent)) != null)
 				{
-					tmp = hoverVisualGrid;
-					parent = tmp;
+					innermostGrid = hoverVisualGrid;
+					parent = innermostGrid;
 				}
 
-				if (tmp != null)
+				if (innermostGrid != null)
 				{
 					Color clr = (btn.Background as SolidColorBrush).Color;
 					// Forces alpha opaque so the check mark is visible even on the transparent
@@ -508,11 +508,11 @@ namespace WindowsUI
 					System.Drawing.Color c = System.Drawing.Color.FromArgb(clr.A > 0 ? clr.A : 0xff, clr.R, clr.G, clr.B);
 					// XOR flips RGB and keeps alpha. 0xFF336699 becomes 0xFFCC9966.
 					int invertedColor = c.ToArgb() ^ 0xffffff;
-					foreach (Path p in FMUtils.FindVisualChildren<Path>(tmp))
+					foreach (Path p in FMUtils.FindVisualChildren<Path>(innermostGrid))
 					{
 						p.Fill = GetBrush(invertedColor);
 					}
-					tmp.Visibility = show ? Visibility.Visible : Visibility.Hidden;
+					innermostGrid.Visibility = show ? Visibility.Visible : Visibility.Hidden;
 				}
 			}
 		}
@@ -566,7 +566,7 @@ namespace WindowsUI
 		private void NoneOptionClicked(object sender, RoutedEventArgs e)
 		{
 			MenuItem mi = sender as MenuItem;
-			mModel.SetNoneChecked((bool)(mi.IsChecked));
+			mModel.SetNoneChecked(mi.IsChecked);
 			CloseColorPickerWindow(null, null);
 		}
 
@@ -1043,7 +1043,7 @@ namespace WindowsUI
 					int startY = drawingPoint.Y - (mCaptureHeight >> 1);
 					System.Drawing.Size blockSize = new System.Drawing.Size(mCaptureWidth, mCaptureHeight);
 
-					WpfScreen windowScreen = WpfScreen.GetScreenFrom(this as Window);
+					WpfScreen windowScreen = WpfScreen.GetScreenFrom(this);
 					WpfScreen currentScreen = WpfScreen.GetScreenFrom(new System.Windows.Point(drawingPoint.X, drawingPoint.Y));
 
 					double scaleFactor = DPIFactor(this);

@@ -406,8 +406,7 @@ namespace WindowsUI
                 {
                     Teams.Visibility = System.Windows.Visibility.Hidden;
                     CloudFilesView.SelectedIndex = (int)CloudFileViews.kErrorView;
-                    string ErrorMessage = this.FindResource("ConnectionFailedError").ToString();
-                    ErrorString.Content = ErrorMessage;
+                    ErrorString.Content = this.FindResource("ConnectionFailedError").ToString();
                     return;
                 }
 
@@ -415,8 +414,7 @@ namespace WindowsUI
                 {
                     Teams.Visibility = System.Windows.Visibility.Hidden;
                     CloudFilesView.SelectedIndex = (int)CloudFileViews.kErrorView;
-                    string NoTeamsMessage = this.FindResource("NoOrganizationsError").ToString();
-                    ErrorString.Content = NoTeamsMessage;
+                    ErrorString.Content = this.FindResource("NoOrganizationsError").ToString();
                     return;
                 }
 
@@ -1017,14 +1015,14 @@ namespace WindowsUI
             }
             else
             {
-                uint ssApps = mModel.GetAppsManagedModel().CountOfApps();
+                uint appCount = mModel.GetAppsManagedModel().CountOfApps();
                 // cmdIndex is unsigned, so a command below ID_FAVORITE_FILE wraps to a
                 // very large value and fails the range check.
                 uint cmdIndex = cmdID - (uint)FMMenuCmd.ID_FAVORITE_FILE;
-                if (cmdIndex >= 0 && cmdIndex <= ssApps)
+                if (cmdIndex >= 0 && cmdIndex <= appCount)
                 {
                     // A cmdIndex equal to the app count is consumed here without opening anything.
-                    if (cmdIndex < ssApps)
+                    if (cmdIndex < appCount)
                     {
                         string name, displayName, image96Path, image32Path, location, displayPath;
                         string[] fullPath = { "" };
@@ -1087,7 +1085,6 @@ namespace WindowsUI
                     {
                         mModel.GetFavoriteHostsModelWrapper().GetHostInfoByIndex(index, ref name, ref address);
                         System.Windows.Controls.MenuItem child = new System.Windows.Controls.MenuItem();
-                        uint ui = index;
                         string shortcut = string.Empty;
                         if (index <= 9)
                             shortcut = string.Format(System.Globalization.CultureInfo.InvariantCulture, "_{0} ", ((index + 1) % 10));
@@ -1097,7 +1094,7 @@ namespace WindowsUI
                         child.Command = Resources["RelayFMCommand"] as System.Windows.Input.ICommand;
                         // The offset is capped at LAST - FIRST, so hosts beyond the range all
                         // share the last command ID.
-                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_FAVORITE_HOST + (ui <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)ui : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
+                        child.CommandParameter = (uint)((int)FMMenuCmd.ID_FAVORITE_HOST + (index <= ((uint)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (uint)FMMenuCmd.ID_FAVORITE_HOST) ? (int)index : ((int)FMMenuCmd.ID_FM_FILE_HOSTS_LAST - (int)FMMenuCmd.ID_FAVORITE_HOST)));
                         item.Items.Add(child);
                     }
                 }
@@ -1779,8 +1776,7 @@ namespace WindowsUI
                 if (numberOfFiles == 0)
                 {
                     CloudFilesView.SelectedIndex = (int)CloudFileViews.kErrorView;
-                    string NoOrganizationsMsg = this.FindResource("NoFilesError").ToString();
-                    ErrorString.Content = NoOrganizationsMsg;
+                    ErrorString.Content = this.FindResource("NoFilesError").ToString();
                 }
                 else
                 {
@@ -1815,11 +1811,11 @@ namespace WindowsUI
                 return mModel.GetSignInManagedModel().GetUserNotificationCount();
             });
 
-            System.Action<System.UInt64> resultHandler = new System.Action<System.UInt64>((System.UInt64 temp) =>
+            System.Action<System.UInt64> resultHandler = new System.Action<System.UInt64>((System.UInt64 count) =>
             {
                 // The badge is only ever switched to the notification image here.
                 // CleanupAfterSignOut resets it to the plain profile image.
-                if (temp > 0)
+                if (count > 0)
                 {
                     NotificationImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/WindowsUI;Component/LaunchCenter/NotificationsProfile.png", UriKind.Absolute)); ;
                 }
@@ -1836,9 +1832,9 @@ namespace WindowsUI
                 return mModel?.GetSignInManagedModel().GetFMIDUserName();
             });
 
-            System.Action<string> resultHandler = new System.Action<string>((string temp) =>
+            System.Action<string> resultHandler = new System.Action<string>((string fmidUserName) =>
             {
-                this.userID.Text = temp;
+                this.userID.Text = fmidUserName;
             });
 
             await this.Dispatcher.BeginInvoke(resultHandler, UserIdName);
