@@ -117,14 +117,14 @@ namespace WindowsUI
 
             bool showInputField = modelWrapper.GetShowInputField(1);
             cbShowInputField1.IsChecked = showInputField;
-            // For a hidden input field the password flag and label are not loaded, so those
-            // controls keep their XAML defaults, and on OK the empty label is saved.
+            modelWrapper.GetCalcString((int)CalcDiskPosition.kInput1CalculationPos, ref tempCalcStr);
+            tbInputFieldLabel1.Text = tempCalcStr;
+            FMUtils.ClearUndoStack(tbInputFieldLabel1);
+            // The label is loaded even for a hidden input field, so OK saves it back unchanged;
+            // the password flag is not, and keeps its XAML default.
             if (showInputField)
             {
                 cbPassword1.IsChecked = modelWrapper.GetUsePasswordChar(1);
-                modelWrapper.GetCalcString((int)CalcDiskPosition.kInput1CalculationPos, ref tempCalcStr);
-                tbInputFieldLabel1.Text = tempCalcStr;
-                FMUtils.ClearUndoStack(tbInputFieldLabel1);
                 DisplayInputField(1, lblInputField1);
             }
             else
@@ -132,12 +132,12 @@ namespace WindowsUI
 
             showInputField = modelWrapper.GetShowInputField(2);
             cbShowInputField2.IsChecked = showInputField;
+            modelWrapper.GetCalcString((int)CalcDiskPosition.kInput2CalculationPos, ref tempCalcStr);
+            tbInputFieldLabel2.Text = tempCalcStr;
+            FMUtils.ClearUndoStack(tbInputFieldLabel2);
             if (showInputField)
             {
                 cbPassword2.IsChecked = modelWrapper.GetUsePasswordChar(2);
-                modelWrapper.GetCalcString((int)CalcDiskPosition.kInput2CalculationPos, ref tempCalcStr);
-                tbInputFieldLabel2.Text = tempCalcStr;
-                FMUtils.ClearUndoStack(tbInputFieldLabel2);
                 DisplayInputField(2, lblInputField2);
             }
             else
@@ -145,12 +145,12 @@ namespace WindowsUI
 
             showInputField = modelWrapper.GetShowInputField(3);
             cbShowInputField3.IsChecked = showInputField;
+            modelWrapper.GetCalcString((int)CalcDiskPosition.kInput3CalculationPos, ref tempCalcStr);
+            tbInputFieldLabel3.Text = tempCalcStr;
+            FMUtils.ClearUndoStack(tbInputFieldLabel3);
             if (showInputField)
             {
                 cbPassword3.IsChecked = modelWrapper.GetUsePasswordChar(3);
-                modelWrapper.GetCalcString((int)CalcDiskPosition.kInput3CalculationPos, ref tempCalcStr);
-                tbInputFieldLabel3.Text = tempCalcStr;
-                FMUtils.ClearUndoStack(tbInputFieldLabel3);
                 DisplayInputField(3, lblInputField3);
             }
             else

@@ -843,9 +843,10 @@ namespace WindowsUI.Scripting
                 {
                     mModel.SetDoNotEvaluate(checkboxDoNotEvaluate.IsChecked.Value);
                 }
-                if (editRepetitions.Visibility == Visibility.Visible)
+                int repetitions;
+                if (editRepetitions.Visibility == Visibility.Visible && int.TryParse(editRepetitions.Text, out repetitions))
                 {
-                    mModel.SetRepetition(Convert.ToInt32(editRepetitions.Text));
+                    mModel.SetRepetition(repetitions);
                 }
                 if (comboCalcResult.Visibility == Visibility.Visible)
                 {
@@ -1988,8 +1989,8 @@ namespace WindowsUI.Scripting
         // we need to validate this, avoid beep that WPF does when you send keys that are not numbers to the editbox
         private void editRepetitions_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Rejects any non-digit typed input, so WPF does not beep and the field stays numeric
-            // for Convert.ToInt32 in DoOK.
+            // Rejects any non-digit typed input, so WPF does not beep; DoOK leaves the
+            // repetitions unchanged when the box is empty.
             Regex regex = new Regex("[^0-9]+");
             e.Handled = regex.IsMatch(e.Text);
         }
