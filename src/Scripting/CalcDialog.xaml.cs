@@ -1990,7 +1990,7 @@ namespace WindowsUI.Scripting
         private void editRepetitions_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             // Rejects any non-digit typed input, so WPF does not beep; DoOK leaves the
-            // repetitions unchanged when the box is empty.
+            // repetitions unchanged when the box holds no number.
             Regex regex = new Regex("[^0-9]+");
             e.Handled = regex.IsMatch(e.Text);
         }
